@@ -1,0 +1,43 @@
+/// <summary>
+/// Values come from declaration order, so inserting an event in the middle renumbers every later
+/// one; add new events at the end unless no stored or serialized number depends on them.
+/// </summary>
+public enum EventType
+{
+  OnBeatHit,
+  OnFourthBeatHit,
+  OnMonkeyKOd,
+  OnGameOver,
+  OnBerryCollected,
+  OnBerryDespawned,
+  OnRhythmShot,
+  OnPlayerKOd,
+  OnEnemySpawned,
+  OnImpact,
+  OnScreenShake,
+  OnSummarySkip,
+  OnPlayerReady,
+  OnPlayerCancelReady,
+  OnGameStart,
+  OnArcadeSceneLoaded,
+  OnMenuSceneLoaded,
+  OnVersusSceneLoaded,
+  OnVibrateController,
+  OnGlobalScreenshake,
+  OnMenuBack,
+  OnEntryItemRemoved,
+  OnLobbyPlayerCountChanged,
+  OnCreateNewKOFeedItem,
+  OnAchievementProgressed,
+  OnAchievementProgressCleared,
+  OnGainHealth,
+  OnAchievementCompleted,
+  OnAchievementFullyProgressed,
+  OnMenuLoadedAfterGameLeave,
+  OnWindowTabChanged,
+  OnCreateNewAchievementPopup,
+  OnCreateNewPBPopup,
+  OnProtectedByEliteShaman,
+  OnEliteShamanKO,
+  OnLobbyProfileAssigned,
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Inactive is zero, so a fresh or unset state reads as Inactive.
+/// </summary>
+public enum State
+{
+  Inactive,
+  GettingReady,
+  EmptyProfileSelected,
+  Ready,
+  CreatingNewProfile,
+  ConfirmProfileDelete,
+}
