@@ -66,7 +66,7 @@ public class GameManager : MonoBehaviour
         // Notify all subscribers that the game starts.
         EventManager.Invoke(EventType.OnGameStart);
 
-        if (gameMode == GameMode.FreePlay)
+        if (gameMode == GameMode.Coop)
         {
             MySceneManager.instance.LoadScene("ArcadeScene");
         }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ProtectedSaveFiles.Basic;
-using ProtectedSaveFiles.PlayerProfileDataBundle;
+using static ProtectedSaveFiles.PlayerProfileDataBundle;
 using ProtectedSaveFiles.SaveVariables;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ProtectedSaveFiles.Basic;
-using ProtectedSaveFiles.PlayerProfileDataBundle;
+using static ProtectedSaveFiles.PlayerProfileDataBundle;
 using UnityEngine;
 
 public class PlaySessionManager : MonoBehaviour
@@ -124,7 +124,7 @@ public class PlaySessionManager : MonoBehaviour
             victoryCanvas.Hide();
             victoryCanvas.intermissionReadyCanvas.RegisterPlayers();
         }
-        else if (GameManager.instance.gameMode == GameMode.Arcade)
+        else if (GameManager.instance.gameMode == GameMode.Coop)
         {
             enemySpawner.Init();
             summaryCanvas.Hide();
@@ -187,7 +187,7 @@ public class PlaySessionManager : MonoBehaviour
         }
         else
         {
-            if (GameManager.instance.gameMode == GameMode.Arcade)
+            if (GameManager.instance.gameMode == GameMode.Coop)
             {
                 int timeToAddIncreaseStepForEachSubsequentPlayerKOPreviously = 5; // bigger numbers -> more time per respawn
 
@@ -216,7 +216,7 @@ public class PlaySessionManager : MonoBehaviour
 
         // The OnGameOver event is raised on every call, but the arcade summary and save run only
         // once per round. OnRetry clears the flag.
-        if (GameManager.instance.gameMode == GameMode.Arcade && !hasGameEnded)
+        if (GameManager.instance.gameMode == GameMode.Coop && !hasGameEnded)
         {
             hasGameEnded = true;
 
@@ -690,7 +690,7 @@ public class PlaySessionManager : MonoBehaviour
     /// <summary>
     /// The achievement helpers do nothing in Versus, so Versus matches never change hat progress.
     /// </summary>
-    public void ProgressAchievement(Player player, int hatUID, int progressPoints)
+    public void ProgressAchievement(Player player, int hatUID, int progressPoints = 1)
     {
         if (GameManager.instance.gameMode == GameMode.Versus)
         {

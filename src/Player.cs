@@ -804,7 +804,7 @@ public class Player : Entity
         var shouldActivateDamageCooldown = ((GameManager.instance.gameMode == GameMode.Versus
                                              && PlaySessionManager.instance.TryGetVersusScoreManager()
                                                  .HaveKOsBeenMade()) ||
-                                            (GameManager.instance.gameMode == GameMode.Cooperative &&
+                                            (GameManager.instance.gameMode == GameMode.Coop &&
                                              PlaySessionManager.instance.TryGetCoopScoreManager().GetTotalKOCount() >
                                              0));
 
@@ -972,7 +972,7 @@ public class Player : Entity
                         rb.linearVelocity.magnitude, true);
 
                     // Friendly-fire mod
-                    if (colliderEntity is Player && GameManager.instance.gameMode == GameMode.Cooperative)
+                    if (colliderEntity is Player && GameManager.instance.gameMode == GameMode.Coop)
                     {
                         AddModToShot(ScoreModLibrary.instance.FetchMod(ScoreModLibrary.ModType.FriendlyFire));
                         colliderEntity.AddModToShot(ScoreModLibrary.instance.FetchMod(ScoreModLibrary.ModType.FriendlyFire));
@@ -980,7 +980,7 @@ public class Player : Entity
 
                     // Co-op Teamwork Mod
                     if (GameManager.instance.gameMode ==
-                        GameMode.Cooperative && colliderEntity.scoreModBundle != null &&
+                        GameMode.Coop && colliderEntity.scoreModBundle != null &&
                         colliderEntity.scoreModBundle.mods.Count > 0 &&
                         colliderEntity.scoreModBundle.source is Player coopPlayerRef &&
                         coopPlayerRef != this)

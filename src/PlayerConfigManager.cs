@@ -162,7 +162,7 @@ public class PlayerConfigManager : MonoBehaviour
 
         // FFA needs at least one player and Versus at least two, and in both modes every player
         // must be ready; in any other case the countdown is stopped.
-        if (GameManager.instance.gameMode == GameMode.FFA)
+        if (GameManager.instance.gameMode == GameMode.Coop)
         {
             // Start ready countdown
             if (playerConfigs.Count > 0)

@@ -1,7 +1,7 @@
 using ProtectedSaveFiles.Basic;
 using System.Collections.Generic;
 using System.Linq;
-using ProtectedSaveFiles.PlayerProfileDataBundle;
+using static ProtectedSaveFiles.PlayerProfileDataBundle;
 using UnityEngine;
 
 /// <summary>
