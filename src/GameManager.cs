@@ -22,6 +22,7 @@ public class GameManager : MonoBehaviour
     [Header("Build variables")]
     public BuildType buildType;
     public int permittedVersusGamesInDemo;
+    public string buildVersionURL = "https://raw.githubusercontent.com/velvelin/fmg-build-version/main/build-no.txt";
 
     public string fetchedBuildVersion { get; private set; } // the fetched one located in the remote repository
     private bool isFetchingBuildVersion = false; // so this is false and thus considered finished when the fetch has failed
@@ -128,7 +129,7 @@ public class GameManager : MonoBehaviour
         isFetchingBuildVersion = true;
 
         Debug.Log("Fetching most recent build version...");
-        WWW webRequest = new("https://raw.githubusercontent.com/velvelin/fmg-build-version/main/build-no.txt");
+        WWW webRequest = new(buildVersionURL);
         yield return webRequest;
         string content;
 

@@ -17,7 +17,7 @@ public class GlobalHighscoreManager : HighscoreManager
     public enum DownloadProgress {NotDownloading, Downloading, DownloadFailed, DownloadFinished}
     [HideInInspector] public DownloadProgress downloadProgress {get; private set;}
 
-    private const string webURL = "https://www.dreamlo.com/lb/";
+    public string webURL = "https://www.dreamlo.com/lb/";
 
     private const string privateCode_1P = "YOUR_DREAMLO_PRIVATE_CODE_1P";
     private const string privateCode_2P = "YOUR_DREAMLO_PRIVATE_CODE_2P";

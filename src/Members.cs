@@ -1,0 +1,4 @@
+// Imported by PlayerConfigWindow and PlayerRespawnHandler; nothing in it is used.
+namespace Members
+{
+}

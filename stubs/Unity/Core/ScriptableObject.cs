@@ -1,0 +1,7 @@
+// Stand-in for Unity (ScriptableObject): only a base class here (InputActionAsset derives from it).
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+    }
+}

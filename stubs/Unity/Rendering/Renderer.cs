@@ -1,0 +1,44 @@
+// Stand-in for Unity (Renderer, SpriteRenderer, Sprite, ParticleSystem): state only, nothing is drawn.
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public int sortingOrder;
+        public bool enabled = true;
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+
+    /// <summary>A blank placeholder; extras: made with a name (ctor or Create).</summary>
+    public sealed class Sprite : Object
+    {
+        public Sprite(string name)
+        {
+            this.name = name;
+        }
+
+        public static Sprite Create(string name)
+        {
+            return new Sprite(name);
+        }
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+    }
+}
