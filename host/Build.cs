@@ -1,0 +1,172 @@
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Small helpers the scene builders use to do what Unity's scene and prefab files do: create objects
+/// under a parent, add components, set serialized fields by name, and make texts and buttons.
+/// </summary>
+public static class Build
+{
+    /// <summary>
+    /// A new GameObject under parent (or at the root); inactive if active is false.
+    /// </summary>
+    public static GameObject Object(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name);
+        if (parent != null)
+            go.transform.SetParent(parent);
+        if (!active)
+            go.SetActive(false);
+        return go;
+    }
+
+    public static GameObject Object(string name, GameObject parent, bool active = true)
+    {
+        return Object(name, parent != null ? parent.transform : null, active);
+    }
+
+    /// <summary>
+    /// A new GameObject with one component of type T.
+    /// </summary>
+    public static T Object<T>(string name, GameObject parent, bool active = true) where T : Component
+    {
+        return Object(name, parent, active).AddComponent<T>();
+    }
+
+    /// <summary>
+    /// Sets a field (public, private or [SerializeField], declared on the type or a base type) or a
+    /// property with any setter, as Unity's deserialiser would for a scene or prefab.
+    /// </summary>
+    public static void Set(object obj, string member, object value)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = obj.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(member, flags);
+            if (field != null)
+            {
+                field.SetValue(obj, value);
+                return;
+            }
+
+            PropertyInfo property = t.GetProperty(member, flags);
+            if (property != null && property.GetSetMethod(true) != null)
+            {
+                property.SetValue(obj, value);
+                return;
+            }
+        }
+
+        throw new MissingMemberException(obj.GetType().Name, member);
+    }
+
+    /// <summary>
+    /// Reads a field or property by name (private included).
+    /// </summary>
+    public static object Get(object obj, string member)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = obj.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(member, flags);
+            if (field != null)
+                return field.GetValue(obj);
+
+            PropertyInfo property = t.GetProperty(member, flags);
+            if (property != null && property.GetGetMethod(true) != null)
+                return property.GetValue(obj);
+        }
+
+        throw new MissingMemberException(obj.GetType().Name, member);
+    }
+
+    /// <summary>
+    /// A text object (TextMeshProUGUI) holding text.
+    /// </summary>
+    public static TMP_Text Text(string name, GameObject parent, string text, bool active = true)
+    {
+        var label = Object<TextMeshProUGUI>(name, parent, active);
+        label.text = text;
+        return label;
+    }
+
+    /// <summary>
+    /// An image with a blank placeholder sprite.
+    /// </summary>
+    public static Image Image(string name, GameObject parent, bool active = true)
+    {
+        var image = Object<Image>(name, parent, active);
+        image.sprite = Sprite(name);
+        return image;
+    }
+
+    /// <summary>
+    /// A plain button whose child "Label" text is the label; click runs onClick.
+    /// </summary>
+    public static Button Button(string label, GameObject parent, Action onClick = null, bool active = true)
+    {
+        var go = Object(label, parent, active);
+        var button = go.AddComponent<Button>();
+        Text("Label", go, label);
+        if (onClick != null)
+            button.onClick += onClick;
+        return button;
+    }
+
+    /// <summary>
+    /// A menu button as the menu's prefab has it: Animator (default state "button-idle"; the
+    /// "button-appear" drop calls EmitImpactParticles on landing), Button, AudioSource and SfxPlayer,
+    /// then T (AnimatedButton or a subclass) and the "Label" child.
+    /// </summary>
+    public static T MenuButton<T>(string label, GameObject parent, Action onClick) where T : AnimatedButton
+    {
+        var go = Object(label, parent);
+        var animator = go.AddComponent<Animator>();
+        animator.AddState("button-idle", 0f);
+        animator.AddState("button-appear", 0.25f, "button-idle", (0.2f, "EmitImpactParticles"));
+        var button = go.AddComponent<Button>();
+        go.AddComponent<AudioSource>();
+        go.AddComponent<SfxPlayer>();
+        var animatedButton = go.AddComponent<T>();
+        animatedButton.hoverSfx = Clip("button-hover");
+        animatedButton.landingSfx = Clip("button-landing");
+        animatedButton.enableSpawnAnimation = true;
+        Text("Label", go, label);
+        button.onClick += onClick;
+        return animatedButton;
+    }
+
+    public static AnimatedButton MenuButton(string label, GameObject parent, Action onClick)
+    {
+        return MenuButton<AnimatedButton>(label, parent, onClick);
+    }
+
+    /// <summary>
+    /// An SfxPlayer with the AudioSource it plays through.
+    /// </summary>
+    public static SfxPlayer Sfx(string name, GameObject parent)
+    {
+        var go = Object(name, parent);
+        go.AddComponent<AudioSource>();
+        return go.AddComponent<SfxPlayer>();
+    }
+
+    /// <summary>
+    /// A blank placeholder sprite (the art can't be had).
+    /// </summary>
+    public static Sprite Sprite(string name)
+    {
+        return new Sprite(name);
+    }
+
+    /// <summary>
+    /// A silent placeholder audio clip.
+    /// </summary>
+    public static AudioClip Clip(string name)
+    {
+        return new AudioClip(name);
+    }
+}
