@@ -283,7 +283,7 @@ public class MainUIController : MonoBehaviour
     {
         // The badge shows whenever the versions differ, including differences only in the fourth
         // number.
-        updateAvailableLabel.gameObject.SetActive(
+        updateAvailableLabel.gameObject.SetActive(GameManager.instance.HasFetchingSucceeded() &&
             GameManager.instance.fetchedBuildVersion != GameManager.instance.buildVersion);
     }
 

@@ -97,12 +97,10 @@ public class ProfileManager : MonoBehaviour
 
     /// <summary>
     /// Steps by delta from currentIndex, skipping profiles already taken, and returns null when
-    /// stepping past the end. The event fires even when nothing ends up assigned.
+    /// stepping past the end. The event fires once the profile is assigned, so listeners see it.
     /// </summary>
     public PlayerProfile AssignProfile(int currentIndex, int delta, PlayerConfig config)
     {
-        EventManager.Invoke(EventType.OnLobbyProfileAssigned);
-
         int newIndex = currentIndex + delta;
 
         // Only the upper bound is checked: a negative delta that walks below zero will throw.
@@ -115,6 +113,7 @@ public class ProfileManager : MonoBehaviour
 
         selectedProfiles.Add(availableProfiles[newIndex]);
         config.SetProfile(availableProfiles[newIndex]);
+        EventManager.Invoke(EventType.OnLobbyProfileAssigned);
 
         return availableProfiles[newIndex];
     }

@@ -13,7 +13,8 @@ namespace ProtectedSaveFiles
 
         public void DeleteProfile(PlayerProfile profile)
         {
-            registeredProfiles.Remove(profile);
+            // By name: SaveController.Load replaces the profile objects the lobby still holds.
+            registeredProfiles.RemoveAll(p => p.profileName == profile.profileName);
         }
 
         [Serializable]

@@ -1,0 +1,172 @@
+using System.Linq;
+using ProtectedSaveFiles.Basic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// J4 joining, J5-J7 profiles, J8 monkey and hat, J9 ready up, J22 the lobby's how-to-play pages.
+/// </summary>
+public class LobbyTests : GameTest
+{
+    private static PlayerConfig Config(int i) => PlayerConfigManager.instance.GetPlayerConfigs()[i];
+
+    private static int Players => PlayerConfigManager.instance.GetPlayerConfigs().Count;
+
+    private static string[] Lines => Screen.Split('\n').Select(l => l.Trim()).ToArray();
+
+    /// <summary>
+    /// How many banners show this profile name ("+" for the new-profile slot).
+    /// </summary>
+    private static int Banners(string name) => Lines.Count(l => l.Contains("  " + name + "  ["));
+
+    [Fact]
+    public void KeyboardAndGamepadJoinAndLeave()
+    {
+        OpenLobby();
+        Join("keyboard", "enter");
+        Join("gamepad1", "buttonSouth");
+        Assert.Equal(2, Players);
+        Assert.Equal(new[] { "PC", "Controller" }, PlayerConfigManager.instance.GetPlayerConfigs().Select(c => c.input.currentControlScheme));
+        Assert.Equal(2, Banners("+"));
+
+        Run("tap gamepad1 buttonEast");
+        Assert.Equal(1, Players);
+        Assert.Equal(3, Lines.Count(l => l == "PRESS A BUTTON TO JOIN"));
+
+        Join("gamepad1", "buttonSouth");
+        Run("tap keyboard escape", "wait 1");
+        Assert.Equal(0, Players);
+        Assert.StartsWith("panel 1: play", Screen);
+    }
+
+    [Fact]
+    public void ProfilesCycleSkippingTakenOnes()
+    {
+        SaveProfile("ANA");
+        SaveProfile("BOB");
+        SaveProfile("CY");
+        OpenLobby();
+        Join("keyboard", "enter");
+        Assert.Equal(1, Banners("ANA"));
+        Join("gamepad1", "buttonSouth");
+        Assert.Equal("BOB", Config(1).GetProfile().profileName);
+
+        Run("tap keyboard e");
+        Assert.Equal("CY", Config(0).GetProfile().profileName);
+        Run("tap keyboard e");
+        Assert.Equal(1, Banners("+"));
+        Run("tap keyboard q");
+        Assert.Equal("CY", Config(0).GetProfile().profileName);
+        Run("tap keyboard q");
+        Assert.Equal("ANA", Config(0).GetProfile().profileName);
+    }
+
+    [Fact]
+    public void NewProfileIsCreatedByTypingItsName()
+    {
+        SaveProfile("ANA");
+        OpenLobby();
+        Join("keyboard", "enter");
+        Run("tap keyboard e", "tap keyboard enter", "tap keyboard enter");
+        Assert.Contains("CONFIRM", Lines); // empty name refused: still editing
+        Run("type ANA", "tap keyboard enter");
+        Assert.Contains("CONFIRM", Lines); // name in use refused
+        Run("tap keyboard backspace", "tap keyboard backspace", "tap keyboard backspace", "type ZED", "tap keyboard enter");
+        Assert.DoesNotContain("CONFIRM", Lines);
+        Assert.Equal(1, Banners("ZED"));
+        Assert.Equal("ZED", Config(0).GetProfile().profileName);
+    }
+
+    [Fact]
+    public void ProfileIsDeletedFromTheSave()
+    {
+        SaveProfile("ANA");
+        SaveProfile("BOB");
+        OpenLobby();
+        Join("keyboard", "enter");
+        Run("tap keyboard delete");
+        Assert.Contains("DELETE THIS PROFILE?", Lines);
+        Run("tap keyboard enter");
+        Assert.Equal("BOB", Config(0).GetProfile().profileName);
+        SaveController.Load();
+        Assert.Equal(new[] { "BOB" }, SaveController.Data.playerProfileData.registeredProfiles.Select(p => p.profileName));
+    }
+
+    [Fact]
+    public void DeleteAllProfilesAndResetSave()
+    {
+        SaveProfile("ANA");
+        SaveController.Data.demoVersusGamesPlayed = 2;
+        SaveController.Save();
+        StartAtMenu();
+        Run("click settings", "wait 1", "click save data", "wait 1", "click delete all profiles");
+        SaveController.Load();
+        Assert.Empty(SaveController.Data.playerProfileData.registeredProfiles);
+        Assert.Equal(2, SaveController.Data.demoVersusGamesPlayed);
+
+        Run("click reset save data");
+        SaveController.Load();
+        Assert.Equal(0, SaveController.Data.demoVersusGamesPlayed);
+    }
+
+    [Fact]
+    public void MonkeyAndHatCycleSkippingLockedHats()
+    {
+        var profile = SaveProfile("ANA");
+        profile.lastUsedHatSpriteUID = 3;
+        profile.UnlockHat(8);
+        SaveController.Save();
+        OpenLobby();
+        Join("keyboard", "enter");
+        Run("tap keyboard rightArrow", "tap keyboard rightArrow", "tap keyboard leftArrow");
+        Assert.Equal(1, Config(0).monkeySpriteUID);
+
+        Assert.Equal(3, Config(0).hatSpriteUID);
+        var hats = new int[4];
+        for (int i = 0; i < 4; i++)
+        {
+            Run("tap keyboard upArrow");
+            hats[i] = Config(0).hatSpriteUID;
+        }
+        Assert.Equal(new[] { 5, 6, 7, 8 }, hats); // 4 locked, 8 unlocked on the profile
+        Run("tap keyboard downArrow", "tap keyboard downArrow", "tap keyboard downArrow", "tap keyboard downArrow");
+        Assert.Equal(3, Config(0).hatSpriteUID);
+    }
+
+    [Fact]
+    public void ReadyCountsDownThenLoadsTheScene()
+    {
+        SaveProfile("ANA");
+        OpenLobby();
+        Join("keyboard", "enter");
+        Run("tap keyboard enter");
+        Assert.Contains("3", Lines);
+        Run("wait 1");
+        Assert.Contains("2", Lines);
+        Run("tap keyboard escape", "wait 4"); // unready stops the countdown
+        Assert.StartsWith("panel 2: lobby", Screen);
+        Assert.DoesNotContain("1", Lines);
+
+        Run("tap keyboard enter", "wait 2");
+        Assert.Contains("1", Lines);
+        Run("wait 1.5");
+        Assert.Equal("ArcadeScene", SceneManager.GetSceneAt(0).name);
+        Assert.True(PlaySessionManager.instance);
+    }
+
+    [Fact]
+    public void HowToPlayPagesShowForANewProfile()
+    {
+        SaveProfile("OLD", highestWave: 3);
+        OpenLobby();
+        Join("keyboard", "enter");
+        Assert.DoesNotContain(Lines, l => l.StartsWith("Knock enemies"));
+
+        Run("tap keyboard e", "tap keyboard enter", "type NEW", "tap keyboard enter");
+        Assert.Contains(Lines, l => l.StartsWith("Knock enemies"));
+        Run("wait 6");
+        Assert.DoesNotContain(Lines, l => l.StartsWith("Knock enemies"));
+        Assert.Contains(Lines, l => l.StartsWith("Shoot bananas"));
+    }
+}
