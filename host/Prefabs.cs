@@ -41,10 +41,11 @@ public static class Prefabs
     private static Player MakePlayer()
     {
         GameObject root = StandIn.Prefab("Player");
-        SpriteRenderer body = Body(root, "monkey");
+        Body(root, "monkey");
         SpriteRenderer hat = Sprite("Hat", root);
 
-        Rigidbody2D rb = root.AddComponent<Rigidbody2D>();
+        // Mass 1: the player's impulses (recoil, knockback) are its velocity change.
+        root.AddComponent<Rigidbody2D>();
         root.AddComponent<CircleCollider2D>().radius = 0.45f;
 
         Animator animator = root.AddComponent<Animator>();
@@ -55,7 +56,6 @@ public static class Prefabs
         animator.AddState("monkey-spin", 0.5f, "monkey-idle");
         animator.AddState("monkey-fall", 1.5f, "monkey-gone", (0f, "Anim_OnStartMonkeyFall"), (1.5f, "Anim_DestroyGameObject"));
         animator.AddState("monkey-gone", 0f);
-        animator.AddState("monkey-flattened", 3f, "monkey-idle", (3f, "MakeTangible"));
 
         ParticleSystem dust = Particles("DustParticles", root);
         ParticleSystem warpParticles = Particles("WarpParticles", root);
@@ -71,18 +71,20 @@ public static class Prefabs
         SfxPlayer warpSfx = Build.Sfx("WarpSfx", root);
         ShamanBarrier warpBarrier = Barrier(root, "Anim_EnableWarp");
 
-        GameObject curseIndicatorObject = Build.Object("CurseIndicator", root, false);
+        // Active, so that Player.Awake finds it (GetComponentInChildren skips inactive objects); it has
+        // no sprite until a curse shows one.
+        GameObject curseIndicatorObject = Build.Object("CurseIndicator", root);
         CurseIndicator curseIndicator = curseIndicatorObject.AddComponent<CurseIndicator>();
         Build.Set(curseIndicator, "curseSr", curseIndicatorObject.AddComponent<SpriteRenderer>());
 
-        MonkeySfxPlayer screech = MonkeySfx(root);
+        MonkeySfx(root);
 
         BananaCannon bananaCannon = MakeBananaCannon(root);
         GloveCannon gloveCannon = MakeGloveCannon(root);
 
-        Surfboard surfboard = MakeSurfboard(root);
-        PlayerVersusCanvas versusCanvas = MakePlayerVersusCanvas(root);
-        PlayerTutorialCanvas tutorialCanvas = MakeTutorialCanvas(root);
+        MakeSurfboard(root);
+        MakePlayerVersusCanvas(root);
+        MakeTutorialCanvas(root);
 
         TMP_Text nameLabel = Build.Text("NameLabel", root, "");
 
@@ -159,7 +161,6 @@ public static class Prefabs
         animator.AddState("monkey-spin", 0.5f, "monkey-idle");
         animator.AddState("monkey-eat-berry", 1f, "monkey-idle", (1f, "Anim_OnBerryEaten"));
         animator.AddState("monkey-fall", 1f, null, (0f, "Anim_OnStartMonkeyFall"), (1f, "Anim_DestroyGameObject"));
-        animator.AddState("monkey-flattened", 3f, "monkey-idle", (3f, "MakeTangible"));
     }
 
     /// <summary>
@@ -267,12 +268,16 @@ public static class Prefabs
 
     /// <summary>
     /// Ranged enemies: the charge state (played every frame while charging) fires at its end with
-    /// Anim_Fire; the crosshair starts hidden.
+    /// Anim_Fire; the crosshair starts hidden. The Rogue has no charge state: its cannon's own
+    /// animator reports the full charge.
     /// </summary>
     private static void SetRanged(RangedEnemy r, GameObject root, Animator animator, string chargeState)
     {
-        r.chargeAnimName = chargeState;
-        animator.AddState(chargeState, 1f, "monkey-idle", (1f, "Anim_Fire"));
+        if (chargeState != null)
+        {
+            r.chargeAnimName = chargeState;
+            animator.AddState(chargeState, 1f, "monkey-idle", (1f, "Anim_Fire"));
+        }
         GameObject crosshair = Build.Object("Crosshair", root);
         Sprite("CrosshairSprite", crosshair);
         Build.Set(r, "crosshairTx", crosshair.transform);
@@ -360,7 +365,7 @@ public static class Prefabs
         cannon.AddComponent<RogueCannon>();
         Rogue r = root.AddComponent<Rogue>();
         SetEnemy(r, root, "Rogue", Enemy.EnemyType.Rogue, 2, 20, 2f);
-        SetRanged(r, root, animator, "rogue-charge");
+        SetRanged(r, root, animator, null);
         r.timeBetweenShots = 3f;
         r.bananaBulletPrefab = EnemyBanana;
         r.canShootBackwards = true;

@@ -32,14 +32,13 @@ public static class ArcadeScene
         Feedback(hud);
         CustomCursor cursor = Cursor();
 
-        RespawnCanvas respawnCanvas = Object<RespawnCanvas>("RespawnCanvas");
-        respawnCanvas.respawnHandlerPrefab = Prefabs.RespawnHandler;
-        respawnCanvas.handlerContainer = global::Build.Object("Handlers", respawnCanvas.gameObject).transform;
-
+        RespawnCanvas();
         OutOfBoundsCanvas();
         PauseScreen();
-        VictoryCanvas();
         SummaryCanvas summary = SummaryCanvas(out RandomTipGenerator tips);
+        // Found by type (inactive ones too) but unused in coop; it shares the summary's intermission
+        // rows, the one IntermissionReadyCanvas a Player finds.
+        VictoryCanvas(summary.intermissionReadyCanvas).gameObject.SetActive(false);
         // Not under the summary: the session hides the summary before it starts the leaderboard
         // download coroutine on this canvas.
         PostGameHighscoreCanvas highscores = PostGameHighscoreCanvas();
@@ -237,6 +236,17 @@ public static class ArcadeScene
     }
 
     /// <summary>
+    /// The rows of fallen coop players waiting for berries. Versus has one too: every collected berry
+    /// reaches it (PlaySessionManager.CheckRevive), with no rows there.
+    /// </summary>
+    internal static void RespawnCanvas()
+    {
+        RespawnCanvas respawnCanvas = Object<RespawnCanvas>("RespawnCanvas");
+        respawnCanvas.respawnHandlerPrefab = Prefabs.RespawnHandler;
+        respawnCanvas.handlerContainer = global::Build.Object("Handlers", respawnCanvas.gameObject).transform;
+    }
+
+    /// <summary>
     /// The off-screen markers: per border a holder with four markers (one per player), hidden
     /// until a player crosses that border.
     /// </summary>
@@ -275,16 +285,17 @@ public static class ArcadeScene
     }
 
     /// <summary>
-    /// The versus end screen with the intermission rows as its child. Active in the scene: Player
-    /// finds the (active) IntermissionReadyCanvas when it wakes, before the session hides this.
+    /// The versus end screen; without intermissionReadyCanvas it gets the intermission rows as its
+    /// child. Active in the scene: Player finds the (active) IntermissionReadyCanvas when it wakes,
+    /// before the session hides this.
     /// </summary>
-    internal static VictoryCanvas VictoryCanvas()
+    internal static VictoryCanvas VictoryCanvas(IntermissionReadyCanvas intermissionReadyCanvas = null)
     {
         VictoryCanvas victory = Object<VictoryCanvas>("VictoryCanvas");
         victory.winnerSpriteIcon = global::Build.Image("WinnerSprite", victory.gameObject);
         victory.winnerHatSpriteIcon = global::Build.Image("WinnerHat", victory.gameObject);
         victory.winnerNameLabel = global::Build.Text("WinnerName", victory.gameObject, "");
-        victory.intermissionReadyCanvas = IntermissionReadyCanvas(victory.gameObject);
+        victory.intermissionReadyCanvas = intermissionReadyCanvas ?? IntermissionReadyCanvas(victory.gameObject);
         return victory;
     }
 
@@ -430,7 +441,9 @@ public static class ArcadeScene
     /// Sixteen waves. Init starts the first (wave "0", a warm-up with no label); each later one is
     /// "Wave 1" to "Wave 15", and wave 15, the King Gorilla's, is the final wave (the run's full
     /// completion). The first is marked startHere. Each wave's spawn budget holds its dearest
-    /// delay-spawned enemy.
+    /// delay-spawned enemy. The GorillaGunner is left out: the stand-in Animator has a single layer,
+    /// so the gunner's cannon states (played from Update, also in mid-jump) replace its jump state
+    /// and it never lands.
     /// </summary>
     private static EnemyWave[] Waves()
     {
@@ -449,13 +462,13 @@ public static class ArcadeScene
             Wave(6, false, S(Prefabs.Rogue, SpawnBehaviour.AfterHalfDelay, SpawnPos.Edge), S(m), S(m), S(m), S(Prefabs.Rogue), S(m)),
             Wave(6, false, S(Prefabs.PineappleCannoneer, SpawnBehaviour.AfterHalfDelay, SpawnPos.Edge), S(m), S(m), S(m),
                 S(m, SpawnBehaviour.AfterHalfDelay, SpawnPos.PileInCentre), S(m, SpawnBehaviour.Simultaneous, SpawnPos.PileInCentre)),
-            Wave(7, false, S(Prefabs.GorillaGunner, SpawnBehaviour.AfterHalfDelay, SpawnPos.Centre), S(m), S(m), S(m), S(Prefabs.Cannoneer), S(m)),
+            Wave(7, false, S(Prefabs.Gorilla, SpawnBehaviour.AfterHalfDelay, SpawnPos.Centre), S(m), S(m), S(m), S(Prefabs.Cannoneer), S(m)),
             Wave(7, false, S(Prefabs.ShamanRafted, SpawnBehaviour.AfterHalfDelay, SpawnPos.OutsideOfArena), S(m), S(m), S(Prefabs.Shaman), S(m), S(m)),
             Wave(8, false, S(Prefabs.ElderShaman, SpawnBehaviour.WhenNoEnemiesLeft, SpawnPos.Centre), S(m), S(Prefabs.Gorilla), S(m), S(Prefabs.Rogue), S(m)),
             Wave(8, false, S(Prefabs.ElitePineappleCannoneer, SpawnBehaviour.AfterHalfDelay, SpawnPos.Edge), S(m), S(m), S(Prefabs.Cannoneer), S(m), S(m), S(m)),
             Wave(9, false, S(Prefabs.Gorilla, SpawnBehaviour.AfterHalfDelay, SpawnPos.Ring), S(Prefabs.Gorilla, SpawnBehaviour.TogetherWithLast, SpawnPos.OppositeFromLast),
                 S(Prefabs.Rogue), S(m), S(m), S(m), S(m)),
-            Wave(10, false, S(Prefabs.Shaman, SpawnBehaviour.AfterHalfDelay, SpawnPos.Ring), S(Prefabs.PineappleCannoneer), S(Prefabs.GorillaGunner),
+            Wave(10, false, S(Prefabs.Shaman, SpawnBehaviour.AfterHalfDelay, SpawnPos.Ring), S(Prefabs.PineappleCannoneer), S(Prefabs.Gorilla),
                 S(m), S(m), S(Prefabs.Rogue), S(m), S(m)),
             Wave(12, false, S(Prefabs.ElderShaman, SpawnBehaviour.AfterHalfDelay, SpawnPos.Centre), S(Prefabs.ElitePineappleCannoneer), S(Prefabs.Gorilla),
                 S(m), S(m), S(Prefabs.Rogue), S(m), S(m), S(m)),

@@ -5,8 +5,8 @@ using UnityEngine;
 /// Builds "VersusScene" as the scene file would: the PlaySessionManager with VersusScoreManager
 /// (four score HUDs, the round popup), ItemSpawnManager and the disabled EnemySpawner (with its
 /// CrowdRequestHandler) that versus code still reads, the arena and bounds, the camera rig, the
-/// victory screen with the intermission rows, the pause screen, the out-of-bounds markers and the
-/// KO feed. The persistent objects come from the first MenuScene build.
+/// victory screen with the intermission rows, the pause screen, the out-of-bounds markers, the
+/// respawn canvas (berries reach it in any mode) and the KO feed. The persistent objects come from the first MenuScene build.
 /// </summary>
 public static class VersusScene
 {
@@ -24,6 +24,7 @@ public static class VersusScene
         ArcadeScene.Feedback(hud);
         CustomCursor cursor = ArcadeScene.Cursor();
 
+        ArcadeScene.RespawnCanvas();
         ArcadeScene.OutOfBoundsCanvas();
         ArcadeScene.PauseScreen();
         ArcadeScene.VictoryCanvas();
