@@ -20,7 +20,8 @@ public static class Prefabs
     private static Berry berry;
     private static Plum plum;
     private static PlumRound plumRound;
-    private static PhysicalObject pineappleRound, surfboardPickup;
+    private static PineappleRound pineappleRound;
+    private static SurfboardPickup surfboardPickup;
     private static BananaPeel peel;
     private static Pineapple pineapple;
     private static GroundItemSpawn berrySpawn, berryDrop, plumSpawn, plumDrop, pineappleRoundSpawn, pineappleRoundDrop;
@@ -513,17 +514,12 @@ public static class Prefabs
 
     public static Berry Berry => Get(ref berry, MakeBerry);
     public static Plum Plum => Get(ref plum, MakePlum);
-    public static PlumRound PlumRound => Get(ref plumRound, () => MakePlumRound("PlumRound"));
+    public static PlumRound PlumRound => Get(ref plumRound, () => MakeRound<PlumRound>("PlumRound"));
     public static BananaPeel Peel => Get(ref peel, MakePeel);
     public static Pineapple Pineapple => Get(ref pineapple, MakePineapple);
 
-    /// <summary>
-    /// No class of src/ picks up a pineapple round (which should call Player.LoadPineappleShot) or a
-    /// surfboard (Player.ActivateSurfboard, ItemSpawnManager.isSurfboardSpawned). Until one exists,
-    /// both spawn a PlumRound-like pickup under their own name.
-    /// </summary>
-    public static PhysicalObject PineappleRound => Get(ref pineappleRound, () => MakePlumRound("PineappleRound"));
-    public static PhysicalObject SurfboardPickup => Get(ref surfboardPickup, () => MakePlumRound("SurfboardPickup"));
+    public static PineappleRound PineappleRound => Get(ref pineappleRound, () => MakeRound<PineappleRound>("PineappleRound"));
+    public static SurfboardPickup SurfboardPickup => Get(ref surfboardPickup, () => MakeRound<SurfboardPickup>("SurfboardPickup"));
 
     /// <summary>Thrown up from a KO and landing near the mirrored point (ItemSpawnManager).</summary>
     public static GroundItemSpawn BerrySpawn => Get(ref berrySpawn, () => MakeSpawn("BerrySpawn", Berry, false));
@@ -573,10 +569,10 @@ public static class Prefabs
         return p;
     }
 
-    private static PlumRound MakePlumRound(string name)
+    private static T MakeRound<T>(string name) where T : GroundItem
     {
         GameObject root = GroundItemRoot(name, 0.35f, 10f, out _);
-        PlumRound p = root.AddComponent<PlumRound>();
+        T p = root.AddComponent<T>();
         p.despawnTime = 10f;
         return p;
     }
