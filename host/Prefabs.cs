@@ -645,22 +645,24 @@ public static class Prefabs
 
     /// <summary>
     /// The move/aim/shoot prompts above a new player; its animator has the appear and disappear
-    /// states PlayerTutorialCanvas plays.
+    /// states PlayerTutorialCanvas plays, which show and hide the prompts (hidden by default).
     /// </summary>
     private static PlayerTutorialCanvas MakeTutorialCanvas(GameObject player)
     {
         GameObject go = Build.Object("PlayerTutorialCanvas", player);
+        GameObject prompts = Build.Object("Prompts", go);
+        go.AddComponent<AnimatedVisibility>().target = prompts;
         Animator animator = go.AddComponent<Animator>();
-        animator.AddState("tutorial-canvas-hidden", 0f);
-        animator.AddState("tutorial-canvas-appear", 0.5f, "tutorial-canvas-shown");
+        animator.AddState("tutorial-canvas-hidden", 0f, null, (0f, "Anim_Hide"));
+        animator.AddState("tutorial-canvas-appear", 0.5f, "tutorial-canvas-shown", (0f, "Anim_Show"));
         animator.AddState("tutorial-canvas-shown", 0f);
         animator.AddState("tutorial-canvas-disappear", 0.5f, "tutorial-canvas-hidden");
         PlayerTutorialCanvas canvas = go.AddComponent<PlayerTutorialCanvas>();
         canvas.defaultColour = Color.white;
         canvas.completedColour = new Color(0.4f, 1f, 0.4f, 1f);
-        canvas.moveInputPrompt = Prompt("Move", go);
-        canvas.aimInputPrompt = Prompt("Aim", go);
-        canvas.shootInputPrompt = Prompt("Shoot", go);
+        canvas.moveInputPrompt = Prompt("Move", prompts);
+        canvas.aimInputPrompt = Prompt("Aim", prompts);
+        canvas.shootInputPrompt = Prompt("Shoot", prompts);
         return canvas;
     }
 

@@ -123,6 +123,13 @@ public class CoopScoreManager : ScoreManager
 
             SendKOFeedEvent(bundle, prevPoints);
 
+            // The KO's points count toward the player's one-shot and single-KO records.
+            if (culprit is Player recordHolder)
+            {
+                recordHolder.HandleRecordShotPoints(prevPoints);
+                PlaySessionManager.instance.TryRegisterRecordKOPoints(recordHolder, prevPoints);
+            }
+
             // This only holds when RegisterKO has not been called yet, so the hats can only unlock
             // on the team's first KO.
             if (GetTotalKOCount() == 0 && culprit is Player p)

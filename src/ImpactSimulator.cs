@@ -27,9 +27,9 @@ public class ImpactSimulator : MonoBehaviour
 
 	private void CreateImpact(int playerID, float velocity, bool playSound = true)
 	{
-		// Missing key reads as 0; at 0 ApplyScreenshake does nothing and no hitstun is applied,
-		// but the sound still plays.
-		int screenshakeIntensityPref = PlayerPrefs.GetInt("screenshakeIntensity");
+		// A missing key reads as 1, GlobalSettingsManager's default level; at 0 ApplyScreenshake
+		// does nothing and no hitstun is applied, but the sound still plays.
+		int screenshakeIntensityPref = PlayerPrefs.GetInt("screenshakeIntensity", 1);
 
 		//Experimental impact value tiers
 		if (velocity > 30f)
@@ -84,7 +84,7 @@ public class ImpactSimulator : MonoBehaviour
 
 	private void ApplyScreenshake(int playerID, float intensity)
 	{
-		if (!enableScreenshake || PlayerPrefs.GetInt("screenshakeIntensity") == 0)
+		if (!enableScreenshake || PlayerPrefs.GetInt("screenshakeIntensity", 1) == 0)
 		{
 			return;
 		}
@@ -128,10 +128,9 @@ public class ImpactSimulator : MonoBehaviour
 	{
 		PlayerIndex index;
 
-		switch (playerIndex)
+		// Player indices start at 0, the pad numbers at One.
+		switch (playerIndex + 1)
 		{
-			// Any unmatched value, including 0, falls back to player one, so 0 and 1 both map to
-			// the first controller.
 			default:
 				index = PlayerIndex.One;
 				break;

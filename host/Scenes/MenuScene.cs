@@ -76,7 +76,11 @@ public static class MenuScene
             gm.buildVersionURL = Game.Server + "/build-no.txt";
 
         var musicObject = global::Build.Object("MusicPlayer", gmObject);
-        musicObject.AddComponent<AudioSource>();
+        // The intro plays first; MusicPlayer loops its loopable (custom.ogg if found) once it ends.
+        var musicSource = musicObject.AddComponent<AudioSource>();
+        musicSource.clip = global::Build.Clip("music-intro");
+        musicSource.clip.length = 2f;
+        musicSource.playOnAwake = true;
         var musicPlayer = musicObject.AddComponent<MusicPlayer>();
         musicPlayer.loopable = global::Build.Clip("music-loop");
         musicPlayer.rhythmSfxPlayer = global::Build.Sfx("RhythmSfx", musicObject);

@@ -7,6 +7,9 @@ namespace UnityEngine
         /// <summary>Extra: the raw bytes when the clip was read from a file (not decoded).</summary>
         public byte[] data;
 
+        /// <summary>Seconds; set by the host (0: endless).</summary>
+        public float length;
+
         /// <summary>Extra: a placeholder clip with a name.</summary>
         public AudioClip(string name)
         {
@@ -26,6 +29,7 @@ namespace UnityEngine
         public float pitch = 1;
         public float volume = 1;
         public bool mute;
+        public bool playOnAwake;
 
         /// <summary>Extra: the clip of the last PlayOneShot call.</summary>
         public AudioClip lastOneShot;
@@ -34,12 +38,15 @@ namespace UnityEngine
         private double playedAt;
         private bool paused;
 
-        public bool isPlaying { get; private set; }
+        private bool playing;
+
+        /// <summary>A clip that does not loop stops at its length.</summary>
+        public bool isPlaying => playing && (loop || clip.length <= 0 || time < clip.length);
 
         /// <summary>Playback position: grows with scaled time (the sum of Time.deltaTime) while playing.</summary>
         public float time
         {
-            get => isPlaying ? timeField + (float)(Time.timeD - playedAt) : timeField;
+            get => playing ? timeField + (float)(Time.timeD - playedAt) : timeField;
             set
             {
                 timeField = value;
@@ -52,14 +59,20 @@ namespace UnityEngine
         {
             time = 0;
             paused = false;
-            isPlaying = clip != null;
+            playing = clip != null;
+        }
+
+        private void OnEnable()
+        {
+            if (playOnAwake)
+                Play();
         }
 
         public void Pause()
         {
             timeField = time;
             paused = isPlaying;
-            isPlaying = false;
+            playing = false;
         }
 
         public void UnPause()
@@ -67,7 +80,7 @@ namespace UnityEngine
             if (paused)
             {
                 playedAt = Time.timeD;
-                isPlaying = true;
+                playing = true;
             }
             paused = false;
         }

@@ -1,0 +1,362 @@
+using System.Linq;
+using ProtectedSaveFiles.Basic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using ModType = ScoreModLibrary.ModType;
+
+/// <summary>
+/// J10-J15, J17, J18, J20, J21, J26, J27: the coop run, played through typed input. Tests place
+/// players and enemies through the game's objects; every action goes through the input driver.
+/// </summary>
+public class CoopTests : GameTest
+{
+    private static PlaySessionManager Session => PlaySessionManager.instance;
+
+    private static CoopScoreManager Score => CoopScoreManager.instance;
+
+    private static Player P(int i) => Session.players[i];
+
+    private static string[] Lines => Screen.Split('\n').Select(l => l.Trim()).ToArray();
+
+    /// <summary>
+    /// Saves the profiles (unless saved before), joins one gamepad per profile (gamepad1, gamepad2, ...), readies all and
+    /// waits for the players to land in ArcadeScene.
+    /// </summary>
+    private void StartRun(params string[] names)
+    {
+        StartRunOn(null, names);
+    }
+
+    private void StartRunOn(string server, params string[] names)
+    {
+        foreach (string name in names.Where(n => SaveController.Data.playerProfileData.registeredProfiles.All(p => p.profileName != n)))
+            SaveProfile(name);
+        StartAtMenu(server);
+        Run("click play", "wait 1", "click normal", "wait 1");
+        for (int i = 1; i <= names.Length; i++)
+            Join("gamepad" + i, "buttonSouth");
+        for (int i = 1; i <= names.Length; i++)
+            Run("tap gamepad" + i + " buttonSouth");
+        Run("wait 4");
+    }
+
+    /// <summary>
+    /// Waits until an enemy has landed (is tackleable) and a little more, past the spawn-kill window.
+    /// </summary>
+    private static Enemy WaitForEnemy()
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            Enemy enemy = Session.enemies.FirstOrDefault(e => e.canBeTackled && e.transform.position.magnitude < Session.arenaSize);
+            if (enemy)
+            {
+                Run("wait 0.5");
+                return enemy;
+            }
+            Run("wait 0.2");
+        }
+        Assert.Fail("no enemy landed");
+        return null;
+    }
+
+    /// <summary>
+    /// Player pad-1 aims right and charges; at the release it stands 2.6 units left of the enemy,
+    /// which is just inside the arena's edge (away from the centre, where surfboards drop); the banana knocks it off and the KO follows.
+    /// </summary>
+    private static void ShootOff(Enemy enemy, int pad = 1)
+    {
+        Run($"stick gamepad{pad} right 1 0", $"press gamepad{pad} rightTrigger", "wait 0.2");
+        P(pad - 1).transform.position = new Vector3(3f, 2f);
+        enemy.transform.position = new Vector3(5.6f, 2f);
+        Run($"release gamepad{pad} rightTrigger", "wait 1");
+    }
+
+    /// <summary>
+    /// Player pad-1 walks off the arena's south edge from near it and falls.
+    /// </summary>
+    private static void WalkOff(int pad = 1)
+    {
+        P(pad - 1).transform.position = new Vector3(0f, -4f);
+        Run($"stick gamepad{pad} left 0 -1", "wait 1.5", $"stick gamepad{pad} left 0 0");
+    }
+
+    /// <summary>
+    /// One KO (15 points) by the solo player, who then falls: game over.
+    /// </summary>
+    private static void ScoreAndFall()
+    {
+        ShootOff(WaitForEnemy());
+        WalkOff();
+        Assert.True(Session.summaryCanvas.gameObject.activeSelf);
+    }
+
+    private static int Points(ModType type) =>
+        Score.GetAllModMapPoints().Where(kv => kv.Key.type == type).Sum(kv => kv.Value);
+
+    [Fact]
+    public void WavesSpawnAndAShotScoresItsMods()
+    {
+        StartRun("ANA");
+        ShootOff(WaitForEnemy());
+        Assert.Equal(1, Score.GetTotalKOCount());
+        Assert.Equal(15, Score.GetTotalScore()); // Bullet 10, OneShot x1.25 +2, Quickscope x1.25 +3
+        Assert.Equal(new[] { 10, 2, 3 }, new[] { Points(ModType.Bullet), Points(ModType.OneShot), Points(ModType.Quickscope) });
+        Assert.Contains("15", Lines); // the team total on the HUD
+        Assert.True(Object.FindObjectsOfType<ScorePopupCanvas>().Length > 0);
+
+        ShootOff(WaitForEnemy());
+        ShootOff(WaitForEnemy());
+        Run("wait 3");
+        Assert.Equal(1, Session.enemySpawner.GetWaveNumber());
+        Assert.Contains("Wave 1  Wave 1", Lines);
+        Assert.Equal(45, Score.GetTotalScore());
+    }
+
+    [Fact]
+    public void FallenPlayerIsRevivedByTheTeamsBerries()
+    {
+        StartRun("ANA", "BOB");
+        WalkOff(2);
+        Assert.False(P(1).IsAlive());
+        Assert.Contains("Respawn: 5x", Lines);
+
+        // The player walks onto each berry that lands (one at a time; a monkey may eat one first).
+        for (int i = 0; i < 10 && ItemSpawnManager.instance.GetCollectedBerryCount() < 5; i++)
+        {
+            ItemSpawnManager.instance.SpawnBerriesRandom(1);
+            Run("wait 1.5");
+            foreach (Berry berry in Object.FindObjectsOfType<Berry>())
+                P(0).transform.position = berry.transform.position;
+            Run("wait 0.1");
+            Assert.Equal(ItemSpawnManager.instance.GetCollectedBerryCount() == 5, P(1).GetComponent<Animator>().currentState == "monkey-appear");
+        }
+        Run("wait 1");
+        Assert.True(P(1).IsAlive());
+        Assert.DoesNotContain(Lines, l => l.StartsWith("Respawn:"));
+    }
+
+    [Fact]
+    public void UndeadCheatComesBackByItself()
+    {
+        StartRun("UNDEAD");
+        WalkOff();
+        Assert.False(P(0).IsAlive());
+        Run("wait 2");
+        Assert.True(P(0).IsAlive());
+        Assert.False(Session.summaryCanvas.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void GameOverShowsSummaryAndSavesTheProfile()
+    {
+        SaveProfile("ANA", highestWave: 0);
+        StartRun("ANA");
+        for (int i = 0; i < 3; i++)
+            ShootOff(WaitForEnemy());
+        Run("wait 3");
+        WalkOff();
+        Assert.True(Session.summaryCanvas.gameObject.activeSelf);
+        Assert.Contains(Lines, l => l.Contains("Wave 1"));
+        Run("wait 3");
+        Assert.Contains("45", Lines);
+        Assert.Contains(Lines, l => l.StartsWith("D+  x3")); // the rating, KO count
+
+        SaveController.Load();
+        var profile = SaveController.Data.playerProfileData.registeredProfiles.Single();
+        Assert.Equal(1, profile.GetHighestWaveReached());
+        Assert.Equal(45, profile.playerStats.totalPointsEarned);
+        Assert.Equal(15, profile.playerStats.arcade_highestScorePopupValue); // the KO record
+        Assert.Equal(P(0).GetPlayerConfig().monkeySpriteUID, profile.lastUsedMonkeySpriteUID);
+    }
+
+    [Fact]
+    public void LocalHighscoreStaysAfterRetryAndRestart()
+    {
+        StartRun("ANA");
+        ScoreAndFall();
+        Run("tap gamepad1 buttonSouth", "tap gamepad1 buttonSouth"); // skip the count, ready: retry
+        Assert.False(Session.summaryCanvas.gameObject.activeSelf);
+        Assert.Equal("ANA 15", SaveController.Data.highscoreData.localLeaderboard1P.Select(e => e.displayedNames + " " + e.score).Single());
+
+        Restart();
+        Run("click highscores", "wait 1", "click local 1p");
+        Assert.Contains("#1  ANA  15", Screen);
+    }
+
+    [Fact]
+    public void GlobalHighscoreIsUploadedAndDownloaded()
+    {
+        string server = Server.Start(MenuScene.BuildVersion);
+        Server.Get(server + "YOUR_DREAMLO_PRIVATE_CODE_1P/add/ZED/5/0/0/1.0.0.0");
+        StartRunOn(server, "ANA");
+        ScoreAndFall();
+        Run("wait 1");
+        Assert.Contains("ANA|15|", Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_1P/pipe"));
+
+        Run("tap gamepad1 buttonEast", "tap gamepad1 buttonEast", "wait 2"); // skip, quit to the menu
+        Run("click highscores", "wait 1", "click global 1p", "wait 1");
+        Assert.Contains("#1  ANA  15", Screen);
+    }
+
+    [Fact]
+    public void AllReadyRetriesAndLeaveGoesToTheMenu()
+    {
+        StartRun("ANA", "BOB");
+        ShootOff(WaitForEnemy());
+        WalkOff(1);
+        WalkOff(2);
+        Assert.True(Session.summaryCanvas.gameObject.activeSelf);
+        Run("tap gamepad1 buttonSouth", "tap gamepad1 buttonSouth"); // skip the count (for all), ready
+        Assert.True(Session.summaryCanvas.gameObject.activeSelf); // one is not ready yet
+        Run("tap gamepad2 buttonSouth", "wait 1");
+        Assert.False(Session.summaryCanvas.gameObject.activeSelf);
+        Assert.Equal(0, Score.GetTotalScore());
+        Assert.True(P(0).IsAlive() && P(1).IsAlive());
+
+        WalkOff(1);
+        WalkOff(2);
+        Run("tap gamepad2 buttonEast", "tap gamepad2 buttonEast", "wait 2");
+        Assert.Equal("MenuScene", SceneManager.GetSceneAt(0).name);
+        Assert.StartsWith("panel 0", Screen);
+    }
+
+    [Fact]
+    public void PauseStopsTimeAndShowsThePauseScreen()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        Run("tap gamepad1 start");
+        Vector3 position = enemy.transform.position;
+        float time = Time.time;
+        Run("wait 1");
+        Assert.Equal(time, Time.time);
+        Assert.Equal(position, enemy.transform.position);
+        Assert.Contains(Lines, l => l.StartsWith("Paused"));
+
+        Run("tap gamepad1 start", "wait 1");
+        Assert.True(Time.time > time);
+        Assert.DoesNotContain(Lines, l => l.StartsWith("Paused"));
+    }
+
+    [Fact]
+    public void CheatProfileGetsItsPowerAndStaysOffTheHighscores()
+    {
+        string server = Server.Start(MenuScene.BuildVersion);
+        Server.Get(server + "YOUR_DREAMLO_PRIVATE_CODE_1P/add/ZED/5/0/0/1.0.0.0");
+        StartRunOn(server, "ANANAS");
+        Assert.True(P(0).IsPineappleLoaded());
+        ScoreAndFall();
+        Assert.True(P(0).IsPineappleLoaded()); // infinite pineapples
+        Assert.True(Score.GetTotalScore() > 0);
+        Run("wait 1");
+        Assert.Empty(SaveController.Data.highscoreData.localLeaderboard1P);
+        Assert.DoesNotContain("ANANAS", Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_1P/pipe"));
+    }
+
+    // ---- The rules these jobs rest on ----
+
+    /// <summary>
+    /// Cashes in a KO of the enemy carrying these mods (credited to the culprit) and returns the
+    /// team points it added.
+    /// </summary>
+    private static int KO(Enemy enemy, Player culprit, params ModType[] mods)
+    {
+        var bundle = new ScoreModBundle();
+        bundle.AccreditToEntity(culprit);
+        foreach (ModType type in mods)
+            bundle.AddScoreMod(ScoreModLibrary.instance.FetchMod(type));
+        enemy.scoreModBundle = bundle;
+        int before = Score.GetTotalScore();
+        Score.CashInPointsFromKO(enemy, culprit);
+        return Score.GetTotalScore() - before;
+    }
+
+    private static EnemySpawn Spawn(SpawnBehaviour behaviour, SpawnPos pos) =>
+        new EnemySpawn { enemyPrefab = Prefabs.Monkey, spawnBehaviour = behaviour, spawnPos = pos };
+
+    [Fact]
+    public void SpawnsFollowTheirBehaviourAndTheWaveBudget()
+    {
+        StartRun("ANA");
+        foreach (Enemy e in Session.GetEnemiesCopy())
+            Object.Destroy(e.gameObject);
+        EnemySpawner spawner = Session.enemySpawner;
+        spawner.waves = new[]
+        {
+            new EnemyWave
+            {
+                maxTotalSpawnValue = 2, startHere = true,
+                enemySpawns = new[] { Spawn(SpawnBehaviour.AfterHalfDelay, SpawnPos.Edge), Spawn(SpawnBehaviour.TogetherWithLast, SpawnPos.OppositeFromLast),
+                    Spawn(SpawnBehaviour.AfterFullDelay, SpawnPos.Centre) },
+            },
+        };
+        spawner.ResetSpawner();
+        Run("wait 1.5");
+        Assert.Empty(Session.enemies); // half of the 3.5 s interval
+        Run("wait 0.3");
+        Enemy first = Session.enemies.Single();
+        Assert.Equal(0.75f * Session.arenaSize, first.transform.position.magnitude, 3);
+        Run("wait 0.4"); // a quarter second after the last, budget or not
+        Assert.Equal(-first.transform.position, Session.enemies[1].transform.position);
+
+        Run("wait 4");
+        Assert.Equal(2, Session.enemies.Count); // the wave's budget of 2 is spent
+        spawner.OnEnemyKOed(first);
+        Run("wait 0.2");
+        Assert.Equal(3, Session.enemies.Count);
+    }
+
+    [Fact]
+    public void KOPointsKeepOneBaseModAndPayACrowdRequestOnce()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        enemy.spawnTime = -10f;
+        Assert.Equal(12, KO(enemy, P(0), ModType.Bullet, ModType.Tackle)); // the tackle is dropped: 10, OneShot +2
+        Assert.Equal(0, Points(ModType.Tackle));
+        int baited = enemy.WasTacklingPlayer() ? 5 : 0;
+        Assert.Equal(10 + baited, KO(enemy, null)); // nobody's: an Accident (Baited if it tackled) for the team alone
+        Assert.Equal(12, Score.playerScoreTrackers[0].score);
+
+        CrowdRequestHandler crowd = Session.enemySpawner.crowdRequestHandler;
+        crowd.chanceForAnyRequest = 1f;
+        crowd.crowdRequests = new[] { new CrowdRequest { weight = 1, scoreModType = ModType.Quickscope, extraPoints = 10, extraMtp = 1f, requiresOneOfEnemy = new Enemy.EnemyType[0] } };
+        var wave = new EnemyWave { enemySpawns = new EnemySpawn[0] };
+        wave.OnWaveStart();
+        crowd.TryGenerateCrowdRequest(wave);
+        Assert.Equal(25, KO(enemy, P(0), ModType.Bullet, ModType.Quickscope)); // 10, +2, +3, request +10
+        Assert.Null(crowd.TryGetCurrentRequest());
+        Assert.Equal(15, KO(enemy, P(0), ModType.Bullet, ModType.Quickscope));
+
+        WalkOff();
+        Assert.Equal(0, KO(enemy, null, ModType.Bullet)); // nothing once everyone is down
+    }
+
+    [Fact]
+    public void SpawnKillsChainUpToTimesOnePointFive()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        enemy.spawnTime = Time.time; // within 0.075 s per base point of landing
+        Assert.Equal(new[] { 12, 14, 15, 15 }, Enumerable.Range(0, 4).Select(_ => KO(enemy, P(0), ModType.Bullet)));
+        enemy.spawnTime = -10f;
+        Assert.Equal(12, KO(enemy, P(0), ModType.Bullet)); // a one-shot, not a spawn kill: the chain breaks
+        enemy.spawnTime = Time.time;
+        Assert.Equal(12, KO(enemy, P(0), ModType.Bullet));
+    }
+
+    [Fact]
+    public void EveryBerryCountsForEveryFallenPlayer()
+    {
+        StartRun("ANA", "BOB", "CY");
+        WalkOff(2);
+        WalkOff(3);
+        Assert.Contains("Respawn: 5x", Lines);
+        Assert.Contains("Respawn: 10x", Lines); // 5 more for each earlier fallen player
+        for (int i = 0; i < 5; i++)
+            EventManager.Invoke(EventType.OnBerryCollected);
+        Assert.Equal("monkey-appear", P(1).GetComponent<Animator>().currentState);
+        Assert.Equal(new[] { "Respawn: 5x" }, Lines.Where(l => l.StartsWith("Respawn:")));
+    }
+}
