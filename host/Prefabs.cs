@@ -45,8 +45,10 @@ public static class Prefabs
         Body(root, "monkey");
         SpriteRenderer hat = Sprite("Hat", root);
 
-        // Mass 1: the player's impulses (recoil, knockback) are its velocity change.
-        root.AddComponent<Rigidbody2D>();
+        // The player takes its pushes as impulses: mass 10 makes the hits the game deals (about
+        // 100: a banana, a landing, a tackle's rebound) push it a few units, as they push an enemy;
+        // recoilForceMultiplier 10 keeps the recoil at the weapon's launch speed.
+        root.AddComponent<Rigidbody2D>().mass = 10f;
         root.AddComponent<CircleCollider2D>().radius = 0.45f;
 
         Animator animator = root.AddComponent<Animator>();
@@ -92,7 +94,7 @@ public static class Prefabs
         Player p = root.AddComponent<Player>();
         p.usernameLabel = nameLabel;
         p.weapon = bananaCannon;
-        p.recoilForceMultiplier = 1f;
+        p.recoilForceMultiplier = 10f;
         p.mouseSensitivity = 1f;
         p.chargeTime = 0.15f;
         p.tackleForceMtp = 1f;
@@ -147,8 +149,8 @@ public static class Prefabs
         GameObject root = StandIn.Prefab(name);
         Body(root, name);
         // Enemies take their pushes with ForceMode2D.Force on a velocity they overwrite every step;
-        // a light body (a tenth of the player's) lets a running tackle move a monkey about two
-        // units and a heavy one knock it out, as the tackle thresholds in Player expect.
+        // a light body (mass 0.1) lets a running tackle move a monkey about two units and a heavy
+        // one about four (off the arena from near its edge), as the tackle thresholds in Player expect.
         root.AddComponent<Rigidbody2D>().mass = 0.1f;
         root.AddComponent<CircleCollider2D>().radius = radius;
         animator = root.AddComponent<Animator>();
@@ -381,15 +383,15 @@ public static class Prefabs
 
     #region Weapons and projectiles
 
-    // launchForce is the flight speed and, with the player's mass of 1, the recoil; the hit pushes
-    // with launchForce times impactForceMtp.
+    // launchForce is the flight speed and, with the player's recoil multiplier over its mass, the
+    // recoil; the hit pushes with launchForce times impactForceMtp.
     public static BananaBullet Banana => Get(ref banana, () => MakeBanana("Banana", 20f, 5f));
     public static BananaBullet ShinyBanana => Get(ref shinyBanana, () => MakeBanana("ShinyBanana", 25f, 8f));
     public static BananaBullet PineappleShot => Get(ref pineappleShot,
         () => MakeBanana("PineappleShot", 15f, 12f, ScoreModLibrary.ModType.Pineapple));
     public static BananaBullet PlumShot => Get(ref plumShot, () => MakeBanana("PlumShot", 18f, 6f));
-    /// <summary>The banana the Rogue and the GorillaGunner shoot (pushes a player about three units).</summary>
-    public static BananaBullet EnemyBanana => Get(ref enemyBanana, () => MakeBanana("EnemyBanana", 15f, 1.5f));
+    /// <summary>The banana the Rogue and the GorillaGunner shoot (pushes a player or a monkey about three units).</summary>
+    public static BananaBullet EnemyBanana => Get(ref enemyBanana, () => MakeBanana("EnemyBanana", 15f, 10f));
     public static PunchingGlove Glove => Get(ref glove, MakeGlove);
     public static CurseProjectile DizzyCurse => Get(ref dizzyCurse,
         () => MakeCurseProjectile("DizzyCurse", new Curse { curseType = CurseType.InvertMovement, duration = 3f, curseAnimName = "curse-dizzy" }));

@@ -66,10 +66,20 @@ public class CoopTests : GameTest
     /// </summary>
     private static void ShootOff(Enemy enemy, int pad = 1)
     {
-        Run($"stick gamepad{pad} right 1 0", $"press gamepad{pad} rightTrigger", "wait 0.2");
-        P(pad - 1).transform.position = new Vector3(3f, 2f);
-        enemy.transform.position = new Vector3(5.6f, 2f);
-        Run($"release gamepad{pad} rightTrigger", "wait 1");
+        Fire(new Vector2(1f, 0f), new Vector3(3f, 2f), enemy, new Vector3(5.6f, 2f), pad);
+        Run("wait 1");
+    }
+
+    /// <summary>
+    /// Player pad-1 aims along the direction and charges; at the release it stands at the spot and
+    /// the enemy at its spot.
+    /// </summary>
+    private static void Fire(Vector2 aim, Vector3 at, Enemy enemy, Vector3 enemyAt, int pad = 1)
+    {
+        Run($"stick gamepad{pad} right {aim.x} {aim.y}", $"press gamepad{pad} rightTrigger", "wait 0.2");
+        P(pad - 1).transform.position = at;
+        enemy.transform.position = enemyAt;
+        Run($"release gamepad{pad} rightTrigger");
     }
 
     /// <summary>
@@ -252,6 +262,120 @@ public class CoopTests : GameTest
         Run("wait 1");
         Assert.Empty(SaveController.Data.highscoreData.localLeaderboard1P);
         Assert.DoesNotContain("ANANAS", Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_1P/pipe"));
+    }
+
+    // ---- Weapons and items ----
+
+    /// <summary>
+    /// SwapWeapons takes the glove; a punch landing near its full reach is a Long Punch.
+    /// </summary>
+    [Fact]
+    public void LongPunchFromTheGloveKnocksOut()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        Run("tap gamepad1 buttonWest"); // swap to the glove
+        Fire(new Vector2(1f, 0f), new Vector3(-1f, 0f), enemy, new Vector3(5.75f, 0f));
+        Run("wait 1.5");
+        Assert.Equal(1, Score.GetTotalKOCount());
+        Assert.Equal(new[] { 10, 2 }, new[] { Points(ModType.Bullet), Points(ModType.LongPunch) });
+    }
+
+    [Fact]
+    public void RecoilTackleKnocksOutAndTheTacklerStays()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        // Firing left dashes the player right into the monkey beside it: a heavy tackle.
+        Fire(new Vector2(-1f, 0f), new Vector3(2f, 0f), enemy, new Vector3(3.2f, 0f));
+        Run("wait 1.5");
+        Assert.Equal(1, Score.GetTotalKOCount());
+        Assert.Equal(new[] { 10, 3 }, new[] { Points(ModType.Tackle), Points(ModType.SuperTackle) });
+        Assert.True(P(0).transform.position.magnitude < 2f); // the rebound leaves the tackler in the arena
+    }
+
+    /// <summary>
+    /// A monkey stepping on a peel spins and slides; one slipping while it hovers off the edge is Slippery.
+    /// </summary>
+    [Fact]
+    public void PeelsMakeEnemiesSlip()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        P(0).transform.position = new Vector3(-4f, 0f);
+        enemy.transform.position = new Vector3(2f, 0f);
+        Run("wait 0.2");
+        Vector3 from = enemy.transform.position;
+        BananaPeel peel = Object.Instantiate(Prefabs.Peel, from, Quaternion.identity);
+        Run("wait 0.1");
+        Assert.True(enemy.IsSlipping());
+        Assert.Equal("monkey-spin", enemy.GetComponent<Animator>().currentState);
+        Assert.False(peel);
+        Run("wait 0.5");
+        Assert.True(from.x - enemy.transform.position.x > 2.5f); // walking would take it 1.5
+
+        // A monkey knocked off the edge slips on a peel lying past it: Slippery.
+        Object.Instantiate(Prefabs.Peel, new Vector3(7.2f, 2f), Quaternion.identity);
+        ShootOff(WaitForEnemy());
+        Assert.Equal(1, Points(ModType.Slippery));
+    }
+
+    /// <summary>
+    /// A dropped pineapple explodes when a monkey walks into it, pushing everyone near it away.
+    /// </summary>
+    [Fact]
+    public void PineappleRoundLoadsTheShotAndPineapplesExplode()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        ItemSpawnManager.instance.SpawnPineappleDrop(1f, 0f);
+        Run("wait 0.5");
+        Pineapple pineapple = Object.FindObjectOfType<Pineapple>();
+        Assert.NotNull(pineapple);
+        P(0).transform.position = new Vector3(-1f, 0f);
+        enemy.transform.position = new Vector3(2f, 0f); // walks into it
+        Run("wait 0.5");
+        Assert.False(pineapple);
+        Assert.True(P(0).transform.position.x < -1.5f && enemy.transform.position.x > 2.5f); // both blown away from it
+        Run("wait 1");
+        Assert.True(P(0).IsAlive());
+
+        // A pineapple round dropped in the arena loads the cannon; the shot fired within 2 s is Cooking Hot.
+
+        Object.Instantiate(Prefabs.PineappleRoundDrop, new Vector3(0f, -2f), Quaternion.identity);
+        Run("wait 0.5");
+        P(0).transform.position = new Vector3(0f, -2f);
+        Run("wait 0.1");
+        Assert.True(P(0).IsPineappleLoaded());
+        ShootOff(WaitForEnemy());
+        Assert.False(P(0).IsPineappleLoaded());
+        Assert.Equal(10, Points(ModType.CookingHot));
+    }
+
+    /// <summary>
+    /// While the wave's surfboard lies in the arena KOs are Nonchalant; the player who picks it up
+    /// surfs off the edge instead of falling, and the board is used up on the way back.
+    /// </summary>
+    [Fact]
+    public void SurfboardDropIsRiddenOffTheArena()
+    {
+        StartRun("ANA");
+        ItemSpawnManager.instance.SpawnSurfboard();
+        Run("wait 0.5");
+        Assert.True(ItemSpawnManager.instance.isSurfboardSpawned);
+        ShootOff(WaitForEnemy());
+        Assert.Equal(5, Points(ModType.Nonchalance)); // a KO while the board lies there
+
+        P(0).transform.position = new Vector3(0f, -2f);
+        Run("stick gamepad1 left 0 1", "wait 0.5", "stick gamepad1 left 0 0", "wait 0.3");
+        Assert.True(P(0).HasActiveSurfboard());
+        Assert.False(ItemSpawnManager.instance.isSurfboardSpawned);
+        WalkOff();
+        Assert.True(P(0).IsAlive());
+        Assert.True(P(0).GetComponentInChildren<Surfboard>().IsSurfing());
+        Run("stick gamepad1 left 0 1", "wait 2");
+        Assert.False(P(0).HasActiveSurfboard()); // used up on the way back
+        Assert.True(P(0).IsAlive());
     }
 
     // ---- The rules these jobs rest on ----

@@ -37,6 +37,8 @@ public class MenuTests : GameTest
         Run("wait 1.5");
         Assert.StartsWith("panel 0: main", Screen);
         Assert.DoesNotContain("Update available!", Screen);
+        Run("click highscores", "wait 1", "click global 1p", "wait 1");
+        Assert.Contains("(Could not download)", Screen);
     }
 
     [Fact]
