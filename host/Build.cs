@@ -13,71 +13,57 @@ public static class Build
     /// <summary>
     /// A new GameObject under parent (or at the root); inactive if active is false.
     /// </summary>
-    public static GameObject Object(string name, Transform parent = null, bool active = true)
+    public static GameObject Object(string name, GameObject parent = null, bool active = true)
     {
         var go = new GameObject(name);
         if (parent != null)
-            go.transform.SetParent(parent);
+            go.transform.SetParent(parent.transform);
         if (!active)
             go.SetActive(false);
         return go;
     }
 
-    public static GameObject Object(string name, GameObject parent, bool active = true)
-    {
-        return Object(name, parent != null ? parent.transform : null, active);
-    }
-
     /// <summary>
     /// A new GameObject with one component of type T.
     /// </summary>
-    public static T Object<T>(string name, GameObject parent, bool active = true) where T : Component
+    public static T Object<T>(string name, GameObject parent = null, bool active = true) where T : Component
     {
         return Object(name, parent, active).AddComponent<T>();
     }
 
     /// <summary>
-    /// Sets a field (public, private or [SerializeField], declared on the type or a base type) or a
-    /// property with any setter, as Unity's deserialiser would for a scene or prefab.
+    /// A new GameObject with a RectTransform.
     /// </summary>
-    public static void Set(object obj, string member, object value)
+    public static RectTransform Rect(string name, GameObject parent, bool active = true)
     {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type t = obj.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo field = t.GetField(member, flags);
-            if (field != null)
-            {
-                field.SetValue(obj, value);
-                return;
-            }
-
-            PropertyInfo property = t.GetProperty(member, flags);
-            if (property != null && property.GetSetMethod(true) != null)
-            {
-                property.SetValue(obj, value);
-                return;
-            }
-        }
-
-        throw new MissingMemberException(obj.GetType().Name, member);
+        return Object<RectTransform>(name, parent, active);
     }
 
     /// <summary>
-    /// Reads a field or property by name (private included).
+    /// Sets a field (public, private or [SerializeField], declared on the type or a base type), as
+    /// Unity's deserialiser would for a scene or prefab.
+    /// </summary>
+    public static void Set(object obj, string member, object value)
+    {
+        Field(obj, member).SetValue(obj, value);
+    }
+
+    /// <summary>
+    /// Reads a field by name (private included).
     /// </summary>
     public static object Get(object obj, string member)
+    {
+        return Field(obj, member).GetValue(obj);
+    }
+
+    private static FieldInfo Field(object obj, string member)
     {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (Type t = obj.GetType(); t != null; t = t.BaseType)
         {
             FieldInfo field = t.GetField(member, flags);
             if (field != null)
-                return field.GetValue(obj);
-
-            PropertyInfo property = t.GetProperty(member, flags);
-            if (property != null && property.GetGetMethod(true) != null)
-                return property.GetValue(obj);
+                return field;
         }
 
         throw new MissingMemberException(obj.GetType().Name, member);
@@ -106,13 +92,12 @@ public static class Build
     /// <summary>
     /// A plain button whose child "Label" text is the label; click runs onClick.
     /// </summary>
-    public static Button Button(string label, GameObject parent, Action onClick = null, bool active = true)
+    public static Button Button(string label, GameObject parent, Action onClick)
     {
-        var go = Object(label, parent, active);
+        var go = Object(label, parent);
         var button = go.AddComponent<Button>();
         Text("Label", go, label);
-        if (onClick != null)
-            button.onClick += onClick;
+        button.onClick += onClick;
         return button;
     }
 
@@ -145,13 +130,33 @@ public static class Build
     }
 
     /// <summary>
-    /// An SfxPlayer with the AudioSource it plays through.
+    /// A sound player (SfxPlayer unless T says otherwise) with the AudioSource it plays through.
     /// </summary>
-    public static SfxPlayer Sfx(string name, GameObject parent)
+    public static T Sfx<T>(string name, GameObject parent) where T : Component
     {
         var go = Object(name, parent);
         go.AddComponent<AudioSource>();
-        return go.AddComponent<SfxPlayer>();
+        return go.AddComponent<T>();
+    }
+
+    public static SfxPlayer Sfx(string name, GameObject parent)
+    {
+        return Sfx<SfxPlayer>(name, parent);
+    }
+
+    /// <summary>
+    /// An input prompt: icon image and label text as children (InputPrompt finds both in Awake).
+    /// </summary>
+    public static InputPrompt Prompt(string label, GameObject parent)
+    {
+        var go = Object(label, parent);
+        var prompt = go.AddComponent<InputPrompt>();
+        prompt.pcIcon = Sprite("icon-pc");
+        prompt.xbIcon = Sprite("icon-xbox");
+        prompt.psIcon = Sprite("icon-ps");
+        Image("Icon", go);
+        Text("Label", go, label);
+        return prompt;
     }
 
     /// <summary>

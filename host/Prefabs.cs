@@ -1,18 +1,17 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The gameplay prefabs as Unity's prefab files would hold them: made once from the real classes of
 /// src/ with StandIn.Prefab, with the fields the code dereferences set and the children it finds.
-/// Art is a blank placeholder sprite named after the object. Animator states that the code waits on
-/// carry their events at plain times.
+/// Art is a blank placeholder sprite, only where the code reads one. Animator states that the code
+/// waits on carry their events at plain times.
 /// </summary>
 public static class Prefabs
 {
     private static Player player;
-    private static Enemy monkey, albinoMonkey, kamikazeMonkey, gorilla, gorillaGunner, kingGorilla;
+    private static Enemy monkey, albinoMonkey, kamikazeMonkey, gorilla, kingGorilla;
     private static Enemy cannoneer, pineappleCannoneer, elitePineappleCannoneer, shaman, elderShaman, shamanRafted, rogue;
     private static BananaBullet banana, shinyBanana, pineappleShot, plumShot, enemyBanana;
     private static PunchingGlove glove;
@@ -27,6 +26,7 @@ public static class Prefabs
     private static GroundItemSpawn berrySpawn, berryDrop, plumSpawn, plumDrop, pineappleRoundSpawn, pineappleRoundDrop;
     private static GroundItemSpawn pineappleDrop, surfboardDrop, peelShot, pineappleShotSpawn;
     private static ScorePopupSpawner scorePopupSpawner;
+    private static RectTransform slotContainer, modPointsItem;
     private static SlotContent slotContent;
     private static PlayerRespawnHandler respawnHandler;
     private static IntermissionReadyHandler readyHandler;
@@ -126,7 +126,6 @@ public static class Prefabs
     public static Enemy AlbinoMonkey => Get(ref albinoMonkey, () => MakeMonkey("AlbinoMonkey", 50));
     public static Enemy KamikazeMonkey => Get(ref kamikazeMonkey, MakeKamikazeMonkey);
     public static Enemy Gorilla => Get(ref gorilla, () => MakeGorilla<Gorilla>("Gorilla", 3, 20));
-    public static Enemy GorillaGunner => Get(ref gorillaGunner, MakeGorillaGunner);
     public static Enemy KingGorilla => Get(ref kingGorilla, MakeKingGorilla);
     public static Enemy Cannoneer => Get(ref cannoneer, () => MakeCannoneer("Cannoneer", Enemy.EnemyType.Cannoneer, 2, 1, PeelShot));
     public static Enemy PineappleCannoneer => Get(ref pineappleCannoneer,
@@ -176,7 +175,7 @@ public static class Prefabs
         e.basePointsOnKO = points;
         e.movSpeed = movSpeed;
         e.coyoteTime = 0.5f;
-        Build.Set(e, "facialExpressions", Faces(name, AllExpressions()));
+        Build.Set(e, "facialExpressions", Faces(name, (Expression[])System.Enum.GetValues(typeof(Expression))));
         Build.Set(e, "curseAnimator", CurseAnimator(root));
         Build.Set(e, "impactParticles", new[] { Particles("DustParticles", root) });
         MonkeySfx(root);
@@ -209,9 +208,9 @@ public static class Prefabs
     /// Gorillas drop in with "monkey-gorilla-appear" (stop following, then land) and jump on the
     /// "gorilla-jump" trigger (take off, stop following, land).
     /// </summary>
-    private static GameObject GorillaRoot(string name, out Animator animator)
+    private static T MakeGorilla<T>(string name, int spawnCost, int points) where T : Gorilla
     {
-        GameObject root = EnemyRoot(name, 0.7f, out animator);
+        GameObject root = EnemyRoot(name, 0.7f, out Animator animator);
         animator.AddState("monkey-gorilla-appear", 1f, "monkey-idle", (0.9f, "Anim_StopFollowingPlayer"), (1f, "Anim_OnLand"));
         MonkeyStates(animator);
         foreach (string trigger in new[] { "gorilla-jump", "gorilla-rage-jump", "gorilla-mega-jump" })
@@ -220,46 +219,19 @@ public static class Prefabs
             animator.AddTrigger(trigger, trigger);
         }
         Build.Object<PlayerDetector>("PlayerDetector", root);
-        return root;
-    }
-
-    private static void SetGorilla(Gorilla g, GameObject root, string name, int spawnCost, int points)
-    {
+        T g = root.AddComponent<T>();
         SetEnemy(g, root, name, Enemy.EnemyType.Gorilla, spawnCost, points, 1.5f);
         g.weightImpactMtp = 0.5f;
         g.gloveForceMtp = 0.75f;
         g.jumpCooldown = 8f;
         g.canBeCursed = false;
         Build.Set(g, "shatterSfx", Build.Sfx("ShatterSfx", root));
-    }
-
-    private static Enemy MakeGorilla<T>(string name, int spawnCost, int points) where T : Gorilla
-    {
-        GameObject root = GorillaRoot(name, out _);
-        T g = root.AddComponent<T>();
-        SetGorilla(g, root, name, spawnCost, points);
-        return g;
-    }
-
-    private static Enemy MakeGorillaGunner()
-    {
-        GameObject root = GorillaRoot("GorillaGunner", out Animator animator);
-        animator.AddState("monkey-gorilla-gunner-fire", 0f);
-        animator.AddState("monkey-gorilla-gunner-shot", 0.3f, "monkey-idle", (0.1f, "Fire"));
-        GameObject cannon = Build.Object("Cannon", root);
-        Sprite("CannonSprite", cannon);
-        GorillaGunner g = root.AddComponent<GorillaGunner>();
-        SetGorilla(g, root, "GorillaGunner", 4, 25);
-        g.cannonTx = cannon.transform;
-        g.bulletPrefab = EnemyBanana;
         return g;
     }
 
     private static Enemy MakeKingGorilla()
     {
-        GameObject root = GorillaRoot("KingGorilla", out _);
-        KingGorilla g = root.AddComponent<KingGorilla>();
-        SetGorilla(g, root, "KingGorilla", 10, 50);
+        KingGorilla g = MakeGorilla<KingGorilla>("KingGorilla", 10, 50);
         g.weightImpactMtp = 0.3f;
         g.jumpCooldown = 6f;
         g.spawnableFruitPrefabs = new[] { BerryDrop, PineappleDrop, PlumDrop, PineappleRoundDrop };
@@ -281,9 +253,7 @@ public static class Prefabs
             r.chargeAnimName = chargeState;
             animator.AddState(chargeState, 1f, "monkey-idle", (1f, "Anim_Fire"));
         }
-        GameObject crosshair = Build.Object("Crosshair", root);
-        Sprite("CrosshairSprite", crosshair);
-        Build.Set(r, "crosshairTx", crosshair.transform);
+        Build.Set(r, "crosshairTx", Build.Object("Crosshair", root).transform);
         r.cannonSfxPlayer = Build.Sfx("CannonSfx", root);
     }
 
@@ -307,13 +277,12 @@ public static class Prefabs
     /// Shamans appear in place (Start makes them tangible), show a barrier whose appear animation
     /// re-enables warping, and fire a homing curse.
     /// </summary>
-    private static T MakeShamanRoot<T>(string name, Enemy.EnemyType type, int spawnCost, CurseProjectile curse, out GameObject root) where T : Shaman
+    private static T MakeShaman<T>(string name, Enemy.EnemyType type, int spawnCost, CurseProjectile curse) where T : Shaman
     {
-        root = EnemyRoot(name, 0.45f, out Animator animator);
+        GameObject root = EnemyRoot(name, 0.45f, out Animator animator);
         MonkeyStates(animator);
         Barrier(root, "Anim_EnableWarp");
         GameObject staff = Build.Object("Staff", root);
-        Sprite("StaffSprite", staff);
         T s = root.AddComponent<T>();
         SetEnemy(s, root, name, type, spawnCost, 15, 1f);
         SetRanged(s, root, animator, "shaman-charge");
@@ -328,14 +297,9 @@ public static class Prefabs
         return s;
     }
 
-    private static Enemy MakeShaman<T>(string name, Enemy.EnemyType type, int spawnCost, CurseProjectile curse) where T : Shaman
-    {
-        return MakeShamanRoot<T>(name, type, spawnCost, curse, out _);
-    }
-
     private static Enemy MakeElderShaman()
     {
-        ElderShaman s = MakeShamanRoot<ElderShaman>("ElderShaman", Enemy.EnemyType.EliteShaman, 4, InvincibleCurse, out _);
+        ElderShaman s = MakeShaman<ElderShaman>("ElderShaman", Enemy.EnemyType.EliteShaman, 4, InvincibleCurse);
         s.basePointsOnKO = 30;
         s.protectOnlyMVE = true;
         s.warpsUnpredictably = true;
@@ -348,9 +312,9 @@ public static class Prefabs
     /// </summary>
     private static Enemy MakeShamanRafted()
     {
-        ShamanRafted s = MakeShamanRoot<ShamanRafted>("ShamanRafted", Enemy.EnemyType.Shaman, 3, DizzyCurse, out GameObject root);
-        MakeRaft("Raft", root, Vector3.zero);
-        Raft second = MakeRaft("SecondRaft", root, Vector3.zero);
+        ShamanRafted s = MakeShaman<ShamanRafted>("ShamanRafted", Enemy.EnemyType.Shaman, 3, DizzyCurse);
+        MakeRaft("Raft", s.gameObject);
+        Raft second = MakeRaft("SecondRaft", s.gameObject);
         Build.Set(s, "secondRaft", second);
         return s;
     }
@@ -360,7 +324,6 @@ public static class Prefabs
         GameObject root = EnemyRoot("Rogue", 0.4f, out Animator animator);
         MonkeyStates(animator);
         GameObject cannon = Build.Object("RogueCannon", root);
-        Sprite("RogueCannonSprite", cannon);
         Animator cannonAnimator = cannon.AddComponent<Animator>();
         cannonAnimator.AddState("monkey-rogue-idle", 0f);
         cannonAnimator.AddState("monkey-rogue-charge", 0.75f, "monkey-rogue-idle", (0.75f, "Anim_OnFullyCharged"));
@@ -390,7 +353,7 @@ public static class Prefabs
     public static BananaBullet PineappleShot => Get(ref pineappleShot,
         () => MakeBanana("PineappleShot", 15f, 12f, ScoreModLibrary.ModType.Pineapple));
     public static BananaBullet PlumShot => Get(ref plumShot, () => MakeBanana("PlumShot", 18f, 6f));
-    /// <summary>The banana the Rogue and the GorillaGunner shoot (pushes a player or a monkey about three units).</summary>
+    /// <summary>The banana the Rogue shoots (pushes a player or a monkey about three units).</summary>
     public static BananaBullet EnemyBanana => Get(ref enemyBanana, () => MakeBanana("EnemyBanana", 15f, 10f));
     public static PunchingGlove Glove => Get(ref glove, MakeGlove);
     public static CurseProjectile DizzyCurse => Get(ref dizzyCurse,
@@ -459,7 +422,7 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// A projectile: trigger collider, body that keeps its launch velocity, sprite.
+    /// A projectile: trigger collider, body that keeps its launch velocity.
     /// </summary>
     private static GameObject ProjectileRoot(string name, float radius)
     {
@@ -468,7 +431,6 @@ public static class Prefabs
         CircleCollider2D c2d = root.AddComponent<CircleCollider2D>();
         c2d.radius = radius;
         c2d.isTrigger = true;
-        Sprite(name + "Sprite", root);
         return root;
     }
 
@@ -486,8 +448,8 @@ public static class Prefabs
     private static PunchingGlove MakeGlove()
     {
         GameObject root = ProjectileRoot("Glove", 0.35f);
+        Sprite("GloveSprite", root);
         GameObject spring = Build.Object("Spring", root);
-        Sprite("SpringSprite", spring);
         SpriteRenderer splash = Sprite("ImpactSplash", root, false);
         SpriteRenderer extraSplash = Sprite("ExtraImpactSplash", root, false);
         PunchingGlove g = root.AddComponent<PunchingGlove>();
@@ -514,14 +476,14 @@ public static class Prefabs
 
     #region Ground items and their spawns
 
-    public static Berry Berry => Get(ref berry, MakeBerry);
+    public static Berry Berry => Get(ref berry, () => MakeGroundItem<Berry>("Berry", 0.3f, 8f));
     public static Plum Plum => Get(ref plum, MakePlum);
-    public static PlumRound PlumRound => Get(ref plumRound, () => MakeRound<PlumRound>("PlumRound"));
-    public static BananaPeel Peel => Get(ref peel, MakePeel);
-    public static Pineapple Pineapple => Get(ref pineapple, MakePineapple);
+    public static PlumRound PlumRound => Get(ref plumRound, () => MakeGroundItem<PlumRound>("PlumRound", 0.35f, 10f));
+    public static BananaPeel Peel => Get(ref peel, () => MakeGroundItem<BananaPeel>("BananaPeel", 0.3f, 10f));
+    public static Pineapple Pineapple => Get(ref pineapple, () => MakeGroundItem<Pineapple>("Pineapple", 0.35f, 4f));
 
-    public static PineappleRound PineappleRound => Get(ref pineappleRound, () => MakeRound<PineappleRound>("PineappleRound"));
-    public static SurfboardPickup SurfboardPickup => Get(ref surfboardPickup, () => MakeRound<SurfboardPickup>("SurfboardPickup"));
+    public static PineappleRound PineappleRound => Get(ref pineappleRound, () => MakeGroundItem<PineappleRound>("PineappleRound", 0.35f, 10f));
+    public static SurfboardPickup SurfboardPickup => Get(ref surfboardPickup, () => MakeGroundItem<SurfboardPickup>("SurfboardPickup", 0.35f, 10f));
 
     /// <summary>Thrown up from a KO and landing near the mirrored point (ItemSpawnManager).</summary>
     public static GroundItemSpawn BerrySpawn => Get(ref berrySpawn, () => MakeSpawn("BerrySpawn", Berry, false));
@@ -538,63 +500,29 @@ public static class Prefabs
     public static GroundItemSpawn PineappleShotSpawn => Get(ref pineappleShotSpawn, () => MakeSpawn("PineappleShotSpawn", Pineapple, false));
 
     /// <summary>
-    /// A ground item: trigger collider, body, sprite and an animator. GroundItem sets the
-    /// "decompose" trigger on every frame once despawnTime has passed; the stand-in animator
-    /// re-enters a trigger's state each time, which would restart the decay forever. So, as the
-    /// clip lined up with despawnTime would, the idle state itself carries the decay: scanning stops
-    /// 1.5 s after despawnTime and the item is gone 0.5 s later.
+    /// A ground item: trigger collider, body and an animator. GroundItem sets the "decompose"
+    /// trigger on every frame once despawnTime has passed; the stand-in animator re-enters a
+    /// trigger's state each time, which would restart the decay forever. So, as the clip lined up
+    /// with despawnTime would, the idle state itself carries the decay: scanning stops 1.5 s after
+    /// despawnTime and the item is gone 0.5 s later. A Pineapple's fuse is its despawnTime
+    /// (OnDecompose explodes it).
     /// </summary>
-    private static GameObject GroundItemRoot(string name, float radius, float despawnTime, out Animator animator)
+    private static T MakeGroundItem<T>(string name, float radius, float despawnTime) where T : GroundItem
     {
         GameObject root = ProjectileRoot(name, radius);
-        animator = root.AddComponent<Animator>();
+        Animator animator = root.AddComponent<Animator>();
         animator.AddState("ground-item-idle", despawnTime + 2f, null,
             (despawnTime + 1.5f, "Anim_DisableScan"), (despawnTime + 2f, "Anim_DestroyGameObject"));
         animator.AddState("ground-item-pickup", 0.3f, null, (0.3f, "Anim_DestroyGameObject"));
-        return root;
-    }
-
-    private static Berry MakeBerry()
-    {
-        GameObject root = GroundItemRoot("Berry", 0.3f, 8f, out _);
-        Berry b = root.AddComponent<Berry>();
-        b.despawnTime = 8f;
-        return b;
+        T item = root.AddComponent<T>();
+        item.despawnTime = despawnTime;
+        return item;
     }
 
     private static Plum MakePlum()
     {
-        GameObject root = GroundItemRoot("Plum", 0.3f, 8f, out _);
-        Plum p = root.AddComponent<Plum>();
-        p.despawnTime = 8f;
+        Plum p = MakeGroundItem<Plum>("Plum", 0.3f, 8f);
         p.curse = new Curse { curseType = CurseType.InvertMovement, duration = 3f, curseAnimName = "curse-dizzy" };
-        return p;
-    }
-
-    private static T MakeRound<T>(string name) where T : GroundItem
-    {
-        GameObject root = GroundItemRoot(name, 0.35f, 10f, out _);
-        T p = root.AddComponent<T>();
-        p.despawnTime = 10f;
-        return p;
-    }
-
-    private static BananaPeel MakePeel()
-    {
-        GameObject root = GroundItemRoot("BananaPeel", 0.3f, 10f, out _);
-        BananaPeel p = root.AddComponent<BananaPeel>();
-        p.despawnTime = 10f;
-        return p;
-    }
-
-    /// <summary>
-    /// An explosive pineapple; its fuse is despawnTime (OnDecompose explodes it).
-    /// </summary>
-    private static Pineapple MakePineapple()
-    {
-        GameObject root = GroundItemRoot("Pineapple", 0.35f, 4f, out _);
-        Pineapple p = root.AddComponent<Pineapple>();
-        p.despawnTime = 4f;
         return p;
     }
 
@@ -609,14 +537,11 @@ public static class Prefabs
         const string landing = "cannoneer-shot-land";
         GameObject root = StandIn.Prefab(name);
         root.AddComponent<Rigidbody2D>();
-        Sprite(name + "Sprite", root);
         Animator animator = root.AddComponent<Animator>();
         if (!drop)
             animator.AddState("ground-item-fly", 0.8f, landing, (0.4f, "DetermineRandomLandingPos"));
         animator.AddState(landing, 0.4f, null, (0.4f, "SpawnObject"));
-        GameObject sfx = Build.Object("LandingSfx", root);
-        sfx.AddComponent<AudioSource>();
-        sfx.AddComponent<VolatileSFXPlayer>();
+        Build.Sfx<VolatileSFXPlayer>("LandingSfx", root);
         GroundItemSpawn spawn = root.AddComponent<GroundItemSpawn>();
         spawn.landingAnimName = landing;
         spawn.objectPrefab = item;
@@ -628,28 +553,26 @@ public static class Prefabs
 
     #region Player parts
 
-    private static Surfboard MakeSurfboard(GameObject player)
+    private static void MakeSurfboard(GameObject player)
     {
         GameObject go = Build.Object("Surfboard", player);
         go.AddComponent<SpriteRenderer>().sprite = Build.Sprite("surfboard");
-        return go.AddComponent<Surfboard>();
+        go.AddComponent<Surfboard>();
     }
 
-    private static PlayerVersusCanvas MakePlayerVersusCanvas(GameObject player)
+    private static void MakePlayerVersusCanvas(GameObject player)
     {
         GameObject go = Build.Object("PlayerVersusCanvas", player);
         PlayerVersusCanvas canvas = go.AddComponent<PlayerVersusCanvas>();
         canvas.livesLabel = Build.Text("Lives", go, "");
         canvas.pineappleIndicator = Build.Object("PineappleIndicator", go, false);
-        Sprite("PineappleIndicatorSprite", canvas.pineappleIndicator);
-        return canvas;
     }
 
     /// <summary>
     /// The move/aim/shoot prompts above a new player; its animator has the appear and disappear
     /// states PlayerTutorialCanvas plays, which show and hide the prompts (hidden by default).
     /// </summary>
-    private static PlayerTutorialCanvas MakeTutorialCanvas(GameObject player)
+    private static void MakeTutorialCanvas(GameObject player)
     {
         GameObject go = Build.Object("PlayerTutorialCanvas", player);
         GameObject prompts = Build.Object("Prompts", go);
@@ -662,25 +585,9 @@ public static class Prefabs
         PlayerTutorialCanvas canvas = go.AddComponent<PlayerTutorialCanvas>();
         canvas.defaultColour = Color.white;
         canvas.completedColour = new Color(0.4f, 1f, 0.4f, 1f);
-        canvas.moveInputPrompt = Prompt("Move", prompts);
-        canvas.aimInputPrompt = Prompt("Aim", prompts);
-        canvas.shootInputPrompt = Prompt("Shoot", prompts);
-        return canvas;
-    }
-
-    /// <summary>
-    /// An InputPrompt: the PC, Xbox and PlayStation icons, its Image and its label.
-    /// </summary>
-    public static InputPrompt Prompt(string label, GameObject parent)
-    {
-        GameObject go = Build.Object(label + "Prompt", parent);
-        go.AddComponent<Image>();
-        Build.Text("Label", go, label);
-        InputPrompt prompt = go.AddComponent<InputPrompt>();
-        prompt.pcIcon = Build.Sprite("prompt-pc-" + label);
-        prompt.xbIcon = Build.Sprite("prompt-xb-" + label);
-        prompt.psIcon = Build.Sprite("prompt-ps-" + label);
-        return prompt;
+        canvas.moveInputPrompt = Build.Prompt("Move", prompts);
+        canvas.aimInputPrompt = Build.Prompt("Aim", prompts);
+        canvas.shootInputPrompt = Build.Prompt("Shoot", prompts);
     }
 
     #endregion
@@ -693,9 +600,6 @@ public static class Prefabs
     public static PlayerRespawnHandler RespawnHandler => Get(ref respawnHandler, MakeRespawnHandler);
     public static IntermissionReadyHandler ReadyHandler => Get(ref readyHandler, MakeReadyHandler);
     public static RectTransform ModPointsItem => Get(ref modPointsItem, MakeModPointsItem);
-
-    private static RectTransform slotContainer;
-    private static RectTransform modPointsItem;
 
     private static ScorePopupSpawner MakeScorePopupSpawner()
     {
@@ -758,8 +662,8 @@ public static class Prefabs
         handler.hatSprite = Build.Image("HatSprite", go);
         handler.readyLabel = Build.Text("ReadyLabel", go, "Ready");
         handler.cancelLabel = Build.Text("CancelLabel", go, "Quit");
-        Prompt("Ready", go);
-        Prompt("Cancel", go);
+        Build.Prompt("Ready", go);
+        Build.Prompt("Cancel", go);
         handler.readyColour = new Color(0.4f, 1f, 0.4f, 1f);
         handler.notReadyColour = Color.white;
         handler.unavailableColour = new Color(0.5f, 0.5f, 0.5f, 1f);
@@ -796,12 +700,11 @@ public static class Prefabs
     /// The body sprite as the first child (scaled up like the art, which Enemy.Anim_OnBerryEaten
     /// measures against).
     /// </summary>
-    private static SpriteRenderer Body(GameObject root, string name)
+    private static void Body(GameObject root, string name)
     {
-        SpriteRenderer sr = Sprite("Body", root);
+        SpriteRenderer sr = Build.Object<SpriteRenderer>("Body", root);
         sr.sprite = Build.Sprite(name);
         sr.transform.localScale = new Vector3(4f, 4f, 1f);
-        return sr;
     }
 
     private static SpriteRenderer Sprite(string name, GameObject parent, bool active = true)
@@ -827,11 +730,9 @@ public static class Prefabs
     /// <summary>
     /// A raft child: a trigger the rider stands on (Raft.IsOccupiedBy measures its radius).
     /// </summary>
-    private static Raft MakeRaft(string name, GameObject parent, Vector3 localPosition)
+    private static Raft MakeRaft(string name, GameObject parent)
     {
         GameObject go = Build.Object(name, parent);
-        go.transform.localPosition = localPosition;
-        go.AddComponent<SpriteRenderer>().sprite = Build.Sprite("raft");
         CircleCollider2D c2d = go.AddComponent<CircleCollider2D>();
         c2d.radius = 1.2f;
         c2d.isTrigger = true;
@@ -839,20 +740,14 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// The screech player: its AudioSource and four screeches (callers pick 0, 1 and 3).
+    /// The screech player: its AudioSource and four screeches (callers pick 0, 1 and 3); the
+    /// lobby's player windows have one too.
     /// </summary>
-    private static MonkeySfxPlayer MonkeySfx(GameObject parent)
+    public static MonkeySfxPlayer MonkeySfx(GameObject parent)
     {
-        GameObject go = Build.Object("MonkeySfxPlayer", parent);
-        go.AddComponent<AudioSource>();
-        MonkeySfxPlayer sfx = go.AddComponent<MonkeySfxPlayer>();
+        MonkeySfxPlayer sfx = Build.Sfx<MonkeySfxPlayer>("MonkeySfxPlayer", parent);
         Build.Set(sfx, "screeches", new[] { Build.Clip("screech-0"), Build.Clip("screech-1"), Build.Clip("screech-2"), Build.Clip("screech-3") });
         return sfx;
-    }
-
-    private static Expression[] AllExpressions()
-    {
-        return (Expression[])System.Enum.GetValues(typeof(Expression));
     }
 
     private static FacialExpression[] Faces(string name, params Expression[] expressions)
@@ -868,9 +763,7 @@ public static class Prefabs
     /// </summary>
     private static Animator CurseAnimator(GameObject root)
     {
-        GameObject curse = Build.Object("Curse", root);
-        Sprite("CurseSprite", curse);
-        Animator animator = curse.AddComponent<Animator>();
+        Animator animator = Build.Object<Animator>("Curse", root);
         animator.AddState("curse-none", 0f);
         animator.AddState("curse-invincible", 0f);
         animator.AddState("curse-invincible-trigger", 0.25f, "curse-invincible");
@@ -884,7 +777,6 @@ public static class Prefabs
     private static ShamanBarrier Barrier(GameObject root, string enableEvent)
     {
         GameObject barrier = Build.Object("Barrier", root);
-        Sprite("BarrierSprite", barrier);
         Animator animator = barrier.AddComponent<Animator>();
         animator.AddState("shaman-barrier-idle", 0f);
         animator.AddState("shaman-barrier-appear", 0.5f, "shaman-barrier-idle", (0.5f, enableEvent));

@@ -50,9 +50,9 @@ public static class Game
 
         Server = string.IsNullOrEmpty(server) ? null : server.TrimEnd('/');
 
-        SceneManager.RegisterScene("MenuScene", MenuScene.Build);
-        SceneManager.RegisterScene("ArcadeScene", ArcadeScene.Build);
-        SceneManager.RegisterScene("VersusScene", VersusScene.Build);
+        SceneManager.RegisterScene("MenuScene", MenuScene.Create);
+        SceneManager.RegisterScene("ArcadeScene", ArcadeScene.Create);
+        SceneManager.RegisterScene("VersusScene", VersusScene.Create);
         SceneManager.LoadScene("MenuScene");
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine.InputSystem;
 
 /// <summary>
@@ -9,38 +8,11 @@ using UnityEngine.InputSystem;
 ///
 /// The Menu map comes first: "Leave" and "ReadyUp" are in both maps and a lookup by bare name (FindAction("Leave"))
 /// takes the first map, so Player and PlayerConfigWindow both listen to the Menu actions, which are the ones enabled
-/// in the lobby and after a player is KO'd (intermission). ReadyUp is in the Menu map for that reason.
-///
-/// Bindings (control scheme "PC" = keyboard + mouse, "Controller" = gamepad):
-///
-/// | Map    | Action          | PC                               | Controller               |
-/// |--------|-----------------|----------------------------------|--------------------------|
-/// | Menu   | Leave           | escape                           | buttonEast               |
-/// | Menu   | Trigger         | enter                            | buttonSouth              |
-/// | Menu   | ReadyUp         | enter                            | buttonSouth              |
-/// | Menu   | PreviousProfile | q                                | leftShoulder             |
-/// | Menu   | NextProfile     | e                                | rightShoulder            |
-/// | Menu   | PreviousMonkey  | leftArrow                        | dpad/left                |
-/// | Menu   | NextMonkey      | rightArrow                       | dpad/right               |
-/// | Menu   | PreviousHat     | downArrow                        | dpad/down                |
-/// | Menu   | NextHat         | upArrow                          | dpad/up                  |
-/// | Menu   | DeleteProfile   | delete                           | buttonNorth              |
-/// | Menu   | NameInput       | any key (letters type the name)  | -                        |
-/// | Player | Move            | w a s d                          | leftStick                |
-/// | Player | Aim             | arrow keys (upArrow ... )        | rightStick               |
-/// | Player | MouseAim        | mouse position                   | -                        |
-/// | Player | FireDown        | mouse leftButton, on press       | rightTrigger, on press   |
-/// | Player | FireUp          | mouse leftButton, on release     | rightTrigger, on release |
-/// | Player | Screech         | space                            | buttonNorth              |
-/// | Player | Pause           | escape                           | start                    |
-/// | Player | Quit            | q                                | select                   |
-/// | Player | SwapWeapons     | mouse rightButton                | buttonWest               |
-/// | Player | ReadyUp         | enter                            | buttonSouth              |
-/// | Player | Leave           | backspace                        | buttonEast               |
+/// in the lobby and after a player is KO'd (intermission). The README lists the bindings.
 ///
 /// Holding FireDown charges the shot and releasing it (FireUp) fires (Player.OnFireDown/OnFireUp).
 /// </summary>
-public class InputActions : IDisposable
+public class InputActions
 {
     public InputActions()
     {
@@ -144,50 +116,31 @@ public class InputActions : IDisposable
         m_Menu = asset.FindActionMap("Menu", throwIfNotFound: true);
         m_Menu_Leave = m_Menu.FindAction("Leave", throwIfNotFound: true);
         m_Menu_Trigger = m_Menu.FindAction("Trigger", throwIfNotFound: true);
-        m_Menu_ReadyUp = m_Menu.FindAction("ReadyUp", throwIfNotFound: true);
         m_Menu_PreviousProfile = m_Menu.FindAction("PreviousProfile", throwIfNotFound: true);
         m_Menu_NextProfile = m_Menu.FindAction("NextProfile", throwIfNotFound: true);
         m_Menu_PreviousMonkey = m_Menu.FindAction("PreviousMonkey", throwIfNotFound: true);
         m_Menu_NextMonkey = m_Menu.FindAction("NextMonkey", throwIfNotFound: true);
         m_Menu_PreviousHat = m_Menu.FindAction("PreviousHat", throwIfNotFound: true);
         m_Menu_NextHat = m_Menu.FindAction("NextHat", throwIfNotFound: true);
-        m_Menu_DeleteProfile = m_Menu.FindAction("DeleteProfile", throwIfNotFound: true);
-        m_Menu_NameInput = m_Menu.FindAction("NameInput", throwIfNotFound: true);
         // Player
         m_Player = asset.FindActionMap("Player", throwIfNotFound: true);
         m_Player_Move = m_Player.FindAction("Move", throwIfNotFound: true);
         m_Player_Aim = m_Player.FindAction("Aim", throwIfNotFound: true);
         m_Player_MouseAim = m_Player.FindAction("MouseAim", throwIfNotFound: true);
-        m_Player_FireDown = m_Player.FindAction("FireDown", throwIfNotFound: true);
-        m_Player_FireUp = m_Player.FindAction("FireUp", throwIfNotFound: true);
-        m_Player_Screech = m_Player.FindAction("Screech", throwIfNotFound: true);
-        m_Player_Pause = m_Player.FindAction("Pause", throwIfNotFound: true);
-        m_Player_Quit = m_Player.FindAction("Quit", throwIfNotFound: true);
-        m_Player_SwapWeapons = m_Player.FindAction("SwapWeapons", throwIfNotFound: true);
-        m_Player_ReadyUp = m_Player.FindAction("ReadyUp", throwIfNotFound: true);
-        m_Player_Leave = m_Player.FindAction("Leave", throwIfNotFound: true);
     }
 
     public InputActionAsset asset { get; }
-
-    public void Dispose()
-    {
-        UnityEngine.Object.Destroy(asset);
-    }
 
     // Menu
     private readonly InputActionMap m_Menu;
     private readonly InputAction m_Menu_Leave;
     private readonly InputAction m_Menu_Trigger;
-    private readonly InputAction m_Menu_ReadyUp;
     private readonly InputAction m_Menu_PreviousProfile;
     private readonly InputAction m_Menu_NextProfile;
     private readonly InputAction m_Menu_PreviousMonkey;
     private readonly InputAction m_Menu_NextMonkey;
     private readonly InputAction m_Menu_PreviousHat;
     private readonly InputAction m_Menu_NextHat;
-    private readonly InputAction m_Menu_DeleteProfile;
-    private readonly InputAction m_Menu_NameInput;
 
     public struct MenuActions
     {
@@ -200,29 +153,21 @@ public class InputActions : IDisposable
 
         public InputAction Leave => m_Wrapper.m_Menu_Leave;
         public InputAction Trigger => m_Wrapper.m_Menu_Trigger;
-        public InputAction ReadyUp => m_Wrapper.m_Menu_ReadyUp;
         public InputAction PreviousProfile => m_Wrapper.m_Menu_PreviousProfile;
         public InputAction NextProfile => m_Wrapper.m_Menu_NextProfile;
         public InputAction PreviousMonkey => m_Wrapper.m_Menu_PreviousMonkey;
         public InputAction NextMonkey => m_Wrapper.m_Menu_NextMonkey;
         public InputAction PreviousHat => m_Wrapper.m_Menu_PreviousHat;
         public InputAction NextHat => m_Wrapper.m_Menu_NextHat;
-        public InputAction DeleteProfile => m_Wrapper.m_Menu_DeleteProfile;
-        public InputAction NameInput => m_Wrapper.m_Menu_NameInput;
-
-        public InputActionMap Get()
-        {
-            return m_Wrapper.m_Menu;
-        }
 
         public void Enable()
         {
-            Get().Enable();
+            m_Wrapper.m_Menu.Enable();
         }
 
         public void Disable()
         {
-            Get().Disable();
+            m_Wrapper.m_Menu.Disable();
         }
     }
 
@@ -233,14 +178,6 @@ public class InputActions : IDisposable
     private readonly InputAction m_Player_Move;
     private readonly InputAction m_Player_Aim;
     private readonly InputAction m_Player_MouseAim;
-    private readonly InputAction m_Player_FireDown;
-    private readonly InputAction m_Player_FireUp;
-    private readonly InputAction m_Player_Screech;
-    private readonly InputAction m_Player_Pause;
-    private readonly InputAction m_Player_Quit;
-    private readonly InputAction m_Player_SwapWeapons;
-    private readonly InputAction m_Player_ReadyUp;
-    private readonly InputAction m_Player_Leave;
 
     public struct PlayerActions
     {
@@ -254,28 +191,15 @@ public class InputActions : IDisposable
         public InputAction Move => m_Wrapper.m_Player_Move;
         public InputAction Aim => m_Wrapper.m_Player_Aim;
         public InputAction MouseAim => m_Wrapper.m_Player_MouseAim;
-        public InputAction FireDown => m_Wrapper.m_Player_FireDown;
-        public InputAction FireUp => m_Wrapper.m_Player_FireUp;
-        public InputAction Screech => m_Wrapper.m_Player_Screech;
-        public InputAction Pause => m_Wrapper.m_Player_Pause;
-        public InputAction Quit => m_Wrapper.m_Player_Quit;
-        public InputAction SwapWeapons => m_Wrapper.m_Player_SwapWeapons;
-        public InputAction ReadyUp => m_Wrapper.m_Player_ReadyUp;
-        public InputAction Leave => m_Wrapper.m_Player_Leave;
-
-        public InputActionMap Get()
-        {
-            return m_Wrapper.m_Player;
-        }
 
         public void Enable()
         {
-            Get().Enable();
+            m_Wrapper.m_Player.Enable();
         }
 
         public void Disable()
         {
-            Get().Disable();
+            m_Wrapper.m_Player.Disable();
         }
     }
 

@@ -89,7 +89,7 @@ public class PhysicalObject : MonoBehaviour
             entity.scoreModBundle.AddScoreMod(mod);
         }
 
-        ((PhysicalObject)entity).lastBundleChangeTime = Time.time;
+        entity.lastBundleChangeTime = Time.time;
     }
 
     public virtual Vector3 GetVelocity()

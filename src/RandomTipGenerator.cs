@@ -16,7 +16,7 @@ public class RandomTipGenerator : MonoBehaviour
     [TextArea] public string[] beginnerTips;
     [TextArea] public string[] multiplayerTips;
 
-    private List<string> tipsToShow = new List<string>();
+    private List<string> tipsToShow;
     private string lastTip;
 
     public void DetermineWhichTipsToShow()

@@ -7,7 +7,7 @@ public class ScoreHUD : MonoBehaviour
 {
     protected ScoreCounter scoreCounter;
 
-    protected virtual void Awake()
+    private void Awake()
     {
         scoreCounter = GetComponentInChildren<ScoreCounter>();
     }

@@ -11,7 +11,7 @@ public class ScoreModData
     public ScoreModLibrary.ModType type;
     public Sprite icon;
     public int basePoints;
-    public float multiplier = 1f;
+    public float multiplier;
     public string feedText;
 
     public ScoreModData(ScoreModLibrary.ModType type, int basePoints, float multiplier, string feedText)

@@ -12,23 +12,23 @@ using UnityEngine.UI;
 /// </summary>
 public static class ArcadeScene
 {
-    public static void Build()
+    public static void Create()
     {
         CameraRig();
         Arena();
         BoundsTriggers();
-        Object<SettingsManager>("SettingsManager").areEnemiesEnabled = true;
+        Build.Object<SettingsManager>("SettingsManager").areEnemiesEnabled = true;
 
-        GameObject hud = global::Build.Object("HUD");
-        CoopScoreHUD scoreHUD = Object<CoopScoreHUD>("CoopScoreHUD", hud);
-        ScoreCounter scoreCounter = Object<ScoreCounter>("ScoreCounter", scoreHUD.gameObject);
-        global::Build.Text("TotalScore", scoreCounter.gameObject, "0");
-        TMP_Text waveLabel = global::Build.Text("WaveLabel", hud, "");
-        TMP_Text wavePopupLabel = global::Build.Text("WavePopup", hud, "");
+        GameObject hud = Build.Object("HUD");
+        CoopScoreHUD scoreHUD = Build.Object<CoopScoreHUD>("CoopScoreHUD", hud);
+        ScoreCounter scoreCounter = Build.Object<ScoreCounter>("ScoreCounter", scoreHUD.gameObject);
+        Build.Text("TotalScore", scoreCounter.gameObject, "0");
+        TMP_Text waveLabel = Build.Text("WaveLabel", hud, "");
+        TMP_Text wavePopupLabel = Build.Text("WavePopup", hud, "");
         Animator wavePopupAnimator = PopupAnimator(wavePopupLabel.gameObject);
         CrowdRequestHUD crowdRequestHUD = CrowdRequestHUD(hud);
-        SpeedrunCounter speedrunCounter = Object<SpeedrunCounter>("SpeedrunCounter", hud);
-        speedrunCounter.timeLabel = global::Build.Text("Time", speedrunCounter.gameObject, "");
+        SpeedrunCounter speedrunCounter = Build.Object<SpeedrunCounter>("SpeedrunCounter", hud);
+        speedrunCounter.timeLabel = Build.Text("Time", speedrunCounter.gameObject, "");
         Feedback(hud);
         CustomCursor cursor = Cursor();
 
@@ -43,21 +43,21 @@ public static class ArcadeScene
         // download coroutine on this canvas.
         PostGameHighscoreCanvas highscores = PostGameHighscoreCanvas();
 
-        GameObject psmObject = global::Build.Object("PlaySessionManager");
+        GameObject psmObject = Build.Object("PlaySessionManager");
         PlaySessionManager psm = psmObject.AddComponent<PlaySessionManager>();
         psm.gameMode = GameMode.Coop;
         SetSession(psm, cursor);
         psm.randomTipGen = tips;
         psm.postGameHighscoreCanvas = highscores;
 
-        Object<CoopScoreManager>("CoopScoreManager", psmObject).popupSpawnerPrefab = Prefabs.ScorePopupSpawner;
+        Build.Object<CoopScoreManager>("CoopScoreManager", psmObject).popupSpawnerPrefab = Prefabs.ScorePopupSpawner;
         EnemySpawner spawner = EnemySpawner(psmObject, crowdRequestHUD);
         spawner.waveLabel = waveLabel;
         spawner.wavePopupLabel = wavePopupLabel;
         spawner.wavePopupLabelAnimator = wavePopupAnimator;
         spawner.waves = Waves();
         ItemSpawnManager(psmObject);
-        Object<AchievementProgressManager>("AchievementProgressManager", psmObject);
+        Build.Object<AchievementProgressManager>("AchievementProgressManager", psmObject);
     }
 
     #region Parts both game scenes share
@@ -67,12 +67,12 @@ public static class ArcadeScene
     /// </summary>
     internal static void CameraRig()
     {
-        GameObject rig = global::Build.Object("CameraRig");
+        GameObject rig = Build.Object("CameraRig");
         rig.transform.position = new Vector3(0f, 0f, -10f);
-        GameObject camera = global::Build.Object("Main Camera", rig);
+        GameObject camera = Build.Object("Main Camera", rig);
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
-        Object<ImpactSimulator>("ImpactSimulator", rig).maxShakeStrength = 4f;
+        Build.Object<ImpactSimulator>("ImpactSimulator", rig).maxShakeStrength = 4f;
     }
 
     /// <summary>
@@ -80,12 +80,11 @@ public static class ArcadeScene
     /// </summary>
     internal static void Arena()
     {
-        GameObject arena = global::Build.Object("Arena");
+        GameObject arena = Build.Object("Arena");
         arena.tag = "Arena";
         CircleCollider2D c2d = arena.AddComponent<CircleCollider2D>();
         c2d.isTrigger = true;
         c2d.radius = 6f;
-        arena.AddComponent<SpriteRenderer>().sprite = global::Build.Sprite("arena");
         arena.AddComponent<Arena>();
     }
 
@@ -95,8 +94,8 @@ public static class ArcadeScene
     /// </summary>
     internal static void BoundsTriggers()
     {
-        GameObject bounds = global::Build.Object("Bounds");
-        BoxCollider2D inside = Object<InsideBoundsTrigger>("InsideBounds", bounds).gameObject.AddComponent<BoxCollider2D>();
+        GameObject bounds = Build.Object("Bounds");
+        BoxCollider2D inside = Build.Object<InsideBoundsTrigger>("InsideBounds", bounds).gameObject.AddComponent<BoxCollider2D>();
         inside.isTrigger = true;
         inside.size = new Vector2(25f, 14.5f);
         OutOfBoundTrigger(bounds, Border.North, new Vector2(0f, 12.25f), new Vector2(60f, 10f));
@@ -107,7 +106,7 @@ public static class ArcadeScene
 
     private static void OutOfBoundTrigger(GameObject parent, Border border, Vector2 position, Vector2 size)
     {
-        OutOfBoundTrigger trigger = Object<OutOfBoundTrigger>("OutOfBounds" + border, parent);
+        OutOfBoundTrigger trigger = Build.Object<OutOfBoundTrigger>("OutOfBounds" + border, parent);
         trigger.border = border;
         trigger.transform.position = position;
         BoxCollider2D c2d = trigger.gameObject.AddComponent<BoxCollider2D>();
@@ -121,26 +120,24 @@ public static class ArcadeScene
     /// </summary>
     internal static void SetSession(PlaySessionManager psm, CustomCursor cursor)
     {
-        GameObject points = global::Build.Object("PlayerSpawnPoints");
+        GameObject points = Build.Object("PlayerSpawnPoints");
         var spawnPoints = new List<Transform>();
         foreach (Vector2 position in new[] { new Vector2(-2f, 0f), new Vector2(2f, 0f), new Vector2(0f, 2f), new Vector2(0f, -2f) })
         {
-            GameObject point = global::Build.Object("SpawnPoint" + (spawnPoints.Count + 1), points);
+            GameObject point = Build.Object("SpawnPoint" + (spawnPoints.Count + 1), points);
             point.transform.position = position;
             spawnPoints.Add(point.transform);
         }
 
-        global::Build.Set(psm, "playerPrefab", Prefabs.Player);
-        global::Build.Set(psm, "playerSpawnPoints", spawnPoints.ToArray());
+        Build.Set(psm, "playerPrefab", Prefabs.Player);
+        Build.Set(psm, "playerSpawnPoints", spawnPoints.ToArray());
         psm.surfboardSpawnPrefab = Prefabs.SurfboardDrop;
         psm.customCursor = cursor;
     }
 
     internal static CustomCursor Cursor()
     {
-        CustomCursor cursor = Object<CustomCursor>("CustomCursor");
-        cursor.gameObject.AddComponent<SpriteRenderer>().sprite = global::Build.Sprite("cursor");
-        return cursor;
+        return Build.Object<CustomCursor>("CustomCursor");
     }
 
     /// <summary>
@@ -149,14 +146,14 @@ public static class ArcadeScene
     /// </summary>
     internal static EnemySpawner EnemySpawner(GameObject psmObject, CrowdRequestHUD crowdRequestHUD)
     {
-        GameObject spawnerObject = global::Build.Object("EnemySpawner", psmObject);
+        GameObject spawnerObject = Build.Object("EnemySpawner", psmObject);
         EnemySpawner spawner = spawnerObject.AddComponent<EnemySpawner>();
         spawner.surfboardSpawnPrefab = Prefabs.SurfboardDrop;
         spawner.albinoMonkeyPrefab = Prefabs.AlbinoMonkey;
         spawner.kamikazeMonkeyPrefab = Prefabs.KamikazeMonkey;
         spawner.waves = new EnemyWave[0];
 
-        CrowdRequestHandler handler = Object<CrowdRequestHandler>("CrowdRequestHandler", spawnerObject);
+        CrowdRequestHandler handler = Build.Object<CrowdRequestHandler>("CrowdRequestHandler", spawnerObject);
         handler.crowdRequestHUD = crowdRequestHUD;
         handler.chanceForAnyRequest = 0.5f;
         handler.crowdRequests = new[]
@@ -178,15 +175,15 @@ public static class ArcadeScene
 
     internal static void ItemSpawnManager(GameObject psmObject)
     {
-        ItemSpawnManager items = Object<ItemSpawnManager>("ItemSpawnManager", psmObject);
-        global::Build.Set(items, "berryPrefab", Prefabs.BerrySpawn);
-        global::Build.Set(items, "pineappleRoundPrefab", Prefabs.PineappleRoundSpawn);
-        global::Build.Set(items, "plumPrefab", Prefabs.PlumSpawn);
-        global::Build.Set(items, "berryDropPrefab", Prefabs.BerryDrop);
-        global::Build.Set(items, "pineappleRoundDropPrefab", Prefabs.PineappleRoundDrop);
-        global::Build.Set(items, "plumDropPrefab", Prefabs.PlumDrop);
-        global::Build.Set(items, "pineappleDropPrefab", Prefabs.PineappleDrop);
-        global::Build.Set(items, "surfboardDropPrefab", Prefabs.SurfboardDrop);
+        ItemSpawnManager items = Build.Object<ItemSpawnManager>("ItemSpawnManager", psmObject);
+        Build.Set(items, "berryPrefab", Prefabs.BerrySpawn);
+        Build.Set(items, "pineappleRoundPrefab", Prefabs.PineappleRoundSpawn);
+        Build.Set(items, "plumPrefab", Prefabs.PlumSpawn);
+        Build.Set(items, "berryDropPrefab", Prefabs.BerryDrop);
+        Build.Set(items, "pineappleRoundDropPrefab", Prefabs.PineappleRoundDrop);
+        Build.Set(items, "plumDropPrefab", Prefabs.PlumDrop);
+        Build.Set(items, "pineappleDropPrefab", Prefabs.PineappleDrop);
+        Build.Set(items, "surfboardDropPrefab", Prefabs.SurfboardDrop);
     }
 
     /// <summary>
@@ -195,7 +192,7 @@ public static class ArcadeScene
     /// </summary>
     internal static CrowdRequestHUD CrowdRequestHUD(GameObject parent)
     {
-        GameObject go = global::Build.Object("CrowdRequestHUD", parent);
+        GameObject go = Build.Object("CrowdRequestHUD", parent);
         Animator animator = go.AddComponent<Animator>();
         animator.AddState("crowdRequest-hidden", 0f);
         animator.AddState("crowdRequest-show", 0.5f, "crowdRequest-shown");
@@ -206,8 +203,8 @@ public static class ArcadeScene
         animator.AddTrigger("hide", "crowdRequest-hide");
         animator.AddTrigger("hideFast", "crowdRequest-hideFast");
         CrowdRequestHUD crowd = go.AddComponent<CrowdRequestHUD>();
-        global::Build.Set(crowd, "modIcon", global::Build.Image("ModIcon", go));
-        global::Build.Text("Bonus", go, "");
+        Build.Set(crowd, "modIcon", Build.Image("ModIcon", go));
+        Build.Text("Bonus", go, "");
         return crowd;
     }
 
@@ -228,11 +225,11 @@ public static class ArcadeScene
     /// </summary>
     internal static void Feedback(GameObject parent)
     {
-        FeedbackScript feedback = Object<FeedbackScript>("FeedbackScript", parent);
+        FeedbackScript feedback = Build.Object<FeedbackScript>("FeedbackScript", parent);
         feedback.slotContentPrefab = Prefabs.SlotContent;
         feedback.slotContainerPrefab = Prefabs.SlotContainer;
-        feedback.koFeedContainerParent = Rect("KOFeed", feedback.gameObject);
-        feedback.popupContainerParent = Rect("Popups", feedback.gameObject);
+        feedback.koFeedContainerParent = Build.Rect("KOFeed", feedback.gameObject);
+        feedback.popupContainerParent = Build.Rect("Popups", feedback.gameObject);
     }
 
     /// <summary>
@@ -241,9 +238,9 @@ public static class ArcadeScene
     /// </summary>
     internal static void RespawnCanvas()
     {
-        RespawnCanvas respawnCanvas = Object<RespawnCanvas>("RespawnCanvas");
+        RespawnCanvas respawnCanvas = Build.Object<RespawnCanvas>("RespawnCanvas");
         respawnCanvas.respawnHandlerPrefab = Prefabs.RespawnHandler;
-        respawnCanvas.handlerContainer = global::Build.Object("Handlers", respawnCanvas.gameObject).transform;
+        respawnCanvas.handlerContainer = Build.Object("Handlers", respawnCanvas.gameObject).transform;
     }
 
     /// <summary>
@@ -252,7 +249,7 @@ public static class ArcadeScene
     /// </summary>
     internal static void OutOfBoundsCanvas()
     {
-        OutOfBoundsCanvas canvas = Object<OutOfBoundsCanvas>("OutOfBoundsCanvas");
+        OutOfBoundsCanvas canvas = Build.Object<OutOfBoundsCanvas>("OutOfBoundsCanvas");
         canvas.displayNorthHolder = DisplayHolder(canvas.gameObject, Border.North);
         canvas.displayEastHolder = DisplayHolder(canvas.gameObject, Border.East);
         canvas.displaySouthHolder = DisplayHolder(canvas.gameObject, Border.South);
@@ -261,13 +258,13 @@ public static class ArcadeScene
 
     private static Transform DisplayHolder(GameObject canvas, Border border)
     {
-        GameObject holder = global::Build.Object(border + "Displays", canvas);
+        GameObject holder = Build.Object(border + "Displays", canvas);
         for (int i = 1; i <= 4; i++)
         {
-            OutOfBoundsDisplay display = Object<OutOfBoundsDisplay>(border + "Display" + i, holder, false);
+            OutOfBoundsDisplay display = Build.Object<OutOfBoundsDisplay>(border + "Display" + i, holder, false);
             display.border = border;
-            display.playerSpriteIcon = global::Build.Image("PlayerSprite", display.gameObject);
-            display.hatSpriteIcon = global::Build.Image("HatSprite", display.gameObject);
+            display.playerSpriteIcon = Build.Image("PlayerSprite", display.gameObject);
+            display.hatSpriteIcon = Build.Image("HatSprite", display.gameObject);
         }
         return holder.transform;
     }
@@ -278,10 +275,10 @@ public static class ArcadeScene
     /// </summary>
     internal static void PauseScreen()
     {
-        PauseScreen pause = Object<PauseScreen>("PauseScreen");
-        global::Build.Text("Title", pause.gameObject, "Paused");
-        global::Build.Button("Resume", pause.gameObject, () => PlaySessionManager.instance.ToggleGamePaused());
-        global::Build.Button("Quit", pause.gameObject, () => PlaySessionManager.instance.OnGameQuit());
+        PauseScreen pause = Build.Object<PauseScreen>("PauseScreen");
+        Build.Text("Title", pause.gameObject, "Paused");
+        Build.Button("Resume", pause.gameObject, () => PlaySessionManager.instance.ToggleGamePaused());
+        Build.Button("Quit", pause.gameObject, () => PlaySessionManager.instance.OnGameQuit());
     }
 
     /// <summary>
@@ -291,17 +288,17 @@ public static class ArcadeScene
     /// </summary>
     internal static VictoryCanvas VictoryCanvas(IntermissionReadyCanvas intermissionReadyCanvas = null)
     {
-        VictoryCanvas victory = Object<VictoryCanvas>("VictoryCanvas");
-        victory.winnerSpriteIcon = global::Build.Image("WinnerSprite", victory.gameObject);
-        victory.winnerHatSpriteIcon = global::Build.Image("WinnerHat", victory.gameObject);
-        victory.winnerNameLabel = global::Build.Text("WinnerName", victory.gameObject, "");
+        VictoryCanvas victory = Build.Object<VictoryCanvas>("VictoryCanvas");
+        victory.winnerSpriteIcon = Build.Image("WinnerSprite", victory.gameObject);
+        victory.winnerHatSpriteIcon = Build.Image("WinnerHat", victory.gameObject);
+        victory.winnerNameLabel = Build.Text("WinnerName", victory.gameObject, "");
         victory.intermissionReadyCanvas = intermissionReadyCanvas ?? IntermissionReadyCanvas(victory.gameObject);
         return victory;
     }
 
     internal static IntermissionReadyCanvas IntermissionReadyCanvas(GameObject parent)
     {
-        IntermissionReadyCanvas canvas = Object<IntermissionReadyCanvas>("IntermissionReadyCanvas", parent);
+        IntermissionReadyCanvas canvas = Build.Object<IntermissionReadyCanvas>("IntermissionReadyCanvas", parent);
         canvas.readyHandlerPrefab = Prefabs.ReadyHandler;
         return canvas;
     }
@@ -316,18 +313,18 @@ public static class ArcadeScene
     /// </summary>
     private static SummaryCanvas SummaryCanvas(out RandomTipGenerator tips)
     {
-        SummaryCanvas summary = Object<SummaryCanvas>("SummaryCanvas");
+        SummaryCanvas summary = Build.Object<SummaryCanvas>("SummaryCanvas");
         GameObject go = summary.gameObject;
-        summary.totalScoreLabel = global::Build.Text("TotalScore", go, "0");
-        summary.waveLabel = global::Build.Text("Wave", go, "");
-        summary.timeLabel = global::Build.Text("Time", go, "");
-        summary.modPointsContainer = Rect("ModPoints", go);
+        summary.totalScoreLabel = Build.Text("TotalScore", go, "0");
+        summary.waveLabel = Build.Text("Wave", go, "");
+        summary.timeLabel = Build.Text("Time", go, "");
+        summary.modPointsContainer = Build.Rect("ModPoints", go);
         summary.modPointsItemPrefab = Prefabs.ModPointsItem;
         summary.performanceIndicator = PerformanceIndicator(go);
         summary.intermissionReadyCanvas = IntermissionReadyCanvas(go);
 
-        tips = Object<RandomTipGenerator>("RandomTipGenerator", go);
-        tips.tipLabel = global::Build.Text("Tip", tips.gameObject, "");
+        tips = Build.Object<RandomTipGenerator>("RandomTipGenerator", go);
+        tips.tipLabel = Build.Text("Tip", tips.gameObject, "");
         tips.tips = new[]
         {
             "Tip: Knock monkeys off the edge of the arena to score.",
@@ -342,18 +339,18 @@ public static class ArcadeScene
 
     private static PerformanceIndicator PerformanceIndicator(GameObject parent)
     {
-        GameObject go = global::Build.Object("PerformanceIndicator", parent);
+        GameObject go = Build.Object("PerformanceIndicator", parent);
         Animator animator = go.AddComponent<Animator>();
         animator.AddState("ratingIndicator-hidden", 0f);
         animator.AddState("ratingIndicator-popup", 0.5f, "ratingIndicator-stay");
         animator.AddState("ratingIndicator-stay", 0f);
         PerformanceIndicator indicator = go.AddComponent<PerformanceIndicator>();
-        indicator.ratingLabel = global::Build.Text("Rating", go, "");
-        indicator.koCountLabel = global::Build.Text("KOCount", go, "");
-        indicator.avgPtsLabel = global::Build.Text("AveragePoints", go, "");
-        indicator.berryLabel = global::Build.Text("Berries", go, "");
-        indicator.cheatCodeObject = Rect("CheatCode", go, false);
-        indicator.cheatCodeLabel = global::Build.Text("CheatCodeLabel", indicator.cheatCodeObject.gameObject, "");
+        indicator.ratingLabel = Build.Text("Rating", go, "");
+        indicator.koCountLabel = Build.Text("KOCount", go, "");
+        indicator.avgPtsLabel = Build.Text("AveragePoints", go, "");
+        indicator.berryLabel = Build.Text("Berries", go, "");
+        indicator.cheatCodeObject = Build.Rect("CheatCode", go, false);
+        indicator.cheatCodeLabel = Build.Text("CheatCodeLabel", indicator.cheatCodeObject.gameObject, "");
         indicator.gColor = new Color(1f, 0.4f, 1f, 1f);
         indicator.sColor = new Color(1f, 0.85f, 0.2f, 1f);
         indicator.aColor = new Color(0.4f, 1f, 0.4f, 1f);
@@ -371,16 +368,14 @@ public static class ArcadeScene
     /// </summary>
     private static PostGameHighscoreCanvas PostGameHighscoreCanvas()
     {
-        GameObject go = global::Build.Object("PostGameHighscoreCanvas");
+        GameObject go = Build.Object("PostGameHighscoreCanvas");
         PostGameHighscoreCanvas canvas = go.AddComponent<PostGameHighscoreCanvas>();
-        canvas.canvasTitleLabel = global::Build.Text("Title", go, "");
-        canvas.spinningWheelThingy = global::Build.Image("SpinningWheel", go);
+        canvas.canvasTitleLabel = Build.Text("Title", go, "");
+        canvas.spinningWheelThingy = Build.Image("SpinningWheel", go);
         canvas.globalColour = new Color(1f, 0.85f, 0.2f, 1f);
         canvas.localColour = Color.white;
-        GameObject scroll = global::Build.Object("ScrollView", go);
-        scroll.AddComponent<RectTransform>();
-        canvas.scrollRect = scroll.AddComponent<ScrollRect>();
-        canvas.contentPanel = Rect("Content", scroll);
+        canvas.scrollRect = Build.Object<ScrollRect>("ScrollView", go);
+        canvas.contentPanel = Build.Rect("Content", canvas.scrollRect.gameObject);
         foreach (bool isGlobal in new[] { false, true })
         {
             for (int players = 1; players <= 4; players++)
@@ -396,13 +391,12 @@ public static class ArcadeScene
     /// </summary>
     private static void LeaderboardView(GameObject parent, bool isGlobal, int players)
     {
-        GameObject go = global::Build.Object((isGlobal ? "Global" : "Local") + players + "P", parent);
-        go.AddComponent<RectTransform>();
+        GameObject go = Build.Object((isGlobal ? "Global" : "Local") + players + "P", parent);
         DynamicLeaderboardView view = go.AddComponent<DynamicLeaderboardView>();
         view.isGlobal = isGlobal;
         view.amtOfPlayers = players;
-        RectTransform containers = Rect("Containers", go);
-        view.entryItemParent = Rect("Items", go);
+        RectTransform containers = Build.Rect("Containers", go);
+        view.entryItemParent = Build.Rect("Items", go);
         for (int i = 1; i <= 10; i++)
             EntryItem(view.entryItemParent.gameObject, containers.gameObject, "Entry" + i, true);
         view.climbingItem = EntryItem(view.entryItemParent.gameObject, containers.gameObject, "ClimbingEntry", false);
@@ -410,22 +404,21 @@ public static class ArcadeScene
 
     private static DynamicHighscoreEntryItem EntryItem(GameObject parent, GameObject containers, string name, bool active)
     {
-        RectTransform container = Rect(name + "Container", containers, active);
+        RectTransform container = Build.Rect(name + "Container", containers, active);
         container.gameObject.tag = "HighscoreEntryContainer";
 
-        GameObject go = global::Build.Object(name, parent, active);
-        go.AddComponent<RectTransform>();
+        GameObject go = Build.Object(name, parent, active);
         Animator animator = go.AddComponent<Animator>();
         animator.AddState("entryItem-idle", 0f);
         animator.AddState("entryItem-remove", 0.5f, null, (0.5f, "Anim_Destroy"));
         DynamicHighscoreEntryItem item = go.AddComponent<DynamicHighscoreEntryItem>();
         item.linkedContainer = container;
-        item.placeholderSprite = global::Build.Sprite("placeholder");
-        item.rankLabel = global::Build.Text("Rank", go, "");
-        item.monkeySpriteImage = global::Build.Image("Monkey", go);
-        item.hatSpriteImage = global::Build.Image("Hat", go);
-        item.nameLabel = global::Build.Text("Name", go, "");
-        item.scoreLabel = global::Build.Text("Score", go, "");
+        item.placeholderSprite = Build.Sprite("placeholder");
+        item.rankLabel = Build.Text("Rank", go, "");
+        item.monkeySpriteImage = Build.Image("Monkey", go);
+        item.hatSpriteImage = Build.Image("Hat", go);
+        item.nameLabel = Build.Text("Name", go, "");
+        item.scoreLabel = Build.Text("Score", go, "");
         item.highlightEntryNameColour = new Color(1f, 0.85f, 0.2f, 1f);
         item.cheatEntryNameColour = new Color(1f, 0.3f, 0.3f, 1f);
         // A serialized field of a [Serializable] class is never null in Unity: an empty entry.
@@ -441,7 +434,7 @@ public static class ArcadeScene
     /// Sixteen waves. Init starts the first (wave "0", a warm-up with no label); each later one is
     /// "Wave 1" to "Wave 15", and wave 15, the King Gorilla's, is the final wave (the run's full
     /// completion). The first is marked startHere. Each wave's spawn budget holds its dearest
-    /// delay-spawned enemy. The GorillaGunner is left out: the stand-in Animator has a single layer,
+    /// delay-spawned enemy. The GorillaGunner is left out (and has no prefab): the stand-in Animator has a single layer,
     /// so the gunner's cannon states (played from Update, also in mid-jump) replace its jump state
     /// and it never lands.
     /// </summary>
@@ -484,20 +477,6 @@ public static class ArcadeScene
     private static EnemySpawn S(Enemy prefab, SpawnBehaviour behaviour = SpawnBehaviour.AfterFullDelay, SpawnPos pos = SpawnPos.Random)
     {
         return new EnemySpawn { enemyPrefab = prefab, spawnBehaviour = behaviour, spawnPos = pos };
-    }
-
-    #endregion
-
-    #region Helpers
-
-    internal static T Object<T>(string name, GameObject parent = null, bool active = true) where T : Component
-    {
-        return global::Build.Object<T>(name, parent, active);
-    }
-
-    internal static RectTransform Rect(string name, GameObject parent, bool active = true)
-    {
-        return global::Build.Object(name, parent, active).AddComponent<RectTransform>();
     }
 
     #endregion

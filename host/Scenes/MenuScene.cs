@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ProtectedSaveFiles;
 using TMPro;
@@ -54,7 +55,7 @@ public static class MenuScene
 
     private const string CensorListCSV = "\"DAMN\",\n\"CRAP\",\n\"POOP\",\n\"BUTT\"";
 
-    public static void Build()
+    public static void Create()
     {
         if (!GameManager.instance)
             BuildPersistent();
@@ -67,7 +68,7 @@ public static class MenuScene
 
     private static void BuildPersistent()
     {
-        var gmObject = global::Build.Object("GameManager");
+        var gmObject = Build.Object("GameManager");
         var gm = gmObject.AddComponent<GameManager>();
         gm.buildVersion = BuildVersion;
         gm.buildType = BuildType.Full;
@@ -75,49 +76,47 @@ public static class MenuScene
         if (Game.Server != null)
             gm.buildVersionURL = Game.Server + "/build-no.txt";
 
-        var musicObject = global::Build.Object("MusicPlayer", gmObject);
+        var musicObject = Build.Object("MusicPlayer", gmObject);
         // The intro plays first; MusicPlayer loops its loopable (custom.ogg if found) once it ends.
         var musicSource = musicObject.AddComponent<AudioSource>();
-        musicSource.clip = global::Build.Clip("music-intro");
+        musicSource.clip = Build.Clip("music-intro");
         musicSource.clip.length = 2f;
         musicSource.playOnAwake = true;
         var musicPlayer = musicObject.AddComponent<MusicPlayer>();
-        musicPlayer.loopable = global::Build.Clip("music-loop");
-        musicPlayer.rhythmSfxPlayer = global::Build.Sfx("RhythmSfx", musicObject);
-        musicPlayer.coinSounds = Enumerable.Range(1, 4).Select(i => global::Build.Clip("coin-" + i)).ToArray();
+        musicPlayer.loopable = Build.Clip("music-loop");
+        musicPlayer.rhythmSfxPlayer = Build.Sfx("RhythmSfx", musicObject);
+        musicPlayer.coinSounds = Enumerable.Range(1, 4).Select(i => Build.Clip("coin-" + i)).ToArray();
         musicPlayer.timingReactionWindowRatio = 0.15f;
         musicPlayer.bpm = 182;
 
-        global::Build.Object<GlobalSettingsManager>("GlobalSettingsManager", gmObject);
+        Build.Object<GlobalSettingsManager>("GlobalSettingsManager", gmObject);
 
-        var sfxObject = global::Build.Object("GlobalSfxPlayer", gmObject);
-        sfxObject.AddComponent<AudioSource>();
-        var sfxPlayer = sfxObject.AddComponent<GlobalSfxPlayer>();
+        var sfxPlayer = Build.Sfx<GlobalSfxPlayer>("GlobalSfxPlayer", gmObject);
         sfxPlayer.mixer = new AudioMixer();
         sfxPlayer.sounds = Enum.GetValues(typeof(GlobalSfxPlayer.SFX)).Cast<GlobalSfxPlayer.SFX>()
-            .Select(sfx => new SoundEffect { sfxEnum = sfx, clips = new[] { global::Build.Clip(sfx.ToString()) } }).ToArray();
+            .Select(sfx => new SoundEffect { sfxEnum = sfx, clips = new[] { Build.Clip(sfx.ToString()) } }).ToArray();
 
-        global::Build.Object<LocalHighscoreManager>("LocalHighscoreManager", gmObject).maxEntriesPerBoard = 10;
+        Build.Object<LocalHighscoreManager>("LocalHighscoreManager", gmObject).maxEntriesPerBoard = 10;
         UnityEngine.Object.DontDestroyOnLoad(gmObject);
 
-        var ghm = global::Build.Object("GlobalHighscoreManager").AddComponent<GlobalHighscoreManager>();
+        var ghm = Build.Object("GlobalHighscoreManager").AddComponent<GlobalHighscoreManager>();
         ghm.maxEntriesPerBoard = 10;
         if (Game.Server != null)
             ghm.webURL = Game.Server + "/";
         UnityEngine.Object.DontDestroyOnLoad(ghm.gameObject);
 
-        var pcmObject = global::Build.Object("PlayerConfigManager");
+        var pcmObject = Build.Object("PlayerConfigManager");
         BuildPlayerInputManager(pcmObject);
         var pcm = pcmObject.AddComponent<PlayerConfigManager>();
         pcm.sprites = Enumerable.Range(0, MonkeyCount).Select(MonkeySprite).ToArray();
         pcm.hatSprites = Enumerable.Range(0, HatCount).Select(HatSprite).ToArray();
-        pcm.unknownHatSprite = global::Build.Sprite("hat-unknown");
+        pcm.unknownHatSprite = Build.Sprite("hat-unknown");
         UnityEngine.Object.DontDestroyOnLoad(pcmObject);
 
-        var msm = global::Build.Object("MySceneManager").AddComponent<MySceneManager>();
+        var msm = Build.Object("MySceneManager").AddComponent<MySceneManager>();
         UnityEngine.Object.DontDestroyOnLoad(msm.gameObject);
 
-        var library = global::Build.Object("ScoreModLibrary").AddComponent<ScoreModLibrary>();
+        var library = Build.Object("ScoreModLibrary").AddComponent<ScoreModLibrary>();
         UnityEngine.Object.DontDestroyOnLoad(library.gameObject);
     }
 
@@ -138,13 +137,13 @@ public static class MenuScene
         return new PlayerSprite
         {
             UID = uid,
-            spriteNeutral = global::Build.Sprite(name + "-neutral"),
-            spriteSmiling = global::Build.Sprite(name + "-smiling"),
-            spriteGrinning = global::Build.Sprite(name + "-grinning"),
-            spriteShocked = global::Build.Sprite(name + "-shocked"),
-            spriteWhenKOd = global::Build.Sprite(name + "-kod"),
-            spriteScreech = global::Build.Sprite(name + "-screech"),
-            spriteSurprised = global::Build.Sprite(name + "-surprised"),
+            spriteNeutral = Build.Sprite(name + "-neutral"),
+            spriteSmiling = Build.Sprite(name + "-smiling"),
+            spriteGrinning = Build.Sprite(name + "-grinning"),
+            spriteShocked = Build.Sprite(name + "-shocked"),
+            spriteWhenKOd = Build.Sprite(name + "-kod"),
+            spriteScreech = Build.Sprite(name + "-screech"),
+            spriteSurprised = Build.Sprite(name + "-surprised"),
         };
     }
 
@@ -154,7 +153,7 @@ public static class MenuScene
         return new HatSprite
         {
             UID = uid,
-            sprite = global::Build.Sprite("hat-" + uid),
+            sprite = Build.Sprite("hat-" + uid),
             unlockedByDefault = !isAchievement,
             unlockText = isAchievement ? "Achievement " + uid : "",
             progressPointsRequired = ProgressHats.Contains(uid) ? 10 : 0,
@@ -166,17 +165,17 @@ public static class MenuScene
 
     private static void BuildMenu()
     {
-        var eventSystem = global::Build.Object("EventSystem").AddComponent<EventSystem>();
+        var eventSystem = Build.Object("EventSystem").AddComponent<EventSystem>();
 
         BuildClouds();
 
-        var profileManager = global::Build.Object("ProfileManager").AddComponent<ProfileManager>();
+        var profileManager = Build.Object("ProfileManager").AddComponent<ProfileManager>();
         profileManager.defaultProfiles = new PlayerProfileDataBundle.PlayerProfile[0];
         profileManager.censorListCSV = CensorListCSV;
         profileManager.cheatCodes = CheatCodes;
 
-        var canvas = global::Build.Object("Canvas");
-        global::Build.Text("BuildID", canvas, "").gameObject.AddComponent<BuildIDLabel>();
+        var canvas = Build.Object("Canvas");
+        Build.Text("BuildID", canvas, "").gameObject.AddComponent<BuildIDLabel>();
 
         var ui = canvas.AddComponent<MainUIController>();
         ui.eventSystem = eventSystem;
@@ -203,9 +202,9 @@ public static class MenuScene
         cloudPrefab.AddComponent<SpriteRenderer>();
         var cloud = cloudPrefab.AddComponent<Cloud>();
 
-        var generator = global::Build.Object("Clouds").AddComponent<CloudGenerator>();
+        var generator = Build.Object("Clouds").AddComponent<CloudGenerator>();
         generator.cloudPrefab = cloud;
-        generator.sprites = Enumerable.Range(1, 3).Select(i => global::Build.Sprite("cloud-" + i)).ToArray();
+        generator.sprites = Enumerable.Range(1, 3).Select(i => Build.Sprite("cloud-" + i)).ToArray();
         generator.minSpawnDelay = 1f;
         generator.maxSpawnDelay = 3f;
     }
@@ -216,7 +215,7 @@ public static class MenuScene
     /// </summary>
     private static T Panel<T>(GameObject canvas, int index, int indexOnBack) where T : MenuOverlay
     {
-        var go = global::Build.Object("Panel " + index + " (" + PanelNames[index] + ")", canvas, false);
+        var go = Build.Object("Panel " + index + " (" + PanelNames[index] + ")", canvas, false);
         var animator = go.AddComponent<Animator>();
         animator.AddState("overlay-appear", 0.1f);
         animator.AddState("overlay-appear-backwards", 0.1f);
@@ -233,12 +232,12 @@ public static class MenuScene
     {
         var panel = Panel<MenuOverlay>(canvas, Main, -1);
         var go = panel.gameObject;
-        global::Build.MenuButton("PLAY", go, () => ui.GoForwardToPanel(Play));
-        global::Build.MenuButton("HIGHSCORES", go, () => ui.GoForwardToPanel(Highscores));
-        global::Build.MenuButton("SETTINGS", go, () => ui.GoForwardToPanel(Settings));
-        global::Build.MenuButton("HOW TO PLAY", go, () => ui.GoForwardToPanel(HowToPlay));
-        global::Build.MenuButton("QUIT", go, ui.QuitGame);
-        ui.updateAvailableLabel = global::Build.Text("UpdateAvailable", go, "Update available!", false);
+        Build.MenuButton("PLAY", go, () => ui.GoForwardToPanel(Play));
+        Build.MenuButton("HIGHSCORES", go, () => ui.GoForwardToPanel(Highscores));
+        Build.MenuButton("SETTINGS", go, () => ui.GoForwardToPanel(Settings));
+        Build.MenuButton("HOW TO PLAY", go, () => ui.GoForwardToPanel(HowToPlay));
+        Build.MenuButton("QUIT", go, ui.QuitGame);
+        ui.updateAvailableLabel = Build.Text("UpdateAvailable", go, "Update available!", false);
         return panel;
     }
 
@@ -246,21 +245,21 @@ public static class MenuScene
     {
         var panel = Panel<PlayMenuOverlay>(canvas, Play, Main);
         var go = panel.gameObject;
-        global::Build.MenuButton("HOW TO PLAY", go, () => ui.GoForwardToPanel(HowToPlay));
-        var normal = global::Build.MenuButton<GameModeButton>("NORMAL", go, () =>
+        Build.MenuButton("HOW TO PLAY", go, () => ui.GoForwardToPanel(HowToPlay));
+        var normal = Build.MenuButton<GameModeButton>("NORMAL", go, () =>
         {
             ui.SetGameModeToArcade();
             ui.GoForwardToPanel(Lobby);
         });
-        var versus = global::Build.MenuButton<GameModeButton>("VERSUS", go, () =>
+        var versus = Build.MenuButton<GameModeButton>("VERSUS", go, () =>
         {
             ui.SetGameModeToVersus();
             ui.GoForwardToPanel(Lobby);
         });
-        global::Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Main));
+        Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Main));
 
-        var normalInfo = Rect(global::Build.Text("NormalInfo", go, "Team up with up to 4 players against waves of enemies.", false).gameObject);
-        var versusInfo = Rect(global::Build.Text("VersusInfo", go, "2 to 4 players knock each other out of the arena.", false).gameObject);
+        var normalInfo = Build.Text("NormalInfo", go, "Team up with up to 4 players against waves of enemies.", false).gameObject.AddComponent<RectTransform>();
+        var versusInfo = Build.Text("VersusInfo", go, "2 to 4 players knock each other out of the arena.", false).gameObject.AddComponent<RectTransform>();
         normal.txToShow = normalInfo;
         normal.txToHide = new[] { versusInfo };
         versus.txToShow = versusInfo;
@@ -275,14 +274,14 @@ public static class MenuScene
     {
         var panel = Panel<LobbyOverlay>(canvas, Lobby, Play);
         var go = panel.gameObject;
-        ui.gameModeLabel = global::Build.Text("GameMode", go, "NORMAL");
+        ui.gameModeLabel = Build.Text("GameMode", go, "NORMAL");
 
-        var assigner = global::Build.Object<PlayerConfigWindowAssigner>("PlayerConfigWindows", go);
+        var assigner = Build.Object<PlayerConfigWindowAssigner>("PlayerConfigWindows", go);
         for (int i = 0; i < 4; i++)
             BuildConfigWindow(assigner.gameObject, i);
 
-        var countdownObject = global::Build.Object("LobbyCountdown", go);
-        var countdownLabel = global::Build.Text("Count", countdownObject, "3", false);
+        var countdownObject = Build.Object("LobbyCountdown", go);
+        var countdownLabel = Build.Text("Count", countdownObject, "3", false);
         var visibility = countdownObject.AddComponent<AnimatedVisibility>();
         visibility.target = countdownLabel.gameObject;
         var animator = countdownObject.AddComponent<Animator>();
@@ -291,8 +290,8 @@ public static class MenuScene
             (0f, "Anim_Show"), (1f, "Anim_OnSecondPassed"), (2f, "Anim_OnSecondPassed"), (3f, "Anim_OnSecondPassed"));
         countdownObject.AddComponent<LobbyCountdown>().countdownLabel = countdownLabel;
 
-        var howToPlay = global::Build.Object<HowToPlayAutoScroller>("HowToPlay", go);
-        howToPlay.pages = HowToPlayPages.Select((text, i) => global::Build.Text("Page " + (i + 1), howToPlay.gameObject, text, i == 0).gameObject).ToArray();
+        var howToPlay = Build.Object<HowToPlayAutoScroller>("HowToPlay", go);
+        howToPlay.pages = HowToPlayPages.Select((text, i) => Build.Text("Page " + (i + 1), howToPlay.gameObject, text, i == 0).gameObject).ToArray();
         return panel;
     }
 
@@ -316,33 +315,30 @@ public static class MenuScene
 
     private static void BuildConfigWindow(GameObject parent, int index)
     {
-        var go = global::Build.Object("Player " + (index + 1), parent);
+        var go = Build.Object("Player " + (index + 1), parent);
         var window = go.AddComponent<PlayerConfigWindow>();
         window.configIndex = index;
-        global::Build.Text("Header", go, "P" + (index + 1));
+        Build.Text("Header", go, "P" + (index + 1));
 
-        var preview = global::Build.Object("Appearance", go);
+        var preview = Build.Object("Appearance", go);
         var previewAnimator = preview.AddComponent<Animator>();
         previewAnimator.AddState("idle", 0f);
         previewAnimator.AddState("jiggle", 0.3f, "idle");
         previewAnimator.AddTrigger("jiggle", "jiggle");
-        window.playerAppearanceBackground = global::Build.Image("Background", preview, false);
-        window.playerIcon = global::Build.Image("Monkey", preview, false);
-        window.hatIcon = global::Build.Image("Hat", preview, false);
-        window.drumAudioSource = global::Build.Sfx("Drum", go);
-        var monkeySfx = global::Build.Object("MonkeySfx", go);
-        monkeySfx.AddComponent<AudioSource>();
-        window.monkeySfxPlayer = monkeySfx.AddComponent<MonkeySfxPlayer>();
-        global::Build.Set(window.monkeySfxPlayer, "screeches", Enumerable.Range(1, 4).Select(i => global::Build.Clip("screech-" + i)).ToArray());
+        window.playerAppearanceBackground = Build.Image("Background", preview, false);
+        window.playerIcon = Build.Image("Monkey", preview, false);
+        window.hatIcon = Build.Image("Hat", preview, false);
+        window.drumAudioSource = Build.Sfx("Drum", go);
+        window.monkeySfxPlayer = Prefabs.MonkeySfx(go);
 
-        var bannerObject = global::Build.Object("ProfileBanner", go);
+        var bannerObject = Build.Object("ProfileBanner", go);
         var banner = bannerObject.AddComponent<PlayerProfileSelectionBanner>();
-        banner.lbImage = global::Build.Image("LB", bannerObject);
-        banner.leftArrowButton = global::Build.Button("<", bannerObject, window.ToPreviousProfile);
-        banner.profileNameLabel = global::Build.Text("ProfileName", bannerObject, "...");
+        banner.lbImage = Build.Image("LB", bannerObject);
+        banner.leftArrowButton = Build.Button("<", bannerObject, window.ToPreviousProfile);
+        banner.profileNameLabel = Build.Text("ProfileName", bannerObject, "...");
         banner.nameEditor = BuildNameEditor(bannerObject);
-        banner.rightArrowButton = global::Build.Button(">", bannerObject, window.ToNextProfile);
-        banner.rbImage = global::Build.Image("RB", bannerObject);
+        banner.rightArrowButton = Build.Button(">", bannerObject, window.ToNextProfile);
+        banner.rbImage = Build.Image("RB", bannerObject);
         banner.leftArrowButton.interactable = false;
         banner.rightArrowButton.interactable = false;
         banner.enabledColour = Color.white;
@@ -351,9 +347,9 @@ public static class MenuScene
         banner.cheatNameColour = Color.white;
         banner.newProfileColour = Color.white;
 
-        var prompts = global::Build.Object("Prompts", go);
+        var prompts = Build.Object("Prompts", go);
         for (int i = 0; i < PromptLabels.Length; i += 2)
-            global::Build.Set(window, PromptLabels[i], Prompt(PromptLabels[i + 1], prompts));
+            Build.Set(window, PromptLabels[i], Build.Prompt(PromptLabels[i + 1], prompts));
     }
 
     public const int NameLength = 6;
@@ -363,27 +359,12 @@ public static class MenuScene
     /// </summary>
     private static ProfileNameEditor BuildNameEditor(GameObject banner)
     {
-        var go = global::Build.Object("NameEditor", banner);
+        var go = Build.Object("NameEditor", banner);
         var editor = go.AddComponent<ProfileNameEditor>();
-        editor.letterLabels = Enumerable.Range(1, NameLength).Select(i => global::Build.Text("Letter " + i, go, "_")).ToArray();
+        editor.letterLabels = Enumerable.Range(1, NameLength).Select(i => Build.Text("Letter " + i, go, "_")).ToArray();
         editor.selectedLetterColour = Color.white;
         editor.defaultLetterColour = Color.white;
         return editor;
-    }
-
-    /// <summary>
-    /// An input prompt: icon image and label text as children (InputPrompt finds both in Awake).
-    /// </summary>
-    public static InputPrompt Prompt(string label, GameObject parent)
-    {
-        var go = global::Build.Object(label, parent);
-        var prompt = go.AddComponent<InputPrompt>();
-        prompt.pcIcon = global::Build.Sprite("icon-pc");
-        prompt.xbIcon = global::Build.Sprite("icon-xbox");
-        prompt.psIcon = global::Build.Sprite("icon-ps");
-        global::Build.Image("Icon", go);
-        global::Build.Text("Label", go, label);
-        return prompt;
     }
 
     private static readonly string[] HowToPlayPages =
@@ -407,51 +388,50 @@ public static class MenuScene
         var panel = Panel<HighscoreOverlay>(canvas, Highscores, Main);
         var go = panel.gameObject;
 
-        var tabber = global::Build.Object<WindowTabber>("Tabs", go);
+        var tabber = Build.Object<WindowTabber>("Tabs", go);
         tabber.tabLabels = BoardNames.Select((name, i) =>
-            global::Build.Button(name, tabber.gameObject, () => tabber.SelectTab(i)).GetComponentsInChildren<TMP_Text>(true)[0]).ToArray();
+            Build.Button(name, tabber.gameObject, () => tabber.SelectTab(i)).GetComponentsInChildren<TMP_Text>(true)[0]).ToArray();
         tabber.selectedTabColour = Color.white;
         tabber.defaultTabColour = Color.clear;
 
         // The window is what gets selected, so moves reach the controller (tabs, back button) and
         // cancel reaches MenuBackHandler.
-        var windowObject = global::Build.Object("Window", go);
+        var windowObject = Build.Object("Window", go);
         panel.firstSelectedItem = windowObject.AddComponent<Selectable>();
         var controller = windowObject.AddComponent<HighscoreOverlayController>();
         controller.windowTabber = tabber;
         windowObject.AddComponent<MenuBackHandler>();
         var scrollRect = windowObject.AddComponent<ScrollRect>();
-        var content = global::Build.Object("Content", windowObject);
-        var contentRect = Rect(content);
-        scrollRect.content = contentRect;
+        var content = Build.Rect("Content", windowObject);
+        scrollRect.content = content;
         controller.scrollRect = scrollRect;
-        controller.contentPanel = contentRect;
+        controller.contentPanel = content;
 
         for (int board = 0; board < 8; board++)
         {
-            var view = global::Build.Object<LeaderboardView>(BoardNames[board], content);
+            var view = Build.Object<LeaderboardView>(BoardNames[board], content.gameObject);
             view.amtOfPlayers = board % 4 + 1;
             view.isGlobal = board >= 4;
-            global::Build.Text("Title", view.gameObject, BoardNames[board]);
+            Build.Text("Title", view.gameObject, BoardNames[board]);
             for (int rank = 1; rank <= 10; rank++)
                 BuildEntryItem(view.gameObject, rank);
         }
 
-        controller.backButton = global::Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Main)).GetComponent<Button>();
-        controller.promptInput_Back = Prompt("BACK", go);
+        controller.backButton = Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Main)).GetComponent<Button>();
+        controller.promptInput_Back = Build.Prompt("BACK", go);
         return panel;
     }
 
     private static void BuildEntryItem(GameObject view, int rank)
     {
-        var go = global::Build.Object("Entry " + rank, view);
+        var go = Build.Object("Entry " + rank, view);
         var item = go.AddComponent<HighscoreEntryItem>();
-        item.placeholderSprite = global::Build.Sprite("placeholder");
-        item.rankLabel = global::Build.Text("Rank", go, "#" + rank);
-        item.monkeySpriteImage = global::Build.Image("Monkey", go);
-        item.hatSpriteImage = global::Build.Image("Hat", go);
-        item.nameLabel = global::Build.Text("Names", go, "---");
-        item.scoreLabel = global::Build.Text("Score", go, "");
+        item.placeholderSprite = Build.Sprite("placeholder");
+        item.rankLabel = Build.Text("Rank", go, "#" + rank);
+        item.monkeySpriteImage = Build.Image("Monkey", go);
+        item.hatSpriteImage = Build.Image("Hat", go);
+        item.nameLabel = Build.Text("Names", go, "---");
+        item.scoreLabel = Build.Text("Score", go, "");
     }
 
     // ---------------------------------------------------------------------------------------------
@@ -461,87 +441,81 @@ public static class MenuScene
     {
         var panel = Panel<MenuOverlay>(canvas, Settings, Main);
         var go = panel.gameObject;
-        Toggle(go, "SCREENSHAKE", "enableScreenshake", 1, (g, on) => g.SetEnableScreenshake(on));
-        Choice(go, "SCREENSHAKE INTENSITY", "screenshakeIntensity", 1, 3, (g, level) => g.SetScreenshakeIntensity(level));
-        Toggle(go, "PLAYER NAMES", "showPlayerNames", 1, (g, on) => g.SetShowPlayerNames(on));
-        Toggle(go, "AIM INDICATORS", "showAimIndicators", 1, (g, on) => g.SetShowAimIndicators(on));
-        Toggle(go, "INVERSE AIM", "inverseAimDir", 0, (g, on) => g.SetInverseAimDir(on));
-        Toggle(go, "CAMERA FOLLOWS P1", "cameraFollowsP1", 0, (g, on) => g.SetCameraFollowsP1(on));
-        Toggle(go, "SPEEDRUN TIMER", "enableSpeedrunTimer", 0, (g, on) => g.SetEnableSpeedrunTimer(on));
-        Volume(go, "MUSIC VOLUME", "musicVolume", (g, v) => g.SetMusicVolume(v));
-        Volume(go, "SFX VOLUME", "sfxVolume", (g, v) => g.SetSfxVolume(v));
-        Volume(go, "SCREECH VOLUME", "screechVolume", (g, v) => g.SetScreechVolume(v));
-        Toggle(go, "MUTE", "isEverythingMuted", 0, (g, on) => g.SetMuteEverything(on));
-        global::Build.MenuButton("SAVE DATA", go, () => ui.GoForwardToPanel(SaveData));
-        global::Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Main));
+        var stored = new List<Action<GlobalSettingsManager>>();
+        Toggle(go, stored, "SCREENSHAKE", "enableScreenshake", 1, (g, on) => g.SetEnableScreenshake(on));
+        Choice(go, stored, "SCREENSHAKE INTENSITY", "screenshakeIntensity", 1, 3, (g, level) => g.SetScreenshakeIntensity(level));
+        Toggle(go, stored, "PLAYER NAMES", "showPlayerNames", 1, (g, on) => g.SetShowPlayerNames(on));
+        Toggle(go, stored, "AIM INDICATORS", "showAimIndicators", 1, (g, on) => g.SetShowAimIndicators(on));
+        Toggle(go, stored, "INVERSE AIM", "inverseAimDir", 0, (g, on) => g.SetInverseAimDir(on));
+        Toggle(go, stored, "CAMERA FOLLOWS P1", "cameraFollowsP1", 0, (g, on) => g.SetCameraFollowsP1(on));
+        Toggle(go, stored, "SPEEDRUN TIMER", "enableSpeedrunTimer", 0, (g, on) => g.SetEnableSpeedrunTimer(on));
+        Volume(go, stored, "MUSIC VOLUME", "musicVolume", (g, v) => g.SetMusicVolume(v));
+        Volume(go, stored, "SFX VOLUME", "sfxVolume", (g, v) => g.SetSfxVolume(v));
+        Volume(go, stored, "SCREECH VOLUME", "screechVolume", (g, v) => g.SetScreechVolume(v));
+        Toggle(go, stored, "MUTE", "isEverythingMuted", 0, (g, on) => g.SetMuteEverything(on));
+        Build.MenuButton("SAVE DATA", go, () => ui.GoForwardToPanel(SaveData));
+        Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Main));
         return panel;
     }
 
     /// <summary>
     /// A settings row: the button, then the value text. A click first hands every stored setting to
-    /// GlobalSettingsManager (as the settings UI does when it loads), then the changed one, then saves.
+    /// GlobalSettingsManager (as the settings UI does when it loads; each row adds its own to stored),
+    /// then the changed one, then saves.
     /// </summary>
-    private static void Row(GameObject panel, string label, Func<string> display, Action<GlobalSettingsManager> change)
+    private static void Row(GameObject panel, List<Action<GlobalSettingsManager>> stored, string label, Func<string> display,
+        Action<GlobalSettingsManager> applyStored, Action<GlobalSettingsManager> change)
     {
-        var row = global::Build.Object(label, panel);
+        stored.Add(applyStored);
+        var row = Build.Object(label, panel);
         TMP_Text value = null;
-        global::Build.MenuButton(label, row, () =>
+        Build.MenuButton(label, row, () =>
         {
             var g = GlobalSettingsManager.instance;
-            ApplyStoredSettings(g);
+            foreach (var apply in stored)
+                apply(g);
             change(g);
             g.SaveSettings();
             value.text = display();
         });
-        value = global::Build.Text("Value", row, display());
+        value = Build.Text("Value", row, display());
     }
 
-    private static void Toggle(GameObject panel, string label, string key, int defaultValue, Action<GlobalSettingsManager, bool> set)
+    private static void Toggle(GameObject panel, List<Action<GlobalSettingsManager>> stored, string label, string key, int defaultValue,
+        Action<GlobalSettingsManager, bool> set)
     {
-        Row(panel, label, () => PlayerPrefs.GetInt(key, defaultValue) != 0 ? "ON" : "OFF",
-            g => set(g, PlayerPrefs.GetInt(key, defaultValue) == 0));
+        Func<bool> on = () => PlayerPrefs.GetInt(key, defaultValue) != 0;
+        Row(panel, stored, label, () => on() ? "ON" : "OFF", g => set(g, on()), g => set(g, !on()));
     }
 
-    private static void Choice(GameObject panel, string label, string key, int defaultValue, int count, Action<GlobalSettingsManager, int> set)
+    private static void Choice(GameObject panel, List<Action<GlobalSettingsManager>> stored, string label, string key, int defaultValue,
+        int count, Action<GlobalSettingsManager, int> set)
     {
-        Row(panel, label, () => PlayerPrefs.GetInt(key, defaultValue).ToString(),
-            g => set(g, (PlayerPrefs.GetInt(key, defaultValue) + 1) % count));
+        Func<int> level = () => PlayerPrefs.GetInt(key, defaultValue);
+        Row(panel, stored, label, () => level().ToString(), g => set(g, level()), g => set(g, (level() + 1) % count));
     }
 
     /// <summary>
     /// Volume steps 100, 75, 50, 25, 0 %, then back to 100 %.
     /// </summary>
-    private static void Volume(GameObject panel, string label, string key, Action<GlobalSettingsManager, float> set)
+    private static void Volume(GameObject panel, List<Action<GlobalSettingsManager>> stored, string label, string key,
+        Action<GlobalSettingsManager, float> set)
     {
-        Row(panel, label, () => (int)Math.Round(PlayerPrefs.GetFloat(key, 1f) * 100) + "%", g =>
+        Func<float> volume = () => PlayerPrefs.GetFloat(key, 1f);
+        Row(panel, stored, label, () => (int)Math.Round(volume() * 100) + "%", g => set(g, volume()), g =>
         {
-            float volume = PlayerPrefs.GetFloat(key, 1f) - 0.25f;
-            set(g, volume < -0.01f ? 1f : Math.Max(volume, 0f));
+            float lower = volume() - 0.25f;
+            set(g, lower < -0.01f ? 1f : Math.Max(lower, 0f));
         });
-    }
-
-    private static void ApplyStoredSettings(GlobalSettingsManager g)
-    {
-        g.SetEnableScreenshake(PlayerPrefs.GetInt("enableScreenshake", 1) != 0);
-        g.SetScreenshakeIntensity(PlayerPrefs.GetInt("screenshakeIntensity", 1));
-        g.SetShowPlayerNames(PlayerPrefs.GetInt("showPlayerNames", 1) != 0);
-        g.SetShowAimIndicators(PlayerPrefs.GetInt("showAimIndicators", 1) != 0);
-        g.SetInverseAimDir(PlayerPrefs.GetInt("inverseAimDir", 0) != 0);
-        g.SetCameraFollowsP1(PlayerPrefs.GetInt("cameraFollowsP1", 0) != 0);
-        g.SetEnableSpeedrunTimer(PlayerPrefs.GetInt("enableSpeedrunTimer", 0) != 0);
-        g.SetMusicVolume(PlayerPrefs.GetFloat("musicVolume", 1f));
-        g.SetSfxVolume(PlayerPrefs.GetFloat("sfxVolume", 1f));
-        g.SetScreechVolume(PlayerPrefs.GetFloat("screechVolume", 1f));
-        g.SetMuteEverything(PlayerPrefs.GetInt("isEverythingMuted", 0) != 0);
     }
 
     private static MenuOverlay BuildSaveDataPanel(GameObject canvas, MainUIController ui)
     {
         var panel = Panel<MenuOverlay>(canvas, SaveData, Settings);
         var go = panel.gameObject;
-        global::Build.MenuButton("DELETE ALL PROFILES", go, ui.DeleteAllProfiles);
-        global::Build.MenuButton("RESET SAVE DATA", go, ui.ResetSaveData);
-        global::Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Settings));
+        Build.MenuButton("DELETE ALL PROFILES", go, ui.DeleteAllProfiles);
+        Build.MenuButton("RESET SAVE DATA", go, ui.ResetSaveData);
+        Build.MenuButton("BACK", go, () => ui.GoBackToPanel(Settings));
         return panel;
     }
 
@@ -553,15 +527,15 @@ public static class MenuScene
         var panel = Panel<MenuOverlay>(canvas, HowToPlay, Main);
         var go = panel.gameObject;
         for (int i = 0; i < HowToPlayPages.Length; i++)
-            global::Build.Text("Page " + (i + 1), go, HowToPlayPages[i]);
-        global::Build.MenuButton("BACK", go, ui.ReturnToPreviousPanel);
+            Build.Text("Page " + (i + 1), go, HowToPlayPages[i]);
+        Build.MenuButton("BACK", go, ui.ReturnToPreviousPanel);
         return panel;
     }
 
     private static MenuOverlay BuildUpdateCheckPanel(GameObject canvas, MainUIController ui)
     {
         var panel = Panel<MenuOverlay>(canvas, UpdateCheck, -1);
-        ui.fetchingBuildVersionLabel = global::Build.Text("Status", panel.gameObject, "Checking for updates");
+        ui.fetchingBuildVersionLabel = Build.Text("Status", panel.gameObject, "Checking for updates");
         return panel;
     }
 
@@ -569,14 +543,9 @@ public static class MenuScene
     {
         var panel = Panel<MenuOverlay>(canvas, UpdateNotice, Main);
         var go = panel.gameObject;
-        ui.updateDescriptionLabel = global::Build.Text("Description", go, "");
-        global::Build.MenuButton("OK", go, () => ui.GoBackToPanel(Main));
+        ui.updateDescriptionLabel = Build.Text("Description", go, "");
+        Build.MenuButton("OK", go, () => ui.GoBackToPanel(Main));
         return panel;
-    }
-
-    private static RectTransform Rect(GameObject go)
-    {
-        return go.GetComponent<RectTransform>() ?? go.AddComponent<RectTransform>();
     }
 }
 

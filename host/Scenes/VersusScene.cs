@@ -10,14 +10,14 @@ using UnityEngine;
 /// </summary>
 public static class VersusScene
 {
-    public static void Build()
+    public static void Create()
     {
         ArcadeScene.CameraRig();
         ArcadeScene.Arena();
         ArcadeScene.BoundsTriggers();
 
-        GameObject hud = global::Build.Object("HUD");
-        TMP_Text roundPopupLabel = global::Build.Text("RoundPopup", hud, "");
+        GameObject hud = Build.Object("HUD");
+        TMP_Text roundPopupLabel = Build.Text("RoundPopup", hud, "");
         Animator roundPopupAnimator = ArcadeScene.PopupAnimator(roundPopupLabel.gameObject);
         VersusScoreHUD[] scoreHUDs = ScoreHUDs(hud);
         CrowdRequestHUD crowdRequestHUD = ArcadeScene.CrowdRequestHUD(hud);
@@ -29,12 +29,12 @@ public static class VersusScene
         ArcadeScene.PauseScreen();
         ArcadeScene.VictoryCanvas();
 
-        GameObject psmObject = global::Build.Object("PlaySessionManager");
+        GameObject psmObject = Build.Object("PlaySessionManager");
         PlaySessionManager psm = psmObject.AddComponent<PlaySessionManager>();
         psm.gameMode = GameMode.Versus;
         ArcadeScene.SetSession(psm, cursor);
 
-        VersusScoreManager scoreManager = ArcadeScene.Object<VersusScoreManager>("VersusScoreManager", psmObject);
+        VersusScoreManager scoreManager = Build.Object<VersusScoreManager>("VersusScoreManager", psmObject);
         scoreManager.popupSpawnerPrefab = Prefabs.ScorePopupSpawner;
         scoreManager.roundPopupLabel = roundPopupLabel;
         scoreManager.roundPopupAnimator = roundPopupAnimator;
@@ -54,18 +54,18 @@ public static class VersusScene
     /// </summary>
     private static VersusScoreHUD[] ScoreHUDs(GameObject hud)
     {
-        VersusScoreHUDContainerManager container = ArcadeScene.Object<VersusScoreHUDContainerManager>("VersusScoreHUDs", hud);
+        VersusScoreHUDContainerManager container = Build.Object<VersusScoreHUDContainerManager>("VersusScoreHUDs", hud);
         var huds = new VersusScoreHUD[4];
         for (int i = 0; i < huds.Length; i++)
         {
-            VersusScoreHUD panel = ArcadeScene.Object<VersusScoreHUD>("VersusScoreHUD" + (i + 1), container.gameObject);
+            VersusScoreHUD panel = Build.Object<VersusScoreHUD>("VersusScoreHUD" + (i + 1), container.gameObject);
             GameObject go = panel.gameObject;
-            panel.playerSpriteIcon = global::Build.Image("PlayerSprite", go);
-            panel.hatSpriteIcon = global::Build.Image("HatSprite", go);
-            panel.playerNameLabel = global::Build.Text("Name", go, "");
-            panel.livesLabel = global::Build.Text("Lives", go, "");
-            panel.roundWinsLabel = global::Build.Text("RoundWins", go, "");
-            panel.positionLabel = global::Build.Text("Position", go, "");
+            panel.playerSpriteIcon = Build.Image("PlayerSprite", go);
+            panel.hatSpriteIcon = Build.Image("HatSprite", go);
+            panel.playerNameLabel = Build.Text("Name", go, "");
+            panel.livesLabel = Build.Text("Lives", go, "");
+            panel.roundWinsLabel = Build.Text("RoundWins", go, "");
+            panel.positionLabel = Build.Text("Position", go, "");
             huds[i] = panel;
         }
         container.scoreHUDs = huds;

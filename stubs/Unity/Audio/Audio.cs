@@ -13,7 +13,7 @@ namespace UnityEngine
         /// <summary>Extra: a placeholder clip with a name.</summary>
         public AudioClip(string name)
         {
-            this.name = name;
+            objectName = name;
         }
     }
 
@@ -30,9 +30,6 @@ namespace UnityEngine
         public float volume = 1;
         public bool mute;
         public bool playOnAwake;
-
-        /// <summary>Extra: the clip of the last PlayOneShot call.</summary>
-        public AudioClip lastOneShot;
 
         private float timeField;
         private double playedAt;
@@ -87,7 +84,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            lastOneShot = clip;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity (Animator): the host describes states (extra AddState/AddTrigger/AddBool); Play/SetTrigger/SetBool
+// Stand-in for Unity (Animator): the host describes states (extra AddState/AddTrigger); Play/SetTrigger
 // switch states; a state's events call methods by name (SendMessage semantics) when its time passes them; at its length
 // it moves to its next state (if any). The first added state is the default; the animator returns to it (parameters
 // cleared) when re-enabled after being disabled, and a clone starts in it.
@@ -22,8 +22,6 @@ namespace UnityEngine
         class Transition
         {
             public string parameter;
-            public bool isBool;
-            public bool value;
             public string state;
         }
 
@@ -61,13 +59,6 @@ namespace UnityEngine
             transitions.Add(new Transition { parameter = trigger, state = state });
         }
 
-        /// <summary>Extra (host): while bool <paramref name="name"/> equals <paramref name="value"/> the animator goes to
-        /// <paramref name="state"/> (checked when the bool is set and when a state ends).</summary>
-        public void AddBool(string name, bool value, string state)
-        {
-            transitions.Add(new Transition { parameter = name, isBool = true, value = value, state = state });
-        }
-
         /// <summary>Enters the state from its start; playing the current state again does not restart it (Unity's
         /// default normalizedTime), so one-shot states that should replay need a next state.</summary>
         public void Play(string stateName)
@@ -89,7 +80,7 @@ namespace UnityEngine
         {
             foreach (Transition t in transitions)
             {
-                if (!t.isBool && t.parameter == name)
+                if (t.parameter == name)
                 {
                     Enter(t.state);
                     return;
@@ -100,14 +91,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             bools[name] = value;
-            foreach (Transition t in transitions)
-            {
-                if (t.isBool && t.parameter == name && t.value == value && t.state != currentState)
-                {
-                    Play(t.state);
-                    return;
-                }
-            }
         }
 
         public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
@@ -172,14 +155,6 @@ namespace UnityEngine
                 }
                 dt = Math.Max(0f, stateTime - state.length);
                 Enter(state.next);
-                foreach (Transition t in transitions)
-                {
-                    if (t.isBool && GetBool(t.parameter) == t.value && t.state != current)
-                    {
-                        Play(t.state);
-                        break;
-                    }
-                }
             }
         }
     }

@@ -23,7 +23,7 @@ namespace UnityEngine
     {
         const int MaxDepth = 10;
 
-        internal static Object Instantiate(Object original, bool place, Vector3 position, Quaternion rotation, Transform parent)
+        internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -44,16 +44,8 @@ namespace UnityEngine
                     root.transform.parentField = parent;
                     parent.children.Add(root.transform);
                 }
-                if (place)
-                {
-                    root.transform.position = position;
-                    root.transform.rotation = rotation;
-                }
-                else if (parent == null)
-                {
-                    root.transform.localPositionField = source.transform.position;
-                    root.transform.localRotationField = source.transform.rotation;
-                }
+                root.transform.position = position;
+                root.transform.rotation = rotation;
             }
             finally
             {
@@ -103,7 +95,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (!standIn && !f.IsPublic && !HasSerializeField(f))
+                    if (!standIn && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
                     {
                         continue;
                     }
@@ -115,22 +107,10 @@ namespace UnityEngine
             }
         }
 
-        static bool HasSerializeField(FieldInfo f)
-        {
-            foreach (CustomAttributeData a in f.CustomAttributes)
-            {
-                if (a.AttributeType.Name == "SerializeField")
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         static bool TryCopy(Type type, object value, bool standIn, Dictionary<Object, Object> map, int depth, out object copy)
         {
             copy = value;
-            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsValueType)
+            if (type.IsValueType || type == typeof(string))
             {
                 return true;
             }
@@ -213,8 +193,7 @@ namespace UnityEngine
 
         static bool IsCopyableElement(Type t)
         {
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType
-                || typeof(Object).IsAssignableFrom(t) || IsSerializableClass(t);
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || IsSerializableClass(t);
         }
     }
 }

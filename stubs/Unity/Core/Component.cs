@@ -124,7 +124,7 @@ namespace UnityEngine
         {
             if (!gameObject.activeInHierarchy)
             {
-                Console.Error.WriteLine("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Console.Error.WriteLine("Coroutine couldn't be started because the game object '" + gameObject.objectName + "' is inactive!");
                 return null;
             }
             return Coroutines.Start(this, routine);

@@ -97,7 +97,7 @@ namespace UnityEngine
                 case CustomYieldInstruction custom:
                     return !custom.keepWaiting;
                 case AsyncOperation op:
-                    return op.isDone;
+                    return op.done;
                 case Coroutine other:
                     return other.done;
                 default:

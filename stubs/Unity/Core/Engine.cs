@@ -215,17 +215,6 @@ namespace UnityEngine
         internal static List<T> Find<T>(bool includeInactive, bool firstOnly) where T : Object
         {
             List<T> found = new List<T>();
-            if (typeof(T) == typeof(GameObject))
-            {
-                foreach (GameObject go in objects)
-                {
-                    if (go is T t && (includeInactive ? !InPrefab(go) : go.activeInHierarchy))
-                    {
-                        found.Add(t);
-                    }
-                }
-                return found;
-            }
             foreach (Component c in components)
             {
                 if (c is T t && (includeInactive ? !InPrefab(c.gameObject) : c.gameObject.activeInHierarchy))
@@ -240,7 +229,7 @@ namespace UnityEngine
             return found;
         }
 
-        static bool InPrefab(GameObject go)
+        internal static bool InPrefab(GameObject go)
         {
             for (Transform t = go.transform; t != null; t = t.parentField)
             {

@@ -54,24 +54,7 @@ namespace UnityEngine
         }
 
         /// <summary>True while Awake/OnEnable must wait: inside a scene builder, a clone being built, or under a prefab.</summary>
-        internal bool WakeDeferred
-        {
-            get
-            {
-                if (Engine.deferWake > 0)
-                {
-                    return true;
-                }
-                for (Transform t = transformField; t != null; t = t.parentField)
-                {
-                    if (t.gameObject.isPrefab)
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
+        internal bool WakeDeferred => Engine.deferWake > 0 || Engine.InPrefab(this);
 
         internal GameObject Root
         {

@@ -10,7 +10,6 @@ namespace UnityEngine
     internal static class Messages
     {
         static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
-        static readonly Dictionary<MethodInfo, int> parameterCounts = new Dictionary<MethodInfo, int>();
 
         internal static MethodInfo Find(Type type, string name)
         {
@@ -30,10 +29,6 @@ namespace UnityEngine
                 }
             }
             cache[(type, name)] = found;
-            if (found != null)
-            {
-                parameterCounts[found] = found.GetParameters().Length;
-            }
             return found;
         }
 
@@ -49,7 +44,7 @@ namespace UnityEngine
             object result;
             try
             {
-                object[] args = parameterCounts[m] == 0 ? null : new[] { arg };
+                object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
                 result = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
             }
             catch (Exception e)

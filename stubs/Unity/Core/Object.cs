@@ -10,36 +10,15 @@ namespace UnityEngine
         [NonSerialized] internal bool destroyed;
         [NonSerialized] internal bool destroyQueued;
 
-        public string name
-        {
-            get => this is Component c ? c.gameObject.objectName : objectName;
-            set
-            {
-                if (this is Component c)
-                {
-                    c.gameObject.objectName = value;
-                }
-                else
-                {
-                    objectName = value;
-                }
-            }
-        }
-
         /// <summary>Clones the GameObject hierarchy of <paramref name="original"/> (see Cloner) and wakes it.</summary>
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity, null);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Cloner.Instantiate(original, true, position, rotation, null);
+            return (T)Cloner.Instantiate(original, position, rotation, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            return (T)Cloner.Instantiate(original, true, position, rotation, parent);
+            return (T)Cloner.Instantiate(original, position, rotation, parent);
         }
 
         /// <summary>Deferred to the end of the frame, as in Unity (immediate when called outside StandIn.Frame).</summary>
@@ -51,12 +30,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? ((Component)target).gameObject;
-            Transform root = go.transform;
-            while (root.parentField != null)
-            {
-                root = root.parentField;
-            }
-            root.gameObject.scene = SceneManagement.SceneManager.dontDestroyScene;
+            go.Root.scene = SceneManagement.SceneManager.dontDestroyScene;
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -99,6 +73,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
-        public override string ToString() => (IsNull(this) ? "null" : name) + " (" + GetType().FullName + ")";
+        public override string ToString() => (IsNull(this) ? "null" : this is Component c ? c.gameObject.objectName : objectName) + " (" + GetType().FullName + ")";
     }
 }

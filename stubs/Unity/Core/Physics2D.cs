@@ -1,5 +1,5 @@
-// Stand-in for Unity (2D physics, plain): bodies integrate velocity with linear damping; colliders are circles and
-// axis-aligned boxes at transform.position + offset (scale multiplies size/radius/offset, rotation ignored). There is no
+// Stand-in for Unity (2D physics, plain): bodies integrate velocity; colliders are circles and
+// axis-aligned boxes at transform.position (scale multiplies size/radius, rotation ignored). There is no
 // collision response, only the trigger/collision messages and the overlap/linecast queries.
 using System;
 using System.Collections.Generic;
@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         [NonSerialized] Vector2 velocity;
         public float mass = 1f;
-        public float linearDamping;
 
         public Vector2 linearVelocity
         {
@@ -39,7 +38,6 @@ namespace UnityEngine
 
         internal void Integrate(float dt)
         {
-            velocity *= 1f / (1f + dt * linearDamping);
             if (velocity.x != 0f || velocity.y != 0f)
             {
                 transform.position += (Vector3)(velocity * dt);
@@ -50,7 +48,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
         /// <summary>Other enabled colliders overlapping this one (not on the same object or body). The default
         /// ContactFilter2D leaves out trigger colliders (useTriggers is false).</summary>
@@ -92,15 +89,7 @@ namespace UnityEngine
             }
         }
 
-        internal Vector2 Center
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                Vector3 p = transform.position;
-                return new Vector2(p.x + offset.x * s.x, p.y + offset.y * s.y);
-            }
-        }
+        internal Vector2 Center => transform.position;
     }
 
     public sealed class CircleCollider2D : Collider2D
@@ -348,7 +337,7 @@ namespace UnityEngine
                 {
                     Collider2D b = live[j];
                     Rigidbody2D bb = b.attachedBody;
-                    if (a.gameObject == b.gameObject || (ba == null && bb == null) || ba == bb)
+                    if (a.gameObject == b.gameObject || ba == bb)
                     {
                         continue;
                     }
@@ -403,16 +392,9 @@ namespace UnityEngine
 
         static void SendToObject(GameObject go, string message, object arg)
         {
-            if (go.destroyed || !go.activeInHierarchy)
+            if (!go.destroyed)
             {
-                return;
-            }
-            foreach (Component c in go.components.ToArray())
-            {
-                if (c is MonoBehaviour && !c.destroyed)
-                {
-                    Messages.Send(c, message, arg);
-                }
+                go.SendMessage(message, arg);
             }
         }
 

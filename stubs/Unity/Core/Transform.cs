@@ -1,5 +1,5 @@
 // Stand-in for Unity (Transform, RectTransform): hierarchy with local position/rotation/scale; RectTransform keeps
-// anchoredPosition as the local x/y (anchors at the parent's pivot) and sizeDelta as a plain value.
+// anchoredPosition as the local x/y (anchors at the parent's pivot); sizeDelta is zero (nothing sets it).
 using System;
 using System.Collections.Generic;
 
@@ -151,13 +151,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        Vector2 sizeDeltaField;
-
-        public Vector2 sizeDelta
-        {
-            get => sizeDeltaField;
-            set => sizeDeltaField = value;
-        }
+        public Vector2 sizeDelta => Vector2.zero;
 
         public Vector2 anchoredPosition
         {

@@ -44,11 +44,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Yielding one waits until isDone. Subclasses in the stand-in (web requests) set <c>done</c> or override isDone.</summary>
+    /// <summary>Yielding one waits until the stand-in sets <c>done</c>.</summary>
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-
-        public virtual bool isDone => done;
     }
 }

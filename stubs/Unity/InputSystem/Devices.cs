@@ -76,8 +76,6 @@ namespace UnityEngine.InputSystem
                 keys.Add(Add<KeyControl>(keyName, "Key"));
         }
 
-        public static Keyboard current => InputDriver.keyboard;
-
         public ReadOnlyArray<KeyControl> allKeys => new(keys);
     }
 

@@ -3,17 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType
-    {
-        Value,
-        Button,
-        PassThrough,
-    }
-
     /// <summary>
     /// One binding of the JSON: path like "&lt;Keyboard&gt;/space", groups = control scheme(s) separated by ';'.
     /// A composite ("2DVector") is followed by its parts (name up/down/left/right).
@@ -41,14 +33,12 @@ namespace UnityEngine.InputSystem
     public sealed class InputAction
     {
         internal InputActionMap map;
-        internal InputActionType type;
         internal readonly List<InputBinding> bindings = new();
         internal bool pressed;
 
-        internal InputAction(string name, InputActionType type)
+        internal InputAction(string name)
         {
             this.name = name;
-            this.type = type;
         }
 
         public string name { get; }
@@ -114,8 +104,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
 
-        public ReadOnlyArray<InputAction> actions => new(actionList);
-
         public void Enable()
         {
             enabled = true;
@@ -176,7 +164,7 @@ namespace UnityEngine.InputSystem
         }
 
         /// <summary>
-        /// Reads the .inputactions JSON: maps[].actions[] (name, type), maps[].bindings[] (name, path, groups,
+        /// Reads the .inputactions JSON: maps[].actions[] (name), maps[].bindings[] (name, path, groups,
         /// interactions, action, isComposite, isPartOfComposite) and controlSchemes[] (name, devices[].devicePath).
         /// </summary>
         public static InputActionAsset FromJson(string json)
@@ -189,10 +177,7 @@ namespace UnityEngine.InputSystem
                 var map = new InputActionMap(mapJson.GetProperty("name").GetString());
                 asset.maps.Add(map);
                 foreach (var actionJson in mapJson.GetProperty("actions").EnumerateArray())
-                {
-                    var type = Enum.Parse<InputActionType>(Text(actionJson, "type") ?? "Button");
-                    map.actionList.Add(new InputAction(actionJson.GetProperty("name").GetString(), type) { map = map });
-                }
+                    map.actionList.Add(new InputAction(actionJson.GetProperty("name").GetString()) { map = map });
 
                 InputBinding composite = null;
                 foreach (var bindingJson in mapJson.GetProperty("bindings").EnumerateArray())

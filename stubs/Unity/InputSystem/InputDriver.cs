@@ -2,6 +2,7 @@
 // (press/release a control, move a stick or the mouse, type text) and does the joining PlayerInputManager does.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.DualShock;
@@ -146,10 +147,7 @@ namespace UnityEngine.InputSystem
 
         private static PlayerInput Holder(InputDevice dev)
         {
-            foreach (var player in PlayerInput.all)
-                if (player.pairedDevices.Contains(dev))
-                    return player;
-            return null;
+            return PlayerInput.all.FirstOrDefault(player => player.pairedDevices.Contains(dev));
         }
 
         /// <summary>
@@ -179,19 +177,11 @@ namespace UnityEngine.InputSystem
                 }
 
             int index = 0;
-            while (Exists(p => p.playerIndex == index))
+            while (PlayerInput.all.Any(p => p.playerIndex == index))
                 index++;
             player.playerIndex = index;
             player.Register();
             manager.gameObject.SendMessage("OnPlayerJoined", player);
-        }
-
-        private static bool Exists(Predicate<PlayerInput> match)
-        {
-            foreach (var player in PlayerInput.all)
-                if (match(player))
-                    return true;
-            return false;
         }
 
         /// <summary>

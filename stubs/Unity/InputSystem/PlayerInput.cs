@@ -11,17 +11,11 @@ namespace UnityEngine.InputSystem
         private static readonly List<PlayerInput> allPlayers = new();
         internal readonly List<InputDevice> pairedDevices = new();
 
-        [SerializeField] private InputActionAsset m_Actions;
-
         /// <summary>
         /// The host sets this on the player prefab (playerInput.actions = new InputActions().asset); every
         /// instance replaces it with its own copy when it awakes, as Unity does for a second player of one asset.
         /// </summary>
-        public InputActionAsset actions
-        {
-            get => m_Actions;
-            set => m_Actions = value;
-        }
+        public InputActionAsset actions { get; set; }
 
         public int playerIndex { get; internal set; } = -1;
 
@@ -36,8 +30,8 @@ namespace UnityEngine.InputSystem
         /// <summary>Enables the named map and disables every other map of this player's actions.</summary>
         public void SwitchCurrentActionMap(string mapNameOrId)
         {
-            var target = m_Actions.FindActionMap(mapNameOrId, true);
-            foreach (var map in m_Actions.maps)
+            var target = actions.FindActionMap(mapNameOrId, true);
+            foreach (var map in actions.maps)
                 map.enabled = map == target;
         }
 
@@ -62,8 +56,8 @@ namespace UnityEngine.InputSystem
 
         private void Awake()
         {
-            if (m_Actions != null)
-                m_Actions = m_Actions.Copy();
+            if (actions != null)
+                actions = actions.Copy();
         }
 
         private void OnDestroy()
@@ -77,16 +71,10 @@ namespace UnityEngine.InputSystem
 
     public class PlayerInputManager : MonoBehaviour
     {
-        [SerializeField] private GameObject m_PlayerPrefab;
-
         public static PlayerInputManager instance { get; private set; }
 
         /// <summary>Set by the host: a prefab GameObject with a PlayerInput whose actions are set.</summary>
-        public GameObject playerPrefab
-        {
-            get => m_PlayerPrefab;
-            set => m_PlayerPrefab = value;
-        }
+        public GameObject playerPrefab { get; set; }
 
         /// <summary>Off until EnableJoining (LobbyOverlay turns it on while the lobby is shown).</summary>
         public bool joiningEnabled { get; private set; }

@@ -1,5 +1,5 @@
 // Stand-in for Unity (UnityWebRequest for local audio files): SendWebRequest reads the file at once (a path or a
-// file:// URI) into an undecoded AudioClip; a missing file sets error and leaves audioClip null.
+// file:// URI) into an undecoded AudioClip; a missing file leaves audioClip null.
 using System;
 using System.IO;
 
@@ -13,11 +13,9 @@ namespace UnityEngine.Networking
             this.downloadHandler = downloadHandler;
         }
 
-        public string url { get; set; }
+        public string url { get; }
 
-        public DownloadHandler downloadHandler { get; set; }
-
-        public string error { get; private set; }
+        public DownloadHandler downloadHandler { get; }
 
         public static string EscapeURL(string s)
         {
@@ -29,27 +27,14 @@ namespace UnityEngine.Networking
             return Uri.UnescapeDataString(s.Replace('+', ' '));
         }
 
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation SendWebRequest()
         {
             string path = url.StartsWith("file:", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
             if (File.Exists(path))
                 downloadHandler.Receive(Path.GetFileNameWithoutExtension(path), File.ReadAllBytes(path));
-            else
-                error = "Cannot read file: " + path;
             downloadHandler.isDone = true;
-            return new UnityWebRequestAsyncOperation(this);
+            return new AsyncOperation { done = true };
         }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequestAsyncOperation(UnityWebRequest webRequest)
-        {
-            this.webRequest = webRequest;
-            done = true;
-        }
-
-        public UnityWebRequest webRequest { get; }
     }
 
     public static class UnityWebRequestMultimedia

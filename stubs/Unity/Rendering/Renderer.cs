@@ -18,7 +18,7 @@ namespace UnityEngine
     {
         public Sprite(string name)
         {
-            this.name = name;
+            objectName = name;
         }
 
         public static Sprite Create(string name)
@@ -29,16 +29,12 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 }

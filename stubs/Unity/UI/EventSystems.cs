@@ -1,6 +1,6 @@
 // Stand-in for Unity (UnityEngine.EventSystems): the EventSystem keeps the selection and, through the extras
-// Submit/Move/Cancel/PointerEnter/Scroll (called by the input stand-in and the host), delivers UI events to the
-// handler components of the selected (or pointed) object, as Unity's input module does.
+// Submit/Move/Cancel (called by the input stand-in), delivers UI events to the
+// handler components of the selected object, as Unity's input module does.
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -97,28 +97,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>Extra (the pointer entering an object): IPointerEnterHandler.OnPointerEnter on it and its parents.</summary>
-        public void PointerEnter(GameObject target)
-        {
-            PointerEventData data = new PointerEventData(this);
-            for (Transform t = target.transform; t != null; t = t.parentField)
-            {
-                Execute<IPointerEnterHandler>(t.gameObject, h => h.OnPointerEnter(data));
-            }
-        }
-
-        /// <summary>Extra (the mouse wheel over an object): IScrollHandler.OnScroll on the nearest object, from
-        /// <paramref name="target"/> up, that has a handler.</summary>
-        public void Scroll(GameObject target, Vector2 scrollDelta)
-        {
-            PointerEventData data = new PointerEventData(this) { scrollDelta = scrollDelta };
-            for (Transform t = target.transform; t != null; t = t.parentField)
-            {
-                if (Execute<IScrollHandler>(t.gameObject, h => h.OnScroll(data)))
-                    return;
-            }
-        }
-
         /// <summary>Active, enabled Selectables under <paramref name="t"/>, depth-first, parents before children.</summary>
         private static void CollectSelectables(Transform t, List<Selectable> order)
         {
@@ -180,7 +158,7 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public Vector2 scrollDelta { get; set; }
+        public Vector2 scrollDelta { get; }
     }
 
     public enum MoveDirection
@@ -188,8 +166,7 @@ namespace UnityEngine.EventSystems
         Left,
         Up,
         Right,
-        Down,
-        None
+        Down
     }
 
     public interface ICancelHandler

@@ -62,7 +62,6 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float value;
     }
 
     public class ScrollRect : UIBehaviour
