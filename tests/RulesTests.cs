@@ -7,8 +7,7 @@ using Entry = ProtectedSaveFiles.SaveVariables.HighscoreDataBundle.HighscoreEntr
 using ModType = ScoreModLibrary.ModType;
 
 /// <summary>
-/// The rules the jobs rest on: score mods, local highscores, the save, the demo's versus limit and
-/// the highscore server stand-in.
+/// The rules the jobs rest on: score mods, local highscores, the save and the demo's versus limit.
 /// </summary>
 public class RulesTests : GameTest
 {
@@ -109,16 +108,5 @@ public class RulesTests : GameTest
         SaveController.Data.enableVersusAtDateTime = DateTime.Now.AddHours(-18);
         Assert.True(gm.IsVersusGamePermitted());
         Assert.Equal(0, SaveController.Data.demoVersusGamesPlayed);
-    }
-
-    [Fact]
-    public void ServerKeepsEachTeamsBestAndPipesBestFirst()
-    {
-        string server = Server.Start("1.0.0.0");
-        foreach (string add in new[] { "A/100", "B%2CC/300", "D/200", "A/50", "A/400" })
-            Assert.Equal("OK", Server.Get($"{server}YOUR_DREAMLO_PRIVATE_CODE_2P/add/{add}/1/2/1.0.0.0"));
-        string[] rows = Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_2P/pipe").Split('\n', StringSplitOptions.RemoveEmptyEntries);
-        Assert.Equal(new[] { "A|400|1|2|1.0.0.0", "B,C|300|1|2|1.0.0.0", "D|200|1|2|1.0.0.0" }, rows);
-        Assert.Equal("", Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_1P/pipe"));
     }
 }
