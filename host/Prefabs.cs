@@ -188,6 +188,10 @@ public static class Prefabs
         Build.Object<PlayerDetector>("PlayerDetector", root);
         Enemy e = root.AddComponent<Enemy>();
         SetEnemy(e, root, name, Enemy.EnemyType.Monkey, 1, points, 2.5f);
+        // The lunge from the detector's 1.5 units reaches the player at about 8 units/s, so the
+        // hit (ten times that, twice) pushes the heavy player about two units, as a running tackle
+        // pushes a monkey.
+        e.tackleForce = 60f;
         return e;
     }
 
@@ -199,6 +203,7 @@ public static class Prefabs
         SpriteRenderer pineappleHat = Sprite("PineappleHat", root);
         KamikazeMonkey e = root.AddComponent<KamikazeMonkey>();
         SetEnemy(e, root, "KamikazeMonkey", Enemy.EnemyType.Monkey, 1, 15, 3f);
+        e.tackleForce = 60f; // as the Monkey's, so its tackle lands and drops the pineapple
         e.pineapplePrefab = Pineapple;
         e.pineappleHat = pineappleHat;
         return e;

@@ -264,6 +264,21 @@ public class CoopTests : GameTest
         Assert.DoesNotContain("ANANAS", Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_1P/pipe"));
     }
 
+    /// <summary>
+    /// The monkeys' tackles push a standing player about two units each: an idle player is knocked
+    /// off and the run ends.
+    /// </summary>
+    [Fact]
+    public void IdlePlayerIsKnockedOutByTheMonkeys()
+    {
+        StartRun("ANA");
+        float start = Time.time;
+        while (P(0).IsAlive() && Time.time - start < 60f)
+            Run("wait 0.5");
+        Assert.False(P(0).IsAlive());
+        Assert.True(Session.summaryCanvas.gameObject.activeSelf);
+    }
+
     // ---- Weapons and items ----
 
     /// <summary>
@@ -285,9 +300,10 @@ public class CoopTests : GameTest
     public void RecoilTackleKnocksOutAndTheTacklerStays()
     {
         StartRun("ANA");
+        P(0).transform.position = new Vector3(-5f, 0f); // out of the monkey's reach until the shot
         Enemy enemy = WaitForEnemy();
         // Firing left dashes the player right into the monkey beside it: a heavy tackle.
-        Fire(new Vector2(-1f, 0f), new Vector3(2f, 0f), enemy, new Vector3(3.2f, 0f));
+        Fire(new Vector2(-1f, 0f), new Vector3(2f, 0f), enemy, new Vector3(3.25f, 0f));
         Run("wait 1.5");
         Assert.Equal(1, Score.GetTotalKOCount());
         Assert.Equal(new[] { 10, 3 }, new[] { Points(ModType.Tackle), Points(ModType.SuperTackle) });
@@ -327,6 +343,7 @@ public class CoopTests : GameTest
     public void PineappleRoundLoadsTheShotAndPineapplesExplode()
     {
         StartRun("ANA");
+        P(0).transform.position = new Vector3(-5f, 0f); // out of the monkey's reach until it is placed
         Enemy enemy = WaitForEnemy();
         ItemSpawnManager.instance.SpawnPineappleDrop(1f, 0f);
         Run("wait 0.5");
