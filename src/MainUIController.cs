@@ -98,6 +98,7 @@ public class MainUIController : MonoBehaviour
     public void ResetSaveData()
     {
         SaveController.ResetSaves();
+        ProfileManager.instance.ClearProfiles();
     }
 
     public void DeleteAllProfiles()

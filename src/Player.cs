@@ -210,6 +210,8 @@ public class Player : Entity
     private void OnQuit(InputAction.CallbackContext obj)
     {
         var isGamePaused = PlaySessionManager.instance.isGamePaused;
+        if (isGamePaused)
+            PlaySessionManager.instance.OnGameQuit();
     }
 
     private void OnPause(InputAction.CallbackContext obj)

@@ -93,7 +93,7 @@ public class PunchingGlove : Bullet
                 // From the third longshot on, force scales with the streak: 3 gives x2.5, 4 gives
                 // x3.
                 impactForceMtp *= (1 + gloveCannon.GetConsecutiveLongshots() * 0.5f);
-                EventManager<int, float, bool>.Invoke(EventType.OnImpact, 0, 40f, true);
+                EventManager<int, float, bool>.Invoke(EventType.OnImpact, weapon.owner.GetPlayerConfig().playerIndex, 40f, true);
                 extraImpactSplash.gameObject.SetActive(true);
                 ScoreMod mod;
                 if (gloveCannon.IsRapidfireCombo())
@@ -113,13 +113,13 @@ public class PunchingGlove : Bullet
             else
             {
                 impactForceMtp *= 1.5f;
-                EventManager<int, float, bool>.Invoke(EventType.OnImpact, 0, 20f, true);
+                EventManager<int, float, bool>.Invoke(EventType.OnImpact, weapon.owner.GetPlayerConfig().playerIndex, 20f, true);
                 entity.AddModToShot(ScoreModLibrary.ModType.LongPunch);
             }
         }
         else
         {
-            EventManager<int, float, bool>.Invoke(EventType.OnImpact, 0, 5f, true);
+            EventManager<int, float, bool>.Invoke(EventType.OnImpact, weapon.owner.GetPlayerConfig().playerIndex, 5f, true);
             gloveCannon.ResetLongshotStreak();
         }
         

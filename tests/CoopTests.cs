@@ -247,6 +247,11 @@ public class CoopTests : GameTest
         Run("tap gamepad1 start", "wait 1");
         Assert.True(Time.time > time);
         Assert.DoesNotContain(Lines, l => l.StartsWith("Paused"));
+
+        Run("tap gamepad1 select", "wait 1"); // Quit does nothing unless paused
+        Assert.Equal("ArcadeScene", SceneManager.GetSceneAt(0).name);
+        Run("tap gamepad1 start", "tap gamepad1 select", "wait 2");
+        Assert.StartsWith("panel 0: main", Screen);
     }
 
     [Fact]

@@ -115,6 +115,13 @@ public class FeedbackTests : VersusTest
         Run("wait 1");
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(new Vector3(0f, 0f, -10f), rig.position);
+
+        // BOB's glove punch on ANA rumbles BOB's pad.
+        Run("tap gamepad2 buttonWest");
+        P(1).transform.position = P(0).transform.position - new Vector3(2f, 0f, 0f);
+        rumble = Console(() => Run("press gamepad2 rightTrigger", "wait 0.2", "release gamepad2 rightTrigger", "wait 0.5"));
+        Assert.Contains("Rumble Two", rumble);
+        Assert.DoesNotContain("Rumble One", rumble);
     }
 
     [Fact]

@@ -105,9 +105,15 @@ public class LobbyTests : GameTest
         Assert.Empty(SaveController.Data.playerProfileData.registeredProfiles);
         Assert.Equal(2, SaveController.Data.demoVersusGamesPlayed);
 
-        Run("click reset save data");
+        SaveProfile("BOB");
+        Restart();
+        Run("click settings", "wait 1", "click save data", "wait 1", "click reset save data");
         SaveController.Load();
         Assert.Equal(0, SaveController.Data.demoVersusGamesPlayed);
+        Run("click back", "wait 1", "click back", "wait 1", "click play", "wait 1", "click normal", "wait 1");
+        Join("keyboard", "enter");
+        Assert.Equal(1, Banners("+")); // as after deleting all profiles: BOB is gone
+        Assert.Equal(0, Banners("BOB"));
     }
 
     [Fact]
