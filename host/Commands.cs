@@ -24,7 +24,7 @@ public static class Commands
     /// Game time run after an input line, and after a click (long enough for a menu panel to swap
     /// and drop in its buttons).
     /// </summary>
-    public const float SettleSeconds = 0.1f, ClickSettleSeconds = 0.3f;
+    public const float SettleSeconds = 0.1f, ClickSettleSeconds = 0.4f;
 
     /// <summary>
     /// Runs one line; returns false for an unknown command.

@@ -228,7 +228,8 @@ public class CoopTests : GameTest
         WalkOff(2);
         Run("tap gamepad2 buttonEast", "tap gamepad2 buttonEast", "wait 2");
         Assert.Equal("MenuScene", SceneManager.GetSceneAt(0).name);
-        Assert.StartsWith("panel 0", Screen);
+        Run("tap keyboard downArrow", "tap keyboard enter", "wait 1");
+        Assert.StartsWith("panel 4: highscores", Screen);
     }
 
     [Fact]

@@ -38,6 +38,13 @@ public class LobbyTests : GameTest
         Run("tap keyboard escape", "wait 1");
         Assert.Equal(0, Players);
         Assert.StartsWith("panel 1: play", Screen);
+
+        // The menu's keys work after each leave, twice in a row.
+        Run("tap keyboard downArrow", "tap keyboard enter", "wait 1");
+        Assert.StartsWith("panel 2: lobby", Screen);
+        Join("gamepad1", "buttonSouth");
+        Run("tap gamepad1 buttonEast", "wait 1", "tap gamepad1 buttonEast", "wait 1");
+        Assert.StartsWith("panel 0: main", Screen);
     }
 
     [Fact]

@@ -23,7 +23,7 @@ public class MenuTests : GameTest
         Assert.StartsWith("panel 9: update notice", Screen);
         Assert.Contains("MAJOR", Screen);
         Assert.Contains("1.1.0.0", Screen);
-        Run("click ok", "wait 1");
+        Run("tap keyboard enter", "wait 1");
         Assert.StartsWith("panel 0: main", Screen);
         Assert.Contains("Update available!", Screen);
     }
@@ -34,7 +34,7 @@ public class MenuTests : GameTest
         Start(Server.Stopped);
         Run("wait 0.5");
         Assert.Contains("Failed to check for updates :(", Screen);
-        Run("wait 1.5");
+        Run("wait 2");
         Assert.StartsWith("panel 0: main", Screen);
         Assert.DoesNotContain("Update available!", Screen);
         Run("click highscores", "wait 1", "click global 1p", "wait 1");
@@ -45,13 +45,11 @@ public class MenuTests : GameTest
     public void PanelsOpenAndGoBack()
     {
         StartAtMenu();
-        Run("click play", "wait 1");
+        Run("tap keyboard enter", "wait 1");
         Assert.StartsWith("panel 1: play", Screen);
-        Run("click back", "wait 1", "click settings", "wait 1", "click save data", "wait 1");
-        Assert.StartsWith("panel 8: save data", Screen);
-        Run("tap keyboard escape", "wait 1");
+        Run("tap keyboard escape", "wait 1", "tap gamepad1 dpad/down", "tap gamepad1 dpad/down", "tap gamepad1 buttonSouth", "wait 1");
         Assert.StartsWith("panel 5: settings", Screen);
-        Run("click back", "wait 1");
+        Run("tap gamepad1 buttonEast", "wait 1");
         Assert.StartsWith("panel 0: main", Screen);
     }
 

@@ -211,16 +211,17 @@ public static class MenuScene
 
     /// <summary>
     /// An inactive panel: Animator whose disappear states end in Anim_SetInactive, then the
-    /// MenuOverlay (or subclass).
+    /// MenuOverlay (or subclass). The slides last longer than the game's 0.25 s EventSystem
+    /// refresh, which may run on the panel that slides out.
     /// </summary>
     private static T Panel<T>(GameObject canvas, int index, int indexOnBack) where T : MenuOverlay
     {
         var go = Build.Object("Panel " + index + " (" + PanelNames[index] + ")", canvas, false);
         var animator = go.AddComponent<Animator>();
-        animator.AddState("overlay-appear", 0.1f);
-        animator.AddState("overlay-appear-backwards", 0.1f);
-        animator.AddState("overlay-disappear", 0.1f, null, (0.1f, "Anim_SetInactive"));
-        animator.AddState("overlay-disappear-backwards", 0.1f, null, (0.1f, "Anim_SetInactive"));
+        animator.AddState("overlay-appear", 0.3f);
+        animator.AddState("overlay-appear-backwards", 0.3f);
+        animator.AddState("overlay-disappear", 0.3f, null, (0.3f, "Anim_SetInactive"));
+        animator.AddState("overlay-disappear-backwards", 0.3f, null, (0.3f, "Anim_SetInactive"));
         var overlay = go.AddComponent<T>();
         overlay.animator = animator;
         overlay.overlayIndexOnBack = indexOnBack;
@@ -232,7 +233,7 @@ public static class MenuScene
     {
         var panel = Panel<MenuOverlay>(canvas, Main, -1);
         var go = panel.gameObject;
-        Build.MenuButton("PLAY", go, () => ui.GoForwardToPanel(Play));
+        ui.eventSystem.firstSelectedGameObject = Build.MenuButton("PLAY", go, () => ui.GoForwardToPanel(Play)).gameObject;
         Build.MenuButton("HIGHSCORES", go, () => ui.GoForwardToPanel(Highscores));
         Build.MenuButton("SETTINGS", go, () => ui.GoForwardToPanel(Settings));
         Build.MenuButton("HOW TO PLAY", go, () => ui.GoForwardToPanel(HowToPlay));

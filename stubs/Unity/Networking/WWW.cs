@@ -1,5 +1,6 @@
-// Stand-in for Unity (legacy WWW): a real HTTP GET done at once in the constructor (5 s timeout), so text and
-// error are ready when the coroutine yields it; error is the exception message or "<code> <reason>" for non-2xx.
+// Stand-in for Unity (legacy WWW): a real HTTP GET done at once in the constructor (5 s timeout); a coroutine that
+// yields it waits until the next frame, as a download takes at least one. error is the exception message or
+// "<code> <reason>" for non-2xx.
 using System;
 using System.Net.Http;
 
@@ -29,6 +30,8 @@ namespace UnityEngine
 
         public string error { get; }
 
-        public override bool keepWaiting => false;
+        private readonly int frame = Time.frameCount;
+
+        public override bool keepWaiting => Time.frameCount == frame;
     }
 }

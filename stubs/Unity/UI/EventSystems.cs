@@ -30,9 +30,15 @@ namespace UnityEngine.EventSystems
         /// <summary>Kept while the EventSystem is off; its object may since have been destroyed or deactivated.</summary>
         public GameObject currentSelectedGameObject => selected;
 
+        /// <summary>Selected when the EventSystem is enabled with nothing selected, as Unity's UI input module does
+        /// when it is activated.</summary>
+        public GameObject firstSelectedGameObject { get; set; }
+
         private void OnEnable()
         {
             enabledSystems.Add(this);
+            if (selected == null)
+                SetSelectedGameObject(firstSelectedGameObject);
         }
 
         private void OnDisable()
