@@ -114,6 +114,28 @@ public class DynamicLeaderboardView : LeaderboardView
 
     public List<HighscoreDataBundle.HighscoreEntryData> GetEntries() => items.Select(item => item.entry).ToList();
 
+    /// <summary>
+    /// Puts the board back as it was built, so a run's board starts with no row left over from the
+    /// last run: the items in hierarchy order (the climbing item last), unranked, each entry item
+    /// and its container shown, the climbing item and its container hidden.
+    /// </summary>
+    public void ResetItems()
+    {
+        items = GetComponentsInChildren<HighscoreEntryItem>(true).ToList();
+
+        for (int i = 0; i < items.Count; i++)
+        {
+            var item = (DynamicHighscoreEntryItem)items[i];
+            item.RemoveRank();
+            // Deactivating first stops a remove animation still playing, as the animator starts
+            // over in its default state when enabled again.
+            item.gameObject.SetActive(false);
+            item.gameObject.SetActive(item != climbingItem);
+            item.linkedContainer.gameObject.SetActive(item != climbingItem);
+            item.linkedContainer.SetSiblingIndex(i);
+        }
+    }
+
     public void RegisterClimbingItem(DynamicHighscoreEntryItem climbingEntryItem)
     {
         climbingEntryItem.linkedContainer.gameObject.SetActive(true);
@@ -164,7 +186,7 @@ public class DynamicLeaderboardView : LeaderboardView
         if (GetEntries().Count < containers.Length)
             return true;
 
-        return score > GetEntries().Last().score;
+        return score > GetLastItem().entry.score;
     }
 
     void OnDestroy()

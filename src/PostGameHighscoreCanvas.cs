@@ -35,6 +35,9 @@ public class PostGameHighscoreCanvas : MonoBehaviour
 
     public void LoadHighscores()
     {
+        foreach (var leaderboardView in leaderboards)
+            leaderboardView.ResetItems();
+
         // We always load local scores first since we're fetching them from local storage, which is faster
         LoadLocalLeaderboards(PlaySessionManager.instance.players.Count);
 
@@ -248,9 +251,9 @@ public class PostGameHighscoreCanvas : MonoBehaviour
         // entries means any score places.
         var isScoreHigherThanGlobalScores = (currentGlobalScores != null && currentGlobalScores.Count > 0 && (totalScore > currentGlobalScores.Last().score || currentGlobalScores.Count < 10));
 
-        // This needs a non-empty local board, because Last() throws on an empty list. A team that
-        // already has a local entry must beat its own score.
-        bool isScoreHigherThanLocalScores = (localOldEntryItem == null || totalScore > localOldEntryItem.entry.score) && (totalScore > currentLocalScores.Last().score || currentLocalScores.Count < 10);
+        // This needs a non-empty local board, because GetLastItem() is null on an empty one. A
+        // team that already has a local entry must beat its own score.
+        bool isScoreHigherThanLocalScores = (localOldEntryItem == null || totalScore > localOldEntryItem.entry.score) && (totalScore > localLeaderboard.GetLastItem().entry.score || currentLocalScores.Count < 10);
 
         var updateGlobal = isScoreHigherThanGlobalScores;
         // When the score reaches the global board, the global view animates and the local view is

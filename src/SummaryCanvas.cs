@@ -57,10 +57,10 @@ public class SummaryCanvas : MonoBehaviour
         performanceIndicator.ResetPerformanceIndicator();
 
         // OnShow registers a qualifying score and shows the local or global board it reached. It
-        // activates that board's climbing item only when the score earns a place.
+        // activates the container of that board's climbing item only when the score earns a place.
         postGameHighscoreCanvas = PlaySessionManager.instance.postGameHighscoreCanvas;
         postGameHighscoreCanvas.OnShow(configs);
-        isClimbing = postGameHighscoreCanvas.GetComponentInChildren<DynamicLeaderboardView>().climbingItem.gameObject.activeSelf;
+        isClimbing = postGameHighscoreCanvas.GetComponentInChildren<DynamicLeaderboardView>().climbingItem.linkedContainer.gameObject.activeSelf;
 
         isCountingScore = true;
         StartCoroutine(_CountScore());
@@ -147,5 +147,10 @@ public class SummaryCanvas : MonoBehaviour
     {
         isCountingScore = false;
         gameObject.SetActive(false);
+
+        // After a shown summary (a retry), the next run's board starts from the saved entries
+        // again, as the start of a run does.
+        if (postGameHighscoreCanvas)
+            postGameHighscoreCanvas.LoadHighscores();
     }
 }

@@ -64,9 +64,9 @@ public class CoopTests : GameTest
     /// Player pad-1 aims right and charges; at the release it stands 2.6 units left of the enemy,
     /// which is just inside the arena's edge (away from the centre, where surfboards drop); the banana knocks it off and the KO follows.
     /// </summary>
-    private static void ShootOff(Enemy enemy, int pad = 1)
+    private static void ShootOff(Enemy enemy, int pad = 1, float charge = 0.2f)
     {
-        Fire(new Vector2(1f, 0f), new Vector3(3f, 2f), enemy, new Vector3(5.6f, 2f), pad);
+        Fire(new Vector2(1f, 0f), new Vector3(3f, 2f), enemy, new Vector3(5.6f, 2f), pad, charge);
         Run("wait 1");
     }
 
@@ -74,9 +74,9 @@ public class CoopTests : GameTest
     /// Player pad-1 aims along the direction and charges; at the release it stands at the spot and
     /// the enemy at its spot.
     /// </summary>
-    private static void Fire(Vector2 aim, Vector3 at, Enemy enemy, Vector3 enemyAt, int pad = 1)
+    private static void Fire(Vector2 aim, Vector3 at, Enemy enemy, Vector3 enemyAt, int pad = 1, float charge = 0.2f)
     {
-        Run($"stick gamepad{pad} right {aim.x} {aim.y}", $"press gamepad{pad} rightTrigger", "wait 0.2");
+        Run($"stick gamepad{pad} right {aim.x} {aim.y}", $"press gamepad{pad} rightTrigger", $"wait {charge}");
         P(pad - 1).transform.position = at;
         enemy.transform.position = enemyAt;
         Run($"release gamepad{pad} rightTrigger");
@@ -92,11 +92,11 @@ public class CoopTests : GameTest
     }
 
     /// <summary>
-    /// One KO (15 points) by the solo player, who then falls: game over.
+    /// One KO (15 points; 12 if charged 0.5 s or more: no Quickscope) by the solo player, who then falls: game over.
     /// </summary>
-    private static void ScoreAndFall()
+    private static void ScoreAndFall(float charge = 0.2f)
     {
-        ShootOff(WaitForEnemy());
+        ShootOff(WaitForEnemy(), 1, charge);
         WalkOff();
         Assert.True(Session.summaryCanvas.gameObject.activeSelf);
     }
@@ -183,15 +183,30 @@ public class CoopTests : GameTest
     [Fact]
     public void LocalHighscoreStaysAfterRetryAndRestart()
     {
+        string[] Board() => Lines.Where(l => l.Contains("ANA ") || l.Contains("BOB ")).OrderBy(l => l).ToArray();
+        SaveProfile("ANA");
+        SaveProfile("BOB");
         StartRun("ANA");
+        ScoreAndFall(0.6f);
+        Run("wait 1");
+        Assert.Equal(new[] { "#1  ANA  12" }, Board()); // the post-game board ranks the run's entry
+
+        Restart(); // another team: BOB, the next profile
+        Run("click play", "wait 1", "click normal", "wait 1");
+        Join("gamepad1", "buttonSouth");
+        Run("tap gamepad1 rightShoulder", "tap gamepad1 buttonSouth", "wait 4");
         ScoreAndFall();
-        Run("tap gamepad1 buttonSouth", "tap gamepad1 buttonSouth"); // skip the count, ready: retry
-        Assert.False(Session.summaryCanvas.gameObject.activeSelf);
-        Assert.Equal("ANA 15", SaveController.Data.highscoreData.localLeaderboard1P.Select(e => e.displayedNames + " " + e.score).Single());
+        Run("wait 1");
+        Assert.Equal(new[] { "#1  BOB  15", "#2  ANA  12" }, Board());
+
+        Run("tap gamepad1 buttonSouth", "wait 1"); // ready: retry
+        WalkOff(); // 0 points: no row
+        Assert.Equal(new[] { "#1  BOB  15", "#2  ANA  12" }, Board());
+        Assert.Equal(new[] { "BOB 15", "ANA 12" }, SaveController.Data.highscoreData.localLeaderboard1P.Select(e => e.displayedNames + " " + e.score));
 
         Restart();
         Run("click highscores", "wait 1", "click local 1p");
-        Assert.Contains("#1  ANA  15", Screen);
+        Assert.Contains("#1  BOB  15", Screen);
     }
 
     [Fact]

@@ -385,9 +385,9 @@ public static class ArcadeScene
     }
 
     /// <summary>
-    /// A view: ten entry rows and the climbing row (inactive until a run's score earns a place), each
-    /// with its layout container tagged "HighscoreEntryContainer" (the climbing row's container
-    /// starts inactive).
+    /// A view: ten entry rows and the climbing row, all active so the view counts the climbing row
+    /// among its items, each with its layout container tagged "HighscoreEntryContainer" (the
+    /// climbing row's container starts inactive, until a run's score earns a place).
     /// </summary>
     private static void LeaderboardView(GameObject parent, bool isGlobal, int players)
     {
@@ -407,7 +407,7 @@ public static class ArcadeScene
         RectTransform container = Build.Rect(name + "Container", containers, active);
         container.gameObject.tag = "HighscoreEntryContainer";
 
-        GameObject go = Build.Object(name, parent, active);
+        GameObject go = Build.Object(name, parent);
         Animator animator = go.AddComponent<Animator>();
         animator.AddState("entryItem-idle", 0f);
         animator.AddState("entryItem-remove", 0.5f, null, (0.5f, "Anim_Destroy"));
