@@ -16,7 +16,7 @@ using UnityEngine.UI;
 ///                 side by side share a line
 ///   quit          Application.Quit
 ///   anything else goes to InputCommands.TryRun (device presses, sticks, typing).
-/// A click is followed by 0.3 s of game time and an input line by 0.1 s, so their effects show.
+/// A click is followed by 0.4 s of game time and an input line by 0.1 s, so their effects show.
 /// </summary>
 public static class Commands
 {
