@@ -79,17 +79,17 @@ public class GlobalSfxPlayer : MonoBehaviour
         // Linear slider value to decibels: 1 gives 0 dB, 0.5 about -6 dB, and the 0.001 floor
         // gives about -60 dB instead of log(0).
         var vol = Mathf.Clamp(volume, 0.001f, 1.0f);
-        mixer.SetFloat("MusicVolume", Mathf.Log(vol) * 20);
+        mixer.SetFloat("MusicVolume", Mathf.Log10(vol) * 20);
     }
 
     public void SetGlobalSfxVolume(float volume) {
         var vol = Mathf.Clamp(volume, 0.001f, 1.0f);
-        mixer.SetFloat("SfxVolume", Mathf.Log(vol) * 20);
+        mixer.SetFloat("SfxVolume", Mathf.Log10(vol) * 20);
     }
 
     public void SetMonkeyScreechVolume(float volume) {
         var vol = Mathf.Clamp(volume, 0.001f, 1.0f);
-        mixer.SetFloat("ScreechVolume", Mathf.Log(vol) * 20);
+        mixer.SetFloat("ScreechVolume", Mathf.Log10(vol) * 20);
     }
 
     public void ToggleMute(bool enable) {

@@ -61,6 +61,11 @@ public class MusicPlayer : MonoBehaviour
                 if (dHA.audioClip != null) // should not be null anymore but just to be safe...
                 {
                     loopable = DownloadHandlerAudioClip.GetContent(uwr);
+                    if (isPlayingLoopable) // the default loop already started: switch it to the custom track
+                    {
+                        audioSource.clip = loopable;
+                        audioSource.Play();
+                    }
                     Debug.Log("Playing song using Audio Source!");
                 }
                 else
@@ -81,7 +86,9 @@ public class MusicPlayer : MonoBehaviour
 
     void Update()
     {
-        if (!audioSource.isPlaying)
+        // While the game is paused (time scale 0) the source is paused, not ended:
+        // TogglePause(false) resumes it where it was.
+        if (!audioSource.isPlaying && Time.timeScale > 0)
         {
             isPlayingLoopable = true;
             audioSource.clip = loopable;

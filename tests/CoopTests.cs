@@ -252,6 +252,8 @@ public class CoopTests : GameTest
     {
         StartRun("ANA");
         Enemy enemy = WaitForEnemy();
+        var music = GameManager.instance.musicPlayer.GetComponent<AudioSource>();
+        float musicTime = music.time;
         Run("tap gamepad1 start");
         Vector3 position = enemy.transform.position;
         float time = Time.time;
@@ -259,15 +261,18 @@ public class CoopTests : GameTest
         Assert.Equal(time, Time.time);
         Assert.Equal(position, enemy.transform.position);
         Assert.Contains(Lines, l => l.StartsWith("Paused"));
+        Assert.False(music.isPlaying);
 
         Run("tap gamepad1 start", "wait 1");
         Assert.True(Time.time > time);
+        Assert.True(music.time > musicTime); // the music goes on from where it was paused
         Assert.DoesNotContain(Lines, l => l.StartsWith("Paused"));
 
         Run("tap gamepad1 select", "wait 1"); // Quit does nothing unless paused
         Assert.Equal("ArcadeScene", SceneManager.GetSceneAt(0).name);
         Run("tap gamepad1 start", "tap gamepad1 select", "wait 2");
         Assert.StartsWith("panel 0: main", Screen);
+        Assert.True(music.isPlaying); // quitting while paused leaves the menu's music on
     }
 
     [Fact]

@@ -84,6 +84,20 @@ public class FeedbackTests : VersusTest
     }
 
     [Fact]
+    public void CustomSoundtrackLoadedAfterTheLoopStartedTakesItsPlace()
+    {
+        byte[] ogg = { 0x4f, 0x67, 0x67, 0x53 };
+        Directory.CreateDirectory(Path.Combine(Folder, "StreamingAssets"));
+        File.WriteAllBytes(Path.Combine(Folder, "StreamingAssets", "custom.ogg"), ogg);
+        Start();
+        var source = GameManager.instance.musicPlayer.GetComponent<AudioSource>();
+        source.clip.length = StandIn.step / 2; // the intro ends before custom.ogg has loaded
+        Run("wait 1");
+        Assert.True(source.isPlaying);
+        Assert.Equal(ogg, source.clip.data);
+    }
+
+    [Fact]
     public void TackleShakesTheScreenStopsTimeAndRumblesTheTacklersPad()
     {
         SaveProfile("ANA");

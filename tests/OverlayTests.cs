@@ -46,6 +46,7 @@ public class OverlayTests : GameTest
         SaveProfile("ANA");
         StartAtMenu();
         Run("click settings", "wait 1", "click music volume", "click mute", "click screenshake", "click inverse aim");
+        Run("click sfx volume", "click sfx volume", "click screech volume", "click screech volume", "click screech volume", "click screech volume");
         Assert.Contains("[MUSIC VOLUME]  75%", Screen);
 
         Restart();
@@ -53,7 +54,9 @@ public class OverlayTests : GameTest
         Assert.Contains("[SCREENSHAKE]  OFF", Screen);
         Assert.Contains("[MUTE]  ON", Screen);
         var mixer = GlobalSfxPlayer.instance.mixer;
-        Assert.True(mixer.GetFloat("MusicVolume", out float music) && Math.Abs(music - 20 * Math.Log(0.75)) < 0.01);
+        Assert.True(mixer.GetFloat("MusicVolume", out float music) && Math.Abs(music - 20 * Math.Log10(0.75)) < 0.01);
+        Assert.True(mixer.GetFloat("SfxVolume", out float sfx) && Math.Abs(sfx + 6.02) < 0.01); // 50%: about -6 dB
+        Assert.True(mixer.GetFloat("ScreechVolume", out float screech) && Math.Abs(screech + 60) < 0.01); // 0%: the -60 dB floor
         Assert.True(mixer.GetFloat("MasterVolume", out float master) && master == -80);
 
         Run("click back", "wait 1", "click play", "wait 1", "click normal", "wait 1");
