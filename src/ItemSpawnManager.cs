@@ -166,9 +166,8 @@ public class ItemSpawnManager : MonoBehaviour
 	public float GetCollectedBerryRatio()
 	{
 		float totalBerriesSpawned = BerriesSpawned;
-		// With no berries collected or despawned this divides by zero and returns NaN rather than
-		// 0.
-		return (1 / totalBerriesSpawned) * berriesCollected;
+		// With no berries collected or despawned yet the ratio is 0.
+		return totalBerriesSpawned == 0 ? 0f : (1 / totalBerriesSpawned) * berriesCollected;
 	}
 
 	private void OnDestroy()

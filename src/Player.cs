@@ -413,7 +413,11 @@ public class Player : Entity
             killsSinceLastShot = 0;
             bulletKillsSinceLastShot = 0;
             tackleKillsSinceLastShot = 0;
-            pointsSinceLastShot = 0;
+            // A shot's points stay until the record check below has run for its last KO.
+            if (!hasLastKOFromShotLanded)
+            {
+                pointsSinceLastShot = 0;
+            }
         }
 
         // Handle plop-sound effect that plays after last KO On-Land
@@ -742,7 +746,7 @@ public class Player : Entity
     {
         yield return new WaitForSeconds(0.5f);
 
-        if (!isOutOfArena && isAlive)
+        if (!isOutOfArena && IsAlive())
         {
             PlaySessionManager.instance.UnlockHat(this, 45);
         }
@@ -1303,12 +1307,12 @@ public class Player : Entity
     }
 
 
-    /// <summary>
-    /// The FireUp and FireDown handlers and the onActionTriggered hook added in InitPlayer are not
-    /// removed here.
-    /// </summary>
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
+        playerConfig.input.onActionTriggered -= Input_OnActionTriggered;
+        playerConfig.input.actions.FindAction("FireUp", false).performed -= OnFireUp;
+        playerConfig.input.actions.FindAction("FireDown", false).performed -= OnFireDown;
         playerConfig.input.actions.FindAction("Screech", false).performed -= OnScreech;
         playerConfig.input.actions.FindAction("Pause", false).performed -= OnPause;
         playerConfig.input.actions.FindAction("Quit", false).performed -= OnQuit;
@@ -1584,7 +1588,7 @@ public class Player : Entity
     public void HandleRecordShotPoints(int totalPoints)
     {
         pointsSinceLastShot += totalPoints;
-        hasLastKOFromShotLanded = false;
+        hasLastKOFromShotLanded = true;
         lastKOFromShotTime = Time.time;
     }
 

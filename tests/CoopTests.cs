@@ -332,6 +332,20 @@ public class CoopTests : GameTest
     }
 
     /// <summary>
+    /// A shot fired while hovering off the edge, whose recoil brings the player back in, earns the snorkel hat.
+    /// </summary>
+    [Fact]
+    public void ShotFromOffTheEdgeThatBringsThePlayerBackEarnsTheSnorkelHat()
+    {
+        StartRun("ANA");
+        Run("stick gamepad1 right 0 -1", "press gamepad1 rightTrigger", "wait 0.2");
+        P(0).transform.position = new Vector3(0f, -6.8f);
+        Run("wait 0.1", "release gamepad1 rightTrigger", "wait 1");
+        Assert.True(P(0).IsAlive());
+        Assert.True(SaveController.Data.playerProfileData.registeredProfiles.Single().HasUnlockedHat(45));
+    }
+
+    /// <summary>
     /// A monkey stepping on a peel spins and slides; one slipping while it hovers off the edge is Slippery.
     /// </summary>
     [Fact]
@@ -493,6 +507,21 @@ public class CoopTests : GameTest
 
         WalkOff();
         Assert.Equal(0, KO(enemy, null, ModType.Bullet)); // nothing once everyone is down
+    }
+
+    /// <summary>
+    /// A shot's KOs worth over 50 points together become the one-shot record once the last has landed.
+    /// </summary>
+    [Fact]
+    public void KOsOfOneShotOverFiftyPointsAreTheOneShotRecord()
+    {
+        StartRun("ANA");
+        Enemy enemy = WaitForEnemy();
+        enemy.spawnTime = -10f;
+        int points = KO(enemy, P(0), ModType.Bullet, ModType.CookingHot, ModType.GorillaSmash) + KO(enemy, P(0), ModType.Bullet, ModType.CookingHot);
+        Run("wait 1");
+        Assert.True(points > 50);
+        Assert.Equal(points, SaveController.Data.playerProfileData.registeredProfiles.Single().playerStats.arcade_mostPointsEarnedWithOneShot);
     }
 
     [Fact]
