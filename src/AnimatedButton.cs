@@ -25,11 +25,12 @@ public class AnimatedButton : MonoBehaviour, IPointerEnterHandler, ISelectHandle
         sfxPlayer = GetComponent<SfxPlayer>();
 
         // With no spawn animation, hover sounds are enabled at once and the disabled trigger fires
-        // straight away.
+        // straight away for a button that is not interactable.
         if (!enableSpawnAnimation)
         {
             animator.SetBool("enable-triggers", true);
-            animator.SetTrigger("button-disabled");
+            if (!button.interactable)
+                animator.SetTrigger("button-disabled");
         }
     }
 

@@ -50,11 +50,11 @@ public class IntermissionReadyCanvas : MonoBehaviour
 
     private void ClearHandlers()
     {
-        // Only children are destroyed here; the list keeps its old entries, which become destroyed
-        // references.
+        // The children are destroyed and the list is emptied, so no destroyed row is looked up.
         var handlers = GetComponentsInChildren<IntermissionReadyHandler>();
 
         foreach (var h in handlers) Destroy(h.gameObject);
+        intermissionReadyHandlers.Clear();
     }
 
     public void RefreshHandlers()

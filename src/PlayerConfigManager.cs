@@ -124,9 +124,6 @@ public class PlayerConfigManager : MonoBehaviour
 
         configWindowAssigner.UnassignButtonFromPlayer(pConfig);
 
-        // Runs before the kick below; the count event after it reports the final count.
-        ToggleCountdown();
-
         // Player #1 disconnected or manually left game (from menus) - kick everyone else!
         if (pConfig.playerIndex == 0)
         {
@@ -140,6 +137,9 @@ public class PlayerConfigManager : MonoBehaviour
 
             playerConfigs = new List<PlayerConfig>();
         }
+
+        // Runs after the kick above, so the countdown sees the players who are left.
+        ToggleCountdown();
 
         // Log player count change
         EventManager<int>.Invoke(EventType.OnLobbyPlayerCountChanged, playerConfigs.Count);
@@ -252,8 +252,9 @@ public class PlayerConfigManager : MonoBehaviour
             return AssignNextSpriteToPlayer(config);
         }
 
-        // Only the index is set on this path; monkeySpriteUID is left unchanged.
-        return config.monkeySpriteIndex = newIndex;
+        config.monkeySpriteIndex = newIndex;
+        config.monkeySpriteUID = sprites[newIndex].UID;
+        return newIndex;
     }
 
     public Sprite GetSpriteFromID(int index)

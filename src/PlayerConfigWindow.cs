@@ -138,6 +138,7 @@ public class PlayerConfigWindow : MonoBehaviour
         }
         else
         {
+            playerProfile = null;
             SwitchToState(State.EmptyProfileSelected);
             // This call was just shown to return false, so the left bumper is always hidden on
             // this branch.
@@ -780,6 +781,8 @@ public class PlayerConfigWindow : MonoBehaviour
     private void OnDestroy()
     {
         EventManager.RemoveListener(EventType.OnGameStart, OnGameStart);
+        inputSystemControls.Player.Disable();
+        inputSystemControls.Menu.Disable();
     }
 
     public bool IsEmptyProfileSelected()

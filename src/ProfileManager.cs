@@ -58,7 +58,7 @@ public class ProfileManager : MonoBehaviour
             // Defaults are matched to saved profiles by name, so a saved profile with the same
             // name replaces the default instead of adding a duplicate.
             bool alreadyRegistered = SaveController.Data.playerProfileData.registeredProfiles.Any(
-                p => (p.profileName == profile.profileName));
+                p => (p?.profileName == profile.profileName));
             if (alreadyRegistered)
                 continue;
 
@@ -67,7 +67,7 @@ public class ProfileManager : MonoBehaviour
             // This check repeats the one above and is always true here, so every unsaved default
             // gets registered and saved on its first start.
             if(SaveController.Data.playerProfileData.registeredProfiles.All(
-                p => (p.profileName != profile.profileName)))
+                p => (p?.profileName != profile.profileName)))
                 RegisterNewProfile(profile);
         }
 
@@ -81,8 +81,9 @@ public class ProfileManager : MonoBehaviour
         foreach (string l in lines)
         {
             string trimmed = l.Trim(new char[] {'"', ',', '\r'});
-            // Entries longer than six characters are skipped and never censored.
-            if (trimmed.Length > 6)
+            // Entries longer than six characters are skipped and never censored, and blank lines
+            // are skipped.
+            if (trimmed.Length > 6 || trimmed.Length == 0)
                 continue;
 
             // Words are stored in upper case, so IsNameSFW only catches names that are upper case
@@ -90,21 +91,20 @@ public class ProfileManager : MonoBehaviour
             censorList.Add(trimmed.ToUpper());
         }
 
-        // With an empty CSV one empty entry still gets added, so index zero exists, but IsNameSFW
-        // then rejects every name, since every string contains the empty string.
-        Debug.Log("Added words like: " + censorList[0]);
+        // With an empty CSV the list stays empty and the log names no word.
+        Debug.Log("Added words like: " + censorList.FirstOrDefault());
     }
 
     /// <summary>
     /// Steps by delta from currentIndex, skipping profiles already taken, and returns null when
-    /// stepping past the end. The event fires once the profile is assigned, so listeners see it.
+    /// stepping past either end. The event fires once the profile is assigned, so listeners see it.
     /// </summary>
     public PlayerProfile AssignProfile(int currentIndex, int delta, PlayerConfig config)
     {
         int newIndex = currentIndex + delta;
 
-        // Only the upper bound is checked: a negative delta that walks below zero will throw.
-        if (newIndex > availableProfiles.Count - 1)
+        // Stepping past either end, as when every profile is taken, assigns nothing.
+        if (newIndex < 0 || newIndex > availableProfiles.Count - 1)
             return null;
 
         // Recursion keeps going in the same direction until a free profile is found.
@@ -256,8 +256,9 @@ public class ProfileManager : MonoBehaviour
 
     public void SetProfileSelected(PlayerProfile profile, bool isSelected)
     {
-        // Removes from the selection only when isSelected is true; false does nothing.
         if (isSelected)
+            selectedProfiles.Add(profile);
+        else
             selectedProfiles.Remove(profile);
     }
 

@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using ProtectedSaveFiles;
 using ProtectedSaveFiles.Basic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,6 +22,17 @@ public class LobbyTests : GameTest
     /// How many banners show this profile name ("+" for the new-profile slot).
     /// </summary>
     private static int Banners(string name) => Lines.Count(l => l.Contains("  " + name + "  ["));
+
+    /// <summary>
+    /// Opens the lobby of a menu scene whose ProfileManager fields the action sets first, as the scene does.
+    /// </summary>
+    private void OpenLobby(Action<ProfileManager> scene)
+    {
+        Game.Start(Folder, Server.Shared);
+        scene(ProfileManager.instance);
+        StandIn.Frame();
+        Run("wait 1", "click play", "wait 1", "click normal", "wait 1");
+    }
 
     [Fact]
     public void KeyboardAndGamepadJoinAndLeave()
@@ -52,8 +66,9 @@ public class LobbyTests : GameTest
     {
         SaveProfile("ANA");
         SaveProfile("BOB");
-        SaveProfile("CY");
-        OpenLobby();
+        SaveController.Data.playerProfileData.registeredProfiles.Add(null); // an empty entry in the save
+        SaveController.Save();
+        OpenLobby(p => p.defaultProfiles = new[] { new PlayerProfileDataBundle.PlayerProfile("CY") }); // after the saved ones
         Join("keyboard", "enter");
         Assert.Equal(1, Banners("ANA"));
         Join("gamepad1", "buttonSouth");
@@ -67,13 +82,37 @@ public class LobbyTests : GameTest
         Assert.Equal("CY", Config(0).GetProfile().profileName);
         Run("tap keyboard q");
         Assert.Equal("ANA", Config(0).GetProfile().profileName);
+        SaveController.Load();
+        Assert.Equal(new[] { "ANA", "BOB", null, "CY" }, SaveController.Data.playerProfileData.registeredProfiles.Select(p => p?.profileName));
+    }
+
+    [Fact]
+    public void RejoinedSlotOpensOnTheNewEntryWhenEveryProfileIsTaken()
+    {
+        SaveProfile("ANA");
+        OpenLobby();
+        Join("keyboard", "enter");
+        Run("tap keyboard e");
+        Join("gamepad1", "buttonSouth"); // takes ANA
+        Run("tap gamepad1 buttonEast", "tap keyboard q"); // leaves; the keyboard takes ANA back
+        Join("gamepad1", "buttonSouth"); // the same slot, nothing free
+        Assert.Equal(1, Banners("+"));
+
+        TextWriter error = Console.Error;
+        var errors = new StringWriter();
+        Console.SetError(errors);
+        Run("tap gamepad1 rightShoulder", "tap gamepad1 leftShoulder");
+        Console.SetError(error);
+        Assert.Equal("", errors.ToString()); // stepping back onto taken profiles finds none
+        Assert.Equal(1, Banners("ANA"));
+        Assert.Equal(1, Banners("+"));
     }
 
     [Fact]
     public void NewProfileIsCreatedByTypingItsName()
     {
         SaveProfile("ANA");
-        OpenLobby();
+        OpenLobby(p => p.censorListCSV += "\n"); // the censor text's last line ends too
         Join("keyboard", "enter");
         Run("tap keyboard e", "tap keyboard enter", "tap keyboard enter");
         Assert.Contains("CONFIRM", Lines); // empty name refused: still editing
@@ -151,7 +190,15 @@ public class LobbyTests : GameTest
     public void ReadyCountsDownThenLoadsTheScene()
     {
         SaveProfile("ANA");
+        SaveProfile("BOB");
         OpenLobby();
+        Join("keyboard", "enter");
+        Join("gamepad1", "buttonSouth");
+        Run("tap gamepad1 buttonSouth", "tap keyboard escape"); // player one leaves: all are kicked
+        Assert.StartsWith("panel 1: play", Screen);
+        Assert.DoesNotContain("3", Lines);
+
+        Run("wait 1", "click normal", "wait 1");
         Join("keyboard", "enter");
         Run("tap keyboard enter");
         Assert.Contains("3", Lines);
