@@ -98,7 +98,7 @@ public class Enemy : Entity
         }
         if (PlaySessionManager.instance.AreThereCursedEnemies())
         {
-            candidates.AddRange(PlaySessionManager.instance.GetCursedEnemies());
+            candidates.AddRange(PlaySessionManager.instance.GetCursedEnemies().Where(e => e != this));
         }
         
         if (candidates.Count > 0)
@@ -397,6 +397,10 @@ public class Enemy : Entity
         if (_target)
         {
             StartCoroutine(PerformTackle(_target));
+        }
+        else
+        {
+            enableMovement = true;
         }
     }
 

@@ -139,7 +139,7 @@ public class EnemySpawner : MonoBehaviour
             currentWave.maxTotalSpawnValue = Mathf.Max(currentWave.maxTotalSpawnValue, 12); // bypass spawn limit
 
             Queue<EnemySpawn> newQueue = new(currentWave.GetSpawnQueue());
-            int waveNo = currentWaveNumber;
+            int waveNo = currentWaveNumber + 1;
             // The final queued wave is always left out. Waves past 5 are added only if every
             // player's profile has already reached that wave number.
             foreach (EnemyWave nextWave in waveQueue.SkipLast(1))

@@ -660,7 +660,7 @@ public abstract class Entity : PhysicalObject
                     Vector2 diff = victim.transform.position - transform.position;
                     Vector2 dir = diff.normalized;
                     // If enemy is basically on us
-                    if (dir.magnitude < 1)
+                    if (dir == Vector2.zero)
                     {
                         dir = Util.RandomDir();
                     }

@@ -203,10 +203,10 @@ public class Gorilla : Enemy
         StartCoroutine(_RecoverFromJump());
         MakeTangible();
         ChangeExpression(Expression.GorillaCrash, 0.5f);
-        CheckIfOutOfArena();
-        // Cleared after CheckIfOutOfArena, whose override returns early while airborne, so the
-        // landing spot is never checked here.
+        // Cleared before CheckIfOutOfArena, whose override returns early while airborne, so the
+        // landing spot is checked here.
         isAirborne = false;
+        CheckIfOutOfArena();
         isJumping = false;
     }
 

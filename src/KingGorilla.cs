@@ -165,6 +165,7 @@ public class KingGorilla : Gorilla
     {
         base.OnLand();
 
+        bool wasDroppingFruit = isDroppingFruit;
         // Existing pineapples are exploded before six new fruits drop, so earlier drops don't pile
         // up.
         if (isDroppingFruit)
@@ -186,7 +187,7 @@ public class KingGorilla : Gorilla
 
 
         // Only in the last life does each plain landing chain into a tackle.
-        if (remainingLives == 1 && !isDroppingFruit)
+        if (remainingLives == 1 && !wasDroppingFruit)
             StartCoroutine(PerformTackle(target));
 
         //decrement the jump count by 1.

@@ -20,7 +20,7 @@ public class Rogue : RangedEnemy
     private float lastReenterTime;
     public int hatUnlockUID;
 
-    float knockbackMtp;
+    float knockbackMtp = 1;
     public float maxKnockbackMtp;
 
     bool isAlreadyKnockedOut;

@@ -67,7 +67,7 @@ public class Shaman : RangedEnemy
         int hitsCount = Physics2D.OverlapCircleNonAlloc(transform.position, hazardDetectionRadius, hits);
 
 
-        for (int i = 0; i < hitsCount; i++)
+        for (int i = 0; i < hitsCount && canWarp; i++)
         {
             if (hits[i])
             {

@@ -416,6 +416,114 @@ public class CoopTests : GameTest
         Assert.True(P(0).IsAlive());
     }
 
+    // ---- Enemies ----
+
+    /// <summary>
+    /// Stops the waves and removes their enemies; the player stands far off at the west.
+    /// </summary>
+    private static void ClearArena()
+    {
+        Session.enemySpawner.enabled = false;
+        foreach (Enemy e in Session.GetEnemiesCopy())
+            Object.Destroy(e.gameObject);
+        P(0).transform.position = new Vector3(-5f, 0f);
+    }
+
+    /// <summary>
+    /// A monkey eats a plum dropped on it and is cursed (3 s): it hunts the only other monkey, which
+    /// is then put a unit beside it, so it starts a tackle. Returns the cursed monkey.
+    /// </summary>
+    private static Enemy CursedMonkeyBeside(out Enemy other)
+    {
+        ClearArena();
+        Enemy monkey = Object.Instantiate(Prefabs.Monkey, new Vector3(3f, -2f), Quaternion.identity);
+        other = Object.Instantiate(Prefabs.Monkey, new Vector3(3f, 3f), Quaternion.identity);
+        Run("wait 0.6");
+        Object.Instantiate(Prefabs.Plum, monkey.transform.position, Quaternion.identity);
+        Run("wait 1.1");
+        Assert.True(monkey.HasCurseType(CurseType.InvertMovement));
+        other.transform.position = monkey.transform.position + new Vector3(1f, 0f);
+        Run("wait 0.1");
+        return monkey;
+    }
+
+    [Fact]
+    public void MonkeyWalksOnWhenItsTackleTargetIsGone()
+    {
+        StartRun("ANA");
+        Enemy monkey = CursedMonkeyBeside(out Enemy other);
+        Object.Destroy(other.gameObject); // during the charge before the lunge
+        Vector3 from = monkey.transform.position;
+        Run("wait 1");
+        Assert.True(Vector2.Distance(from, monkey.transform.position) > 1f);
+    }
+
+    /// <summary>
+    /// A cursed monkey's tackle makes it a target for the other monkeys for a while; when its curse
+    /// lifts it hunts again, not itself.
+    /// </summary>
+    [Fact]
+    public void CursedMonkeyHuntsAgainWhenTheCurseLifts()
+    {
+        StartRun("ANA");
+        Enemy monkey = CursedMonkeyBeside(out _);
+        Run("wait 0.5");
+        Assert.Contains(monkey, Session.GetCursedEnemies()); // it lunged at the other
+        Run("wait 2.5");
+        Assert.False(monkey.HasCurseType(CurseType.InvertMovement));
+        Assert.NotNull(monkey.target);
+        Assert.NotEqual<PhysicalObject>(monkey, monkey.target);
+    }
+
+    /// <summary>
+    /// A monkey landing beside the player pushes it straight away (here diagonally, where the
+    /// normalised offset rounds just under length 1).
+    /// </summary>
+    [Fact]
+    public void LandingMonkeyPushesThePlayerAwayFromIt()
+    {
+        StartRun("ANA");
+        ClearArena();
+        Vector3 at = new Vector3(0.5f, 0.5f);
+        P(0).transform.position = at;
+        Object.Instantiate(Prefabs.Monkey, Vector3.zero, Quaternion.identity);
+        Run("wait 1");
+        Vector3 push = P(0).transform.position - at;
+        Assert.True(push.magnitude > 1f && Vector2.Angle(push, at) < 5f, push.ToString());
+    }
+
+    [Fact]
+    public void GorillaLandingOffTheArenaIsKnockedOut()
+    {
+        StartRun("ANA");
+        ClearArena();
+        Gorilla gorilla = (Gorilla)Object.Instantiate(Prefabs.Gorilla, new Vector3(2f, 0f), Quaternion.identity);
+        gorilla.jumpCooldown = 2f;
+        Animator animator = gorilla.GetComponent<Animator>();
+        for (int i = 0; i < 200 && animator.currentState != "gorilla-jump"; i++)
+            Run("wait 0.02");
+        Run("wait 1.1"); // it stopped following; the landing is 0.1 s away
+        gorilla.transform.position = new Vector3(8f, 0f);
+        for (int i = 0; i < 20 && animator.currentState == "gorilla-jump"; i++)
+            Run("wait 0.02");
+        Assert.Equal("monkey-fall", animator.currentState); // at once, not at a later beat's check
+    }
+
+    /// <summary>
+    /// A shaman with both players beside it warps once, to the arena's far side.
+    /// </summary>
+    [Fact]
+    public void ShamanWarpsOnceFromTwoPlayersBesideIt()
+    {
+        StartRun("ANA", "BOB");
+        ClearArena();
+        P(0).transform.position = new Vector3(3f, 0.6f);
+        P(1).transform.position = new Vector3(3f, -0.6f);
+        Enemy shaman = Object.Instantiate(Prefabs.Shaman, new Vector3(3f, 0f), Quaternion.identity);
+        Run("wait 0.1");
+        Assert.True(shaman.transform.position.x < -4f, shaman.transform.position.ToString());
+    }
+
     // ---- The rules these jobs rest on ----
 
     /// <summary>
