@@ -192,5 +192,6 @@ public class DynamicLeaderboardView : LeaderboardView
     void OnDestroy()
     {
         EventManager<DynamicHighscoreEntryItem>.RemoveListener(EventType.OnEntryItemRemoved, RefreshRankIndicesPostItemRemoval);
+        EventManager.RemoveListener(EventType.OnGameStart, SetInitialRank);
     }
 }

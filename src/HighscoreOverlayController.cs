@@ -39,9 +39,9 @@ public class HighscoreOverlayController : TabbedWindowController, IScrollHandler
         if (scrollDir == 0) return;
 
         float contentSize = scrollRect.content.sizeDelta.y;
-        // The step scales with frame time and is divided by content height, so each wheel tick
-        // moves a small, frame-rate dependent amount.
-        float scrollAmt = scrollDir * Time.deltaTime;
+        // Each wheel tick moves the list by a tenth of the content height, one of the board's ten
+        // entries.
+        float scrollAmt = scrollDir * contentSize / 10f;
 
         scrollRect.verticalNormalizedPosition += scrollAmt / contentSize;
     }

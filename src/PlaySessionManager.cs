@@ -308,20 +308,21 @@ public class PlaySessionManager : MonoBehaviour
         }
         
         // Matching is by exact score, so at most one of hats 41 to 43 stays unlocked and the
-        // others are relocked. A player below the top three loses all three.
+        // others are relocked. A player below the top three loses all three. Places two and three
+        // are read only when the board holds them.
         if (highestScoreOfPlayer == highscoreEntries[0].score)
         {
             UnlockHat(player, 41);
             RelockHat(player, 42);
             RelockHat(player, 43);
         }
-        else if (highestScoreOfPlayer == highscoreEntries[1].score)
+        else if (highscoreEntries.Count > 1 && highestScoreOfPlayer == highscoreEntries[1].score)
         {
             RelockHat(player, 41);
             UnlockHat(player, 42);
             RelockHat(player, 43);
         }
-        else if (highestScoreOfPlayer == highscoreEntries[2].score)
+        else if (highscoreEntries.Count > 2 && highestScoreOfPlayer == highscoreEntries[2].score)
         {
             RelockHat(player, 41);
             RelockHat(player, 42);
@@ -335,8 +336,8 @@ public class PlaySessionManager : MonoBehaviour
         }
 
         // Hat 44 follows a score at or above the tenth entry and is relocked once the player falls
-        // below it.
-        if (highestScoreOfPlayer >= highscoreEntries[9].score)
+        // below it. With fewer than ten entries any score places in the top ten.
+        if (highscoreEntries.Count < 10 || highestScoreOfPlayer >= highscoreEntries[9].score)
         {
             string debugString = "Last score: ";
             var lastEntry = highscoreEntries.Last();
@@ -813,11 +814,11 @@ public class PlaySessionManager : MonoBehaviour
             PlayerProfile profile = GetRegisteredProfileFromConfig(player.GetPlayerConfig());
             double runTimeInSeconds = speedrunCounter.GetTimeInSeconds();
             double previousRecordHolder = profile.playerStats.arcade_fastestDemoCompletionInSeconds;
-            // A faster demo run also stores its score as the demo score, which replaces the old
-            // value even when it is lower.
+            // A faster demo run also stores its score as the demo score, but only when it is
+            // higher than the old one.
             if (runTimeInSeconds < previousRecordHolder)
             {
-                profile.playerStats.arcade_highestDemoScore = CoopScoreManager.instance.GetTotalScore();
+                profile.playerStats.arcade_highestDemoScore = Mathf.Max(profile.playerStats.arcade_highestDemoScore, CoopScoreManager.instance.GetTotalScore());
                 profile.playerStats.arcade_fastestDemoCompletionInSeconds = runTimeInSeconds;
                 SaveController.Save();
 

@@ -48,15 +48,14 @@ public class PostGameHighscoreCanvas : MonoBehaviour
     private void LoadLocalLeaderboards(int amtOfPlayers)
     {
         ProtectedSaveFiles.Basic.SaveController.Load();
-        // In a live build every session uses the four-player board, whatever the real player
-        // count.
-        LeaderboardView lbView = leaderboards.FirstOrDefault(lbv => !lbv.isGlobal && lbv.amtOfPlayers == (GameManager.instance.IsLiveBuild() ? 4 : amtOfPlayers));
+        // Local boards follow the real player count, also in a live build (whose global board is
+        // the four-player one), as OnShow and the local save do.
+        LeaderboardView lbView = leaderboards.FirstOrDefault(lbv => !lbv.isGlobal && lbv.amtOfPlayers == amtOfPlayers);
         if (lbView != null)
         {
             List<HighscoreDataBundle.HighscoreEntryData> entries = null;
 
-            // The switch uses the real player count even when a live build picked the four-player
-            // view. A count outside 1-4 leaves entries null, and nothing is assigned.
+            // A count outside 1-4 leaves entries null, and nothing is assigned.
             switch (amtOfPlayers)
             {
                 case 1:

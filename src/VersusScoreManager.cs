@@ -226,18 +226,23 @@ public class VersusScoreManager : ScoreManager
         yield return new WaitForSeconds(.5f);
 
         // The survivor is the first player not benched; if everyone is benched the round ends
-        // without a winner.
+        // without a winner and a new round starts.
         Player lastBenchedPlayer = PlaySessionManager.instance.players.FirstOrDefault(p => !benchedPlayers.Contains(p));
-        if (!lastBenchedPlayer) yield break;
+        if (!lastBenchedPlayer)
+        {
+            StartNewRound();
+            yield break;
+        }
 
-        // Waits until the survivor is back in the arena before awarding the win.
-        while (lastBenchedPlayer.IsOutOfArena())
+        // Waits until the survivor is back in the arena before awarding the win, or until it is
+        // benched, as it then stays out of the arena.
+        while (lastBenchedPlayer.IsOutOfArena() && !benchedPlayers.Contains(lastBenchedPlayer))
         {
             yield return new WaitForSeconds(.5f);
         }
 
         // The survivor may have been benched during the waits above, in which case no win is
-        // awarded.
+        // awarded and a new round starts.
         if (!benchedPlayers.Contains(lastBenchedPlayer))
         {
             StartCoroutine(lastBenchedPlayer.OnVersusRoundWon());
@@ -262,6 +267,10 @@ public class VersusScoreManager : ScoreManager
                 // The plum is spawned after the reset for the round winner.
                 ItemSpawnManager.instance.SpawnPlum(lastBenchedPlayer);
             }
+        }
+        else
+        {
+            StartNewRound();
         }
 
     }

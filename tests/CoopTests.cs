@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using ProtectedSaveFiles.Basic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -180,6 +182,32 @@ public class CoopTests : GameTest
         Assert.Equal(P(0).GetPlayerConfig().monkeySpriteUID, profile.lastUsedMonkeySpriteUID);
     }
 
+    /// <summary>
+    /// After wave 5 the demo records are kept: a faster run sets the time, and the best demo score stays.
+    /// </summary>
+    [Fact]
+    public void DemoRecordsAfterWave5KeepTheBestScore()
+    {
+        var saved = SaveProfile("ANA");
+        saved.playerStats.arcade_highestDemoScore = 500;
+        saved.playerStats.arcade_fastestDemoCompletionInSeconds = 600;
+        SaveController.Save();
+        StartRun("ANA");
+        foreach (Enemy e in Session.GetEnemiesCopy())
+            Object.Destroy(e.gameObject);
+        Session.enemySpawner.waves = Enumerable.Range(0, 7)
+            .Select(i => new EnemyWave { maxTotalSpawnValue = 1, startHere = i == 0, enemySpawns = new[] { Spawn(SpawnBehaviour.AfterHalfDelay, SpawnPos.Edge) } }).ToArray();
+        Session.enemySpawner.ResetSpawner();
+        for (int i = 0; i < 6; i++)
+            ShootOff(WaitForEnemy());
+        Run("wait 2.5");
+
+        SaveController.Load();
+        var profile = SaveController.Data.playerProfileData.registeredProfiles.Single();
+        Assert.True(profile.playerStats.arcade_fastestDemoCompletionInSeconds < 600);
+        Assert.Equal(500, profile.playerStats.arcade_highestDemoScore);
+    }
+
     [Fact]
     public void LocalHighscoreStaysAfterRetryAndRestart()
     {
@@ -209,15 +237,42 @@ public class CoopTests : GameTest
         Assert.Contains("#1  BOB  15", Screen);
     }
 
+    /// <summary>
+    /// A live build's global board is the four-player one, but its post-game local board is the team's own count,
+    /// so a lower score than the team's entry is not kept beside it.
+    /// </summary>
+    [Fact]
+    public void LiveBuildShowsTheLocalBoardOfThePlayerCount()
+    {
+        SaveProfile("ANA");
+        SaveController.Data.highscoreData.UpdateLeaderboard1P(new[] { "BOB", "ANA" }.Select((name, i) =>
+            new ProtectedSaveFiles.SaveVariables.HighscoreDataBundle.HighscoreEntryData("1.0.0.0", new[] { name }, 30 - 10 * i, 0, 0)).ToArray());
+        SaveController.Save();
+        StartAtMenu(Server.Start(MenuScene.BuildVersion));
+        GameManager.instance.buildType = BuildType.Live;
+        Run("click play", "wait 1", "click normal", "wait 1");
+        Join("gamepad1", "buttonSouth");
+        Run("tap gamepad1 buttonSouth", "wait 4");
+        ScoreAndFall();
+        Run("wait 1");
+        Assert.Equal(new[] { "#1  BOB  30", "#2  ANA  20" }, Lines.Where(l => l.Contains("ANA ") || l.Contains("BOB ")).OrderBy(l => l)); // ANA's 15 is not kept
+    }
+
     [Fact]
     public void GlobalHighscoreIsUploadedAndDownloaded()
     {
         string server = Server.Start(MenuScene.BuildVersion);
         Server.Get(server + "YOUR_DREAMLO_PRIVATE_CODE_1P/add/ZED/5/0/0/1.0.0.0");
+        SaveProfile("ANA").playerStats.arcade_fastestCompletionInSeconds = 1800; // has the leaderboard hats
+        SaveController.Save();
         StartRunOn(server, "ANA");
         ScoreAndFall();
         Run("wait 1");
         Assert.Contains("ANA|15|", Server.Get(server + "YOUR_DREAMLO_PUBLIC_CODE_1P/pipe"));
+        SaveController.Load();
+        var profile = SaveController.Data.playerProfileData.registeredProfiles.Single();
+        Assert.True(profile.HasUnlockedHat(44)); // the top ten of a board of one
+        Assert.Equal(15, profile.playerStats.totalPointsEarned);
 
         Run("tap gamepad1 buttonEast", "tap gamepad1 buttonEast", "wait 2"); // skip, quit to the menu
         Run("click highscores", "wait 1", "click global 1p", "wait 1");
@@ -243,6 +298,8 @@ public class CoopTests : GameTest
         WalkOff(2);
         Run("tap gamepad2 buttonEast", "tap gamepad2 buttonEast", "wait 2");
         Assert.Equal("MenuScene", SceneManager.GetSceneAt(0).name);
+        var gameStartListeners = (System.Action)((IDictionary)typeof(EventManager).GetField("EventDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))[EventType.OnGameStart];
+        Assert.DoesNotContain(gameStartListeners.GetInvocationList(), listener => listener.Target is Object target && !target); // none of the run's scene
         Run("tap keyboard downArrow", "tap keyboard enter", "wait 1");
         Assert.StartsWith("panel 4: highscores", Screen);
     }

@@ -128,6 +128,28 @@ public class VersusTests : VersusTest
         Assert.StartsWith("BOB  Lives: 3  Wins: 0", Hud("BOB"));
     }
 
+    /// <summary>
+    /// The last one standing falls while the round's end waits: no one wins it, and the next round starts.
+    /// </summary>
+    [Fact]
+    public void RoundWithNoOneLeftStartsTheNextRound()
+    {
+        StartVersus();
+        KnockOut(P(0));
+        KnockOut(P(0));
+        KnockOut(P(1));
+        KnockOut(P(1));
+        P(1).transform.position = new Vector3(30f, 0f, 0f);
+        for (int i = 0; i < 100 && P(1).GetRemainingLivesInVersus() > 0; i++)
+            StandIn.Frame();
+        P(0).transform.position = new Vector3(30f, 0f, 0f); // BOB is benched; ANA falls while the round's end waits for her
+        RunLandingClear(3f);
+        Assert.Contains("Round 2", Lines);
+        Assert.StartsWith("ANA  Lives: 3  Wins: 0", Hud("ANA"));
+        Assert.StartsWith("BOB  Lives: 3  Wins: 0", Hud("BOB"));
+        Assert.True(P(0).IsAlive() && P(1).IsAlive());
+    }
+
     [Fact]
     public void DemoRematchesStopAtTheLimitAndReadyLoadsTheMenu()
     {
