@@ -55,12 +55,9 @@ public class AchievementProgressManager : MonoBehaviour
         trackersMap.Clear();
     }
 
-    /// <summary>
-    /// The menu-scene listener added in Awake is not removed here, unlike the three achievement
-    /// listeners.
-    /// </summary>
     private void OnDestroy()
     {
+        EventManager.RemoveListener(EventType.OnMenuSceneLoaded, ClearTrackers);
         EventManager<PlayerConfig, int, int>.RemoveListener(EventType.OnAchievementProgressed, ProgressAchievement);
         EventManager<PlayerConfig, int>.RemoveListener(EventType.OnAchievementFullyProgressed, CompleteAchievement);
         EventManager<PlayerConfig, int>.RemoveListener(EventType.OnAchievementProgressCleared, ClearAchievementProgress);

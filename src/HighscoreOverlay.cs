@@ -70,6 +70,10 @@ public class HighscoreOverlay : MenuOverlay
                 {
                     lbView.AssignItems(entries);
                 }
+                else
+                {
+                    lbView.ClearItemsAndShowMessage("---");
+                }
             }
             else
             {

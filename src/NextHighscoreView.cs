@@ -61,15 +61,15 @@ public class NextHighscoreView : MonoBehaviour
          score = cachedEntry.score;
 
          int cachedIndex = entriesToTrack.IndexOf(cachedEntry);
-         // IndexOf returns the first equal entry, and the label is zero-based, so the top entry is
-         // shown as "#0".
-         rankLabel.text = "#" + cachedIndex;
+         // IndexOf returns the first equal entry. The index is zero-based and the rank one-based,
+         // so the top entry is shown as "#1".
+         rankLabel.text = "#" + (cachedIndex + 1);
          
-         // Indexes 1 and 2 get the grinning and smiling sprites; index 0 and everything else gets
-         // the neutral sprite.
-         if (cachedIndex == 1) {
+         // Ranks 1 and 2 (indexes 0 and 1) get the grinning and smiling sprites; everything else
+         // gets the neutral sprite.
+         if (cachedIndex == 0) {
              monkeySpriteImage.sprite = pcManager.GetMonkeySpriteByUID(cachedEntry.monkeySpriteUID).spriteGrinning;
-         }else if (cachedIndex == 2) {
+         }else if (cachedIndex == 1) {
              monkeySpriteImage.sprite = pcManager.GetMonkeySpriteByUID(cachedEntry.monkeySpriteUID).spriteSmiling;
          }else {
              monkeySpriteImage.sprite = pcManager.GetMonkeySpriteByUID(cachedEntry.monkeySpriteUID).spriteNeutral;
