@@ -58,12 +58,18 @@ public class FeedbackTests : VersusTest
         return captured.ToString();
     }
 
-    [Fact]
-    public void CustomSoundtrackPlaysAndShotsOnTheBeatAreRhythmShots()
+    private byte[] WriteCustomSoundtrack()
     {
         byte[] ogg = { 0x4f, 0x67, 0x67, 0x53 };
         Directory.CreateDirectory(Path.Combine(Folder, "StreamingAssets"));
         File.WriteAllBytes(Path.Combine(Folder, "StreamingAssets", "custom.ogg"), ogg);
+        return ogg;
+    }
+
+    [Fact]
+    public void CustomSoundtrackPlaysAndShotsOnTheBeatAreRhythmShots()
+    {
+        byte[] ogg = WriteCustomSoundtrack();
         StartVersus();
         var source = GameManager.instance.musicPlayer.GetComponent<AudioSource>();
         Assert.True(source.isPlaying);
@@ -86,9 +92,7 @@ public class FeedbackTests : VersusTest
     [Fact]
     public void CustomSoundtrackLoadedAfterTheLoopStartedTakesItsPlace()
     {
-        byte[] ogg = { 0x4f, 0x67, 0x67, 0x53 };
-        Directory.CreateDirectory(Path.Combine(Folder, "StreamingAssets"));
-        File.WriteAllBytes(Path.Combine(Folder, "StreamingAssets", "custom.ogg"), ogg);
+        byte[] ogg = WriteCustomSoundtrack();
         Start();
         var source = GameManager.instance.musicPlayer.GetComponent<AudioSource>();
         source.clip.length = StandIn.step / 2; // the intro ends before custom.ogg has loaded
