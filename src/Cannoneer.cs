@@ -34,14 +34,14 @@ public class Cannoneer : RangedEnemy
                 targetPos = Vector2.zero;
             }
                 float acc = DetermineNetAccuracy();
-            GroundItemSpawn bd = Instantiate(groundItemSpawnPrefab, transform.position, Quaternion.identity);
-            bd.SetTargetPos(targetPos, acc);
-            bd.SetSource(this);
+            GroundItemSpawn shot = Instantiate(groundItemSpawnPrefab, transform.position, Quaternion.identity);
+            shot.SetTargetPos(targetPos, acc);
+            shot.SetSource(this);
 
             // When this enemy is cursed by a player, that player is registered on each banana.
             if (curse != null && curse.source is Player player)
             {
-                bd.RegisterManipulator(player);
+                shot.RegisterManipulator(player);
             }
             
             cannonSfxPlayer.Play();

@@ -277,7 +277,7 @@ public class EnemySpawner : MonoBehaviour
         // The spawn-value cap applies only to the delay-based behaviours. TogetherWithLast and
         // Simultaneous ignore it, and the "enemies left" behaviours ignore it too.
         var doesSpawnFit = currentTotalSpawnValue + nextSpawn.enemyPrefab.spawnCost <= currentWave.maxTotalSpawnValue;
-        var areAllMonkeysKOd = PlaySessionManager.instance.AreAllPlayersKOd();
+        var areAllPlayersKOd = PlaySessionManager.instance.AreAllPlayersKOd();
 
         switch (nextSpawn.spawnBehaviour)
         {
@@ -292,9 +292,9 @@ public class EnemySpawner : MonoBehaviour
             case SpawnBehaviour.WhenOneEnemyLeft:
                 // When every player is KO'd, this waits one interval instead, because enemies may
                 // no longer die to meet the condition.
-                return enemiesAlive <= 1 || (areAllMonkeysKOd && timeSinceLastSpawn >= DetermineSpawnInterval());
+                return enemiesAlive <= 1 || (areAllPlayersKOd && timeSinceLastSpawn >= DetermineSpawnInterval());
             case SpawnBehaviour.WhenNoEnemiesLeft:
-                return enemiesAlive == 0 || (areAllMonkeysKOd && timeSinceLastSpawn >= DetermineSpawnInterval());
+                return enemiesAlive == 0 || (areAllPlayersKOd && timeSinceLastSpawn >= DetermineSpawnInterval());
             case SpawnBehaviour.AfterDoubleDelay:
                 spawnInterval = DetermineSpawnInterval() * 2;
                 return doesSpawnFit && timeSinceLastSpawn >= spawnInterval;

@@ -88,11 +88,11 @@ public class GlobalHighscoreManager : HighscoreManager
     /// </summary>
     private string EscapeForURL(string usernames) {
         string cleanedUsernames = "";
-        string[] splitntTrimmedUsernames = usernames.Split(',', '&');
-        for (int i = 0; i < splitntTrimmedUsernames.Length; i++) {
+        string[] splitUsernames = usernames.Split(',', '&');
+        for (int i = 0; i < splitUsernames.Length; i++) {
             
-            cleanedUsernames += splitntTrimmedUsernames[i].Trim();
-            if (i < splitntTrimmedUsernames.Length - 1) {
+            cleanedUsernames += splitUsernames[i].Trim();
+            if (i < splitUsernames.Length - 1) {
                 cleanedUsernames += ",";
             }
 

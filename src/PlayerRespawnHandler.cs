@@ -12,7 +12,7 @@ public class PlayerRespawnHandler : MonoBehaviour
     private Player player;
     public Image playerSpriteIcon;
     public Image hatSpriteIcon;
-    private TMP_Text respawnTimerLabel;
+    private TMP_Text respawnLabel;
     private int requiredBerries;
     private int berriesLeftToCollect;
 
@@ -21,7 +21,7 @@ public class PlayerRespawnHandler : MonoBehaviour
 
     private void Awake()
     {
-        respawnTimerLabel = GetComponentInChildren<TMP_Text>();
+        respawnLabel = GetComponentInChildren<TMP_Text>();
     }
 
     /// <summary>
@@ -30,7 +30,7 @@ public class PlayerRespawnHandler : MonoBehaviour
     /// </summary>
     private void UpdateLabelColour(int enemiesInArena)
     {
-        respawnTimerLabel.color = enemiesInArena < berriesLeftToCollect? defaultLabelColour : warningLabelColour;
+        respawnLabel.color = enemiesInArena < berriesLeftToCollect? defaultLabelColour : warningLabelColour;
     }
 
     public void AssignTo(Player p, int requiredBerriesForRevive)
@@ -40,7 +40,7 @@ public class PlayerRespawnHandler : MonoBehaviour
         hatSpriteIcon.sprite = PlayerConfigManager.instance.GetHatSpriteByPlayerConfig(p.GetPlayerConfig());
         requiredBerries = requiredBerriesForRevive;
         berriesLeftToCollect = requiredBerries;
-        respawnTimerLabel.text = "Respawn: " + berriesLeftToCollect + "x";
+        respawnLabel.text = "Respawn: " + berriesLeftToCollect + "x";
     }
 
     public void OnBerryCollected()
@@ -57,7 +57,7 @@ public class PlayerRespawnHandler : MonoBehaviour
             return;
         }
         else
-            respawnTimerLabel.text = "Respawn: " + berriesLeftToCollect + "x";
+            respawnLabel.text = "Respawn: " + berriesLeftToCollect + "x";
     }
 
     public bool IsRequiredBerriesReached()

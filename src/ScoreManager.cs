@@ -78,7 +78,7 @@ public abstract class ScoreManager : MonoBehaviour
 
         bool hasRegisteredSpawnKill = false;
         
-        if (culprit is Player pTackle)
+        if (culprit is Player player)
         {
             // check if the spawn kill modifier is applicable
             if (Time.time - entity.spawnTime < 0.75f * (0.1f * entity.basePointsOnKO))
@@ -109,20 +109,20 @@ public abstract class ScoreManager : MonoBehaviour
             {
                 // Consecutive-progress achievements: any KO by a player without the mod resets the
                 // streak.
-                PlaySessionManager.instance.ProgressAchievement(pTackle,28, 1);
+                PlaySessionManager.instance.ProgressAchievement(player,28, 1);
             }
             else
             {
-                PlaySessionManager.instance.ClearAchievementProgress(pTackle, 28);
+                PlaySessionManager.instance.ClearAchievementProgress(player, 28);
             }
 
             if (bundle.HasModOfType(ScoreModLibrary.ModType.Rampage))
             {
-                PlaySessionManager.instance.ProgressAchievement(pTackle,57, 1);
+                PlaySessionManager.instance.ProgressAchievement(player,57, 1);
             }
             else
             {
-                PlaySessionManager.instance.ClearAchievementProgress(pTackle, 57);
+                PlaySessionManager.instance.ClearAchievementProgress(player, 57);
             }
 
             if(bundle.HasModOfType(ScoreModLibrary.ModType.GorillaSmash))
@@ -131,17 +131,17 @@ public abstract class ScoreManager : MonoBehaviour
                 
                 // unlock hat
                 if(bundle.HasModOfType(ScoreModLibrary.ModType.Tackle) || bundle.HasModOfType(ScoreModLibrary.ModType.Bullet))
-                    PlaySessionManager.instance.UnlockHat(pTackle, 15);
+                    PlaySessionManager.instance.UnlockHat(player, 15);
             }
 
             if (bundle.HasModOfType(ScoreModLibrary.ModType.Cursed) && entity is Shaman)
             {
-                PlaySessionManager.instance.UnlockHat(pTackle, 39);
+                PlaySessionManager.instance.UnlockHat(player, 39);
             }
             
             if (bundle.HasModOfType(ScoreModLibrary.ModType.AroundTheWorld))
             {
-                PlaySessionManager.instance.UnlockHat(pTackle, 56);
+                PlaySessionManager.instance.UnlockHat(player, 56);
             }
             
             // The impact point must be at least an arena's size away from the edge, and the entity

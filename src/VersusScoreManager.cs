@@ -19,7 +19,7 @@ public class VersusScoreManager : ScoreManager
     Dictionary<PlayerConfig, int> roundsWon;
     bool haveKOsBeenMade = false;
     int currentRoundNumber;
-    float berrySpawnAttemptCooldown;
+    float powerupSpawnAttemptCooldown;
 
     protected override void OnNewInstance()
     {
@@ -68,8 +68,8 @@ public class VersusScoreManager : ScoreManager
 
     void Update()
     {
-        berrySpawnAttemptCooldown -= Time.deltaTime;
-        if (berrySpawnAttemptCooldown <= 0)
+        powerupSpawnAttemptCooldown -= Time.deltaTime;
+        if (powerupSpawnAttemptCooldown <= 0)
         {
             // Only when every living player already has at least two round wins does this try to
             // spawn a powerup, retrying every 2 seconds while the condition holds; otherwise the
@@ -77,7 +77,7 @@ public class VersusScoreManager : ScoreManager
             if (PlaySessionManager.instance.players.Where(p => p.IsAlive()).All(p => roundsWon[p.GetPlayerConfig()] >= 2))
             {
                 ItemSpawnManager.instance.SpawnRandomPowerup();
-                berrySpawnAttemptCooldown = 2f;
+                powerupSpawnAttemptCooldown = 2f;
             }
         }
     }
@@ -100,7 +100,7 @@ public class VersusScoreManager : ScoreManager
         popupSpawner.SetPopupTargetTx(culprit.transform);
         popupSpawner.SpawnPopupsAtEdge(entity);
 
-        int lastPopupValue = 0;
+        int prevPoints = 0;
 
         ScoreModBundle consolidatedBundle = new ScoreModBundle();
         consolidatedBundle.AccreditToEntity(entity.scoreModBundle.source);
@@ -114,15 +114,15 @@ public class VersusScoreManager : ScoreManager
 
         foreach (ScoreMod mod in consolidatedBundle.mods)
         {
-            int pointValue = mod.DetermineTotalPointValue(lastPopupValue);
+            int pointValue = mod.DetermineTotalPointValue(prevPoints);
             // The culprit is cast to Player, so a KO credited to a non-player entity with a bundle
             // would throw here.
             IncreaseScore(((Player)culprit).GetPlayerConfig(), pointValue, mod, false);
-            lastPopupValue += pointValue;
+            prevPoints += pointValue;
         }
 
         // The final running total is sent with the bundle so the KO feed shows the summed points.
-        EventManager<ScoreModBundle, Entity, int>.Invoke(EventType.OnCreateNewKOFeedItem, consolidatedBundle, consolidatedBundle.source, lastPopupValue); // tell kofeed to display bundle
+        EventManager<ScoreModBundle, Entity, int>.Invoke(EventType.OnCreateNewKOFeedItem, consolidatedBundle, consolidatedBundle.source, prevPoints); // tell kofeed to display bundle
     }
 
     public int CashInBonusPointsFromRoundWin(Player winner)
@@ -227,8 +227,8 @@ public class VersusScoreManager : ScoreManager
 
         // The survivor is the first player not benched; if everyone is benched the round ends
         // without a winner and a new round starts.
-        Player lastBenchedPlayer = PlaySessionManager.instance.players.FirstOrDefault(p => !benchedPlayers.Contains(p));
-        if (!lastBenchedPlayer)
+        Player survivor = PlaySessionManager.instance.players.FirstOrDefault(p => !benchedPlayers.Contains(p));
+        if (!survivor)
         {
             StartNewRound();
             yield break;
@@ -236,17 +236,17 @@ public class VersusScoreManager : ScoreManager
 
         // Waits until the survivor is back in the arena before awarding the win, or until it is
         // benched, as it then stays out of the arena.
-        while (lastBenchedPlayer.IsOutOfArena() && !benchedPlayers.Contains(lastBenchedPlayer))
+        while (survivor.IsOutOfArena() && !benchedPlayers.Contains(survivor))
         {
             yield return new WaitForSeconds(.5f);
         }
 
         // The survivor may have been benched during the waits above, in which case no win is
         // awarded and a new round starts.
-        if (!benchedPlayers.Contains(lastBenchedPlayer))
+        if (!benchedPlayers.Contains(survivor))
         {
-            StartCoroutine(lastBenchedPlayer.OnVersusRoundWon());
-            PlayerConfig pConfig = lastBenchedPlayer.GetPlayerConfig();
+            StartCoroutine(survivor.OnVersusRoundWon());
+            PlayerConfig pConfig = survivor.GetPlayerConfig();
             roundsWon[pConfig] += 1;
             VersusScoreHUD hud = GetHUDFromPlayer(pConfig);
             hud.RegisterRoundWin();
@@ -265,7 +265,7 @@ public class VersusScoreManager : ScoreManager
             {
                 StartNewRound();
                 // The plum is spawned after the reset for the round winner.
-                ItemSpawnManager.instance.SpawnPlum(lastBenchedPlayer);
+                ItemSpawnManager.instance.SpawnPlum(survivor);
             }
         }
         else
