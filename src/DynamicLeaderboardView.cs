@@ -144,7 +144,7 @@ public class DynamicLeaderboardView : LeaderboardView
     public int GetClimbingItemIndex()
     {
         // Returns -1 when there is no climbing item.
-        return items.ToList().IndexOf(climbingItem);
+        return items.IndexOf(climbingItem);
     }
 
     public DynamicHighscoreEntryItem TryGetCorrespondingItem(PlayerConfig[] pConfigs)

@@ -489,8 +489,7 @@ public class EnemyWave
     public EnemySpawn GetNextEnemySpawn()
     {
         // Throws if the queue is empty; callers check the length first.
-        EnemySpawn nextSpawn = spawnQueue.Dequeue();
-        return nextSpawn;
+        return spawnQueue.Dequeue();
     }
     public bool IsSpawnQueueEmpty()
     {

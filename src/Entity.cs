@@ -178,8 +178,7 @@ public abstract class Entity : PhysicalObject
 
         foreach (var impact in impactVectorCopy)
         {
-            Vector2 impactVector = impact.impactVector;
-            combinedVectors += impactVector;
+            combinedVectors += impact.impactVector;
         }
 
         return combinedVectors;

@@ -131,16 +131,13 @@ public class GameManager : MonoBehaviour
         Debug.Log("Fetching most recent build version...");
         WWW webRequest = new(buildVersionURL);
         yield return webRequest;
-        string content;
 
         if (string.IsNullOrEmpty(webRequest.error))
         {
             // On success the text is stored with trailing CR/LF removed; on failure
             // fetchedBuildVersion keeps its previous value.
-            content = webRequest.text;
-
             // Cut off \r\n thats automatically added
-            fetchedBuildVersion = content.TrimEnd('\r', '\n');
+            fetchedBuildVersion = webRequest.text.TrimEnd('\r', '\n');
             Debug.Log("Found version: " + fetchedBuildVersion);
         }
         else

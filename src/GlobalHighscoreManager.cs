@@ -167,8 +167,7 @@ public class GlobalHighscoreManager : HighscoreManager
                 
                 string RGVersion = entryWithPlayerInfo[4];
 
-                var hd = new SaveVariables.HighscoreDataBundle.HighscoreEntryData(RGVersion, namesAsStringArray, score, monkeySpriteUID, hatSpriteUID);
-                highscores[i] = hd;
+                highscores[i] = new SaveVariables.HighscoreDataBundle.HighscoreEntryData(RGVersion, namesAsStringArray, score, monkeySpriteUID, hatSpriteUID);
             }
 
             FillEntryArray(amtOfPlayers, highscores);

@@ -29,14 +29,12 @@ public class NextHighscoreView : MonoBehaviour
      /// Tracks the local board, best entry first; ToNext steps toward lower scores.
      /// </summary>
      public void Init(int amtOfPlayers) {
-         List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entryList = amtOfPlayers switch {
+         entriesToTrack = amtOfPlayers switch {
              2 => SaveController.Data.highscoreData.localLeaderboard2P.ToList(),
              3 => SaveController.Data.highscoreData.localLeaderboard3P.ToList(),
              4 => SaveController.Data.highscoreData.localLeaderboard4P.ToList(),
              _ => SaveController.Data.highscoreData.localLeaderboard1P.ToList()
          };
-
-         entriesToTrack = entryList;
 
          if (entriesToTrack.Count > 0) {
              currentlyTrackedEntryIndex = 0;

@@ -339,9 +339,7 @@ public class PlaySessionManager : MonoBehaviour
         // below it. With fewer than ten entries any score places in the top ten.
         if (highscoreEntries.Count < 10 || highestScoreOfPlayer >= highscoreEntries[9].score)
         {
-            string debugString = "Last score: ";
-            var lastEntry = highscoreEntries.Last();
-            Debug.Log(debugString + lastEntry.score.ToString());
+            Debug.Log("Last score: " + highscoreEntries.Last().score.ToString());
             UnlockHat(player, 44);
         }
         else

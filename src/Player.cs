@@ -209,8 +209,7 @@ public class Player : Entity
 
     private void OnQuit(InputAction.CallbackContext obj)
     {
-        var isGamePaused = PlaySessionManager.instance.isGamePaused;
-        if (isGamePaused)
+        if (PlaySessionManager.instance.isGamePaused)
             PlaySessionManager.instance.OnGameQuit();
     }
 
@@ -1028,8 +1027,7 @@ public class Player : Entity
 
     private Vector3 EntityToPlayerVector(Entity entity)
     {
-        var vectorDir = (entity.transform.position - transform.position).normalized;
-        return vectorDir;
+        return (entity.transform.position - transform.position).normalized;
     }
 
     #region Recently Collided With

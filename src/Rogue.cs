@@ -147,8 +147,7 @@ public class Rogue : RangedEnemy
     }
     private void LaunchBanana()
     {
-        Vector3 spawnPos = transform.position;
-        BananaBullet banana = Instantiate(bananaBulletPrefab, spawnPos, Quaternion.identity);
+        BananaBullet banana = Instantiate(bananaBulletPrefab, transform.position, Quaternion.identity);
         banana.OnLaunch(this, null, lookDir.normalized);
 
         // Recoil is opposite the shot, an eighth of the banana's launch force times knockbackMtp.

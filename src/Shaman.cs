@@ -245,9 +245,7 @@ public class Shaman : RangedEnemy
                 // Rotates 135 to 225 degrees, putting it somewhere on the far half at 70% of arena
                 // size.
                 Vector2 rotatedPos = Quaternion.AngleAxis(Random.Range(135, 225), Vector3.forward) * transform.position;
-                Vector2 newPos = rotatedPos.normalized * (0.7f * arenaSize);
-
-                return newPos;
+                return rotatedPos.normalized * (0.7f * arenaSize);
 
             }
 

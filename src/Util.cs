@@ -21,9 +21,7 @@ public static class Util
         string secondsText = (seconds < 10) ? "0" + seconds : seconds.ToString();
         string hundredthsText = (hundredths < 10) ? "0" + hundredths : hundredths.ToString();
 
-        string time = minutesText + ":" + secondsText + "." + hundredthsText;
-
-        return time;
+        return minutesText + ":" + secondsText + "." + hundredthsText;
     }
 
     public static Vector2 RandomDir ()

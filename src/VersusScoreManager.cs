@@ -46,8 +46,7 @@ public class VersusScoreManager : ScoreManager
 
     VersusScoreHUD GetHUDFromPlayer(PlayerConfig pConfig)
     {
-        VersusScoreHUD hud = scoreHUDs.FirstOrDefault(h => h.IsAssignedToPlayer(pConfig));
-        return hud;
+        return scoreHUDs.FirstOrDefault(h => h.IsAssignedToPlayer(pConfig));
     }
 
     /// <summary>
@@ -110,7 +109,7 @@ public class VersusScoreManager : ScoreManager
         }
         // Mods are sorted into library order before scoring because each mod's value is computed
         // from the running total of the mods before it.
-        consolidatedBundle.mods.Sort(new System.Comparison<ScoreMod>(ScoreModLibrary.instance.SortByListIndex));
+        consolidatedBundle.mods.Sort(ScoreModLibrary.instance.SortByListIndex);
 
         foreach (ScoreMod mod in consolidatedBundle.mods)
         {
