@@ -28,10 +28,10 @@ public class GlobalHighscoreManager : HighscoreManager
     private const string publicCode_3P = "YOUR_DREAMLO_PUBLIC_CODE_3P";
     private const string publicCode_4P = "YOUR_DREAMLO_PUBLIC_CODE_4P";
     
-    private List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> downloadedEntries_1P = new List<SaveVariables.HighscoreDataBundle.HighscoreEntryData>();
-    private List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> downloadedEntries_2P = new List<SaveVariables.HighscoreDataBundle.HighscoreEntryData>();
-    private List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> downloadedEntries_3P = new List<SaveVariables.HighscoreDataBundle.HighscoreEntryData>();
-    private List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> downloadedEntries_4P = new List<SaveVariables.HighscoreDataBundle.HighscoreEntryData>();
+    private List<HighscoreDataBundle.HighscoreEntryData> downloadedEntries_1P = new List<HighscoreDataBundle.HighscoreEntryData>();
+    private List<HighscoreDataBundle.HighscoreEntryData> downloadedEntries_2P = new List<HighscoreDataBundle.HighscoreEntryData>();
+    private List<HighscoreDataBundle.HighscoreEntryData> downloadedEntries_3P = new List<HighscoreDataBundle.HighscoreEntryData>();
+    private List<HighscoreDataBundle.HighscoreEntryData> downloadedEntries_4P = new List<HighscoreDataBundle.HighscoreEntryData>();
 
     private void Awake() {
         if (instance == null) {
@@ -49,14 +49,14 @@ public class GlobalHighscoreManager : HighscoreManager
     /// <summary>
     /// pConfigs is unused here; the entry's own player count selects the board.
     /// </summary>
-    public override void RegisterHighscore(SaveVariables.HighscoreDataBundle.HighscoreEntryData newEntry, PlayerConfig[] pConfigs) {
+    public override void RegisterHighscore(HighscoreDataBundle.HighscoreEntryData newEntry, PlayerConfig[] pConfigs) {
         StartCoroutine(_UploadNewScore(newEntry.amtOfPlayers, newEntry.displayedNames, newEntry.score, newEntry.monkeySpriteUID, newEntry.hatSpriteUID));
     }
 
     /// <summary>
     /// Uploads a highscore to the 4-player global leaderboard, bypassing the eligiblity threshold.
     /// </summary>
-    public void RegisterHighscoreForLiveBuild(SaveVariables.HighscoreDataBundle.HighscoreEntryData newEntry, PlayerConfig[] pConfigs) {
+    public void RegisterHighscoreForLiveBuild(HighscoreDataBundle.HighscoreEntryData newEntry, PlayerConfig[] pConfigs) {
         // Always targets the 4-player board whatever amtOfPlayers the entry holds.
         StartCoroutine(_UploadNewScore(4, newEntry.displayedNames, newEntry.score, newEntry.monkeySpriteUID, newEntry.hatSpriteUID));
     }
@@ -64,7 +64,7 @@ public class GlobalHighscoreManager : HighscoreManager
     /// <summary>
     /// Used when seeing if an local highscore upload has failed, allowing it to still be able to upload online
     /// </summary>
-    public void TryUploadCachedHighscore(SaveVariables.HighscoreDataBundle.HighscoreEntryData newEntry) {
+    public void TryUploadCachedHighscore(HighscoreDataBundle.HighscoreEntryData newEntry) {
         StartCoroutine(_UploadNewScore(newEntry.amtOfPlayers, newEntry.displayedNames, newEntry.score, newEntry.monkeySpriteUID, newEntry.hatSpriteUID));
     }
 
@@ -136,7 +136,7 @@ public class GlobalHighscoreManager : HighscoreManager
             
             string[] lines = textStream.Split('\n', System.StringSplitOptions.RemoveEmptyEntries); //convert to array separated by newline
             
-            var highscores = new SaveVariables.HighscoreDataBundle.HighscoreEntryData[lines.Length];
+            var highscores = new HighscoreDataBundle.HighscoreEntryData[lines.Length];
 
             // The cached list is cleared before rebuilding, so a refresh replaces entries rather
             // than appending to them.
@@ -167,7 +167,7 @@ public class GlobalHighscoreManager : HighscoreManager
                 
                 string RGVersion = entryWithPlayerInfo[4];
 
-                highscores[i] = new SaveVariables.HighscoreDataBundle.HighscoreEntryData(RGVersion, namesAsStringArray, score, monkeySpriteUID, hatSpriteUID);
+                highscores[i] = new HighscoreDataBundle.HighscoreEntryData(RGVersion, namesAsStringArray, score, monkeySpriteUID, hatSpriteUID);
             }
 
             FillEntryArray(amtOfPlayers, highscores);
@@ -177,7 +177,7 @@ public class GlobalHighscoreManager : HighscoreManager
         
     }
     
-    public List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> GetDownloadedHighscoreEntries(int amtOfPlayers) {
+    public List<HighscoreDataBundle.HighscoreEntryData> GetDownloadedHighscoreEntries(int amtOfPlayers) {
         return GetEntryArray(amtOfPlayers);
     }
 
@@ -204,7 +204,7 @@ public class GlobalHighscoreManager : HighscoreManager
         };
     }
     
-    private List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> GetEntryArray(int amtOfPlayers) {
+    private List<HighscoreDataBundle.HighscoreEntryData> GetEntryArray(int amtOfPlayers) {
         return amtOfPlayers switch {
             1 => downloadedEntries_1P,
             2 => downloadedEntries_2P,
@@ -214,7 +214,7 @@ public class GlobalHighscoreManager : HighscoreManager
         };
     }
 
-    private void FillEntryArray(int amtOfPlayers, SaveVariables.HighscoreDataBundle.HighscoreEntryData[] result) {
+    private void FillEntryArray(int amtOfPlayers, HighscoreDataBundle.HighscoreEntryData[] result) {
         switch (amtOfPlayers) {
             case 1: 
                 downloadedEntries_1P.AddRange(result);

@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public abstract class HighscoreManager : MonoBehaviour
 {
-    public abstract void RegisterHighscore(SaveVariables.HighscoreDataBundle.HighscoreEntryData newEntry, PlayerConfig[] pConfigs);
+    public abstract void RegisterHighscore(HighscoreDataBundle.HighscoreEntryData newEntry, PlayerConfig[] pConfigs);
     
     public int maxEntriesPerBoard = 10;
 
@@ -22,7 +22,7 @@ public abstract class HighscoreManager : MonoBehaviour
     }
 
     public bool IsEligibleForHighscoreEntry(int score, params PlayerConfig[] playerConfigs) {
-        List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entryList = GetEntryListByPlayerCount(playerConfigs.Length);
+        List<HighscoreDataBundle.HighscoreEntryData> entryList = GetEntryListByPlayerCount(playerConfigs.Length);
         // An empty board always accepts; otherwise the score must not be below the team's own best
         // and must beat the last listed entry, which assumes the list is sorted descending.
         bool isEligible = entryList.Count == 0 || 
@@ -32,9 +32,9 @@ public abstract class HighscoreManager : MonoBehaviour
     }
 
     private bool IsHighestPersonalScore(int score, params PlayerConfig[] playerConfigs) {
-        List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entryList =
+        List<HighscoreDataBundle.HighscoreEntryData> entryList =
             GetEntryListByPlayerCount(playerConfigs.Length);
-        foreach (SaveVariables.HighscoreDataBundle.HighscoreEntryData entry in entryList) {
+        foreach (HighscoreDataBundle.HighscoreEntryData entry in entryList) {
             if (HasIdenticalPlayerList(entry, playerConfigs)) {
                 // A tie with the team's existing score still counts as a personal best.
                 if (score < entry.score) {
@@ -46,7 +46,7 @@ public abstract class HighscoreManager : MonoBehaviour
         return true;
     }
 
-    public bool HasIdenticalPlayerList(SaveVariables.HighscoreDataBundle.HighscoreEntryData entry, PlayerConfig[] playerConfigs) {
+    public bool HasIdenticalPlayerList(HighscoreDataBundle.HighscoreEntryData entry, PlayerConfig[] playerConfigs) {
         if (string.IsNullOrEmpty(entry.displayedNames)) {
             return false;
         }
@@ -66,7 +66,7 @@ public abstract class HighscoreManager : MonoBehaviour
         return trimmedUpEntryNameSet.SetEquals(cachedPlayerNames);
     }
 
-    protected List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> GetEntryListByPlayerCount(int playerCount) {
+    protected List<HighscoreDataBundle.HighscoreEntryData> GetEntryListByPlayerCount(int playerCount) {
         return playerCount switch {
             2 => SaveController.Data.highscoreData.localLeaderboard2P.ToList(),
             3 => SaveController.Data.highscoreData.localLeaderboard3P.ToList(),
@@ -75,9 +75,9 @@ public abstract class HighscoreManager : MonoBehaviour
         };
     }
 
-    protected List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> GetEntryListWithoutDuplicates(List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entries, PlayerConfig[] playerConfigs) {
-        List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> newList = new List<SaveVariables.HighscoreDataBundle.HighscoreEntryData>(entries);
-        foreach (SaveVariables.HighscoreDataBundle.HighscoreEntryData entry in entries) {
+    protected List<HighscoreDataBundle.HighscoreEntryData> GetEntryListWithoutDuplicates(List<HighscoreDataBundle.HighscoreEntryData> entries, PlayerConfig[] playerConfigs) {
+        List<HighscoreDataBundle.HighscoreEntryData> newList = new List<HighscoreDataBundle.HighscoreEntryData>(entries);
+        foreach (HighscoreDataBundle.HighscoreEntryData entry in entries) {
             if (HasIdenticalPlayerList(entry, playerConfigs)) {
                 // Strips the team's old entry so that each team keeps at most one row.
                 newList.Remove(entry);
@@ -87,12 +87,12 @@ public abstract class HighscoreManager : MonoBehaviour
         return newList;
     }
 
-    public SaveVariables.HighscoreDataBundle.HighscoreEntryData GetNewEntryData(PlayerConfig[] playerConfigs) {
+    public HighscoreDataBundle.HighscoreEntryData GetNewEntryData(PlayerConfig[] playerConfigs) {
         var cachedCoopMvpIndex = CoopScoreManager.instance.GetMVPIndex();
         // The MVP's monkey and hat represent the whole team on the board.
         PlayerConfig pConfig = playerConfigs[cachedCoopMvpIndex];
         
-        SaveVariables.HighscoreDataBundle.HighscoreEntryData newEntry = new SaveVariables.HighscoreDataBundle.HighscoreEntryData(
+        HighscoreDataBundle.HighscoreEntryData newEntry = new HighscoreDataBundle.HighscoreEntryData(
             GameManager.instance.buildVersion,
             GetPlayerNamesToStringArray(playerConfigs),
             0, //default score for now; this field must be set post-instantiation
@@ -109,8 +109,8 @@ public abstract class HighscoreManager : MonoBehaviour
     public void CacheHighscoreEligibilityThreshold(PlayerConfig[] pConfigs) {
         // -1 marks "no entry for this team yet"; with several matching entries the last one wins.
         highscoreEligibilityThreshold = -1;
-        List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entryList = GetEntryListByPlayerCount(pConfigs.Length);
-        foreach (SaveVariables.HighscoreDataBundle.HighscoreEntryData entry in entryList) {
+        List<HighscoreDataBundle.HighscoreEntryData> entryList = GetEntryListByPlayerCount(pConfigs.Length);
+        foreach (HighscoreDataBundle.HighscoreEntryData entry in entryList) {
             if (HasIdenticalPlayerList(entry, pConfigs)) {
                 highscoreEligibilityThreshold = entry.score + 1;
             }
@@ -120,7 +120,7 @@ public abstract class HighscoreManager : MonoBehaviour
             // With no team entry, the bar is one above the lowest listed score, capped at 10000
             // when the board is empty or every score is at least 9999.
             int simplifiedThreshold = 9999;
-            foreach (SaveVariables.HighscoreDataBundle.HighscoreEntryData entry in entryList) {
+            foreach (HighscoreDataBundle.HighscoreEntryData entry in entryList) {
                 if (entry.score < simplifiedThreshold) {
                     simplifiedThreshold = entry.score;
                 }
@@ -133,8 +133,8 @@ public abstract class HighscoreManager : MonoBehaviour
     /// <summary>
     /// Sorts scores descending, so index 0 is the best.
     /// </summary>
-    protected class HighscoreSorter : IComparer<SaveVariables.HighscoreDataBundle.HighscoreEntryData> {
-        public int Compare(SaveVariables.HighscoreDataBundle.HighscoreEntryData a, SaveVariables.HighscoreDataBundle.HighscoreEntryData b) {
+    protected class HighscoreSorter : IComparer<HighscoreDataBundle.HighscoreEntryData> {
+        public int Compare(HighscoreDataBundle.HighscoreEntryData a, HighscoreDataBundle.HighscoreEntryData b) {
             if (a.score > b.score) {
                 return -1;
             }else if (a.score < b.score) {

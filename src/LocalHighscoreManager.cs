@@ -17,7 +17,7 @@ public class LocalHighscoreManager : HighscoreManager {
         }
     }
 
-    public override void RegisterHighscore(SaveVariables.HighscoreDataBundle.HighscoreEntryData newEntry,
+    public override void RegisterHighscore(HighscoreDataBundle.HighscoreEntryData newEntry,
         PlayerConfig[] pConfigs) {
 
         // The board is chosen by the session's player count, not pConfigs.Length, so the two must
@@ -31,7 +31,7 @@ public class LocalHighscoreManager : HighscoreManager {
             }
         }
         
-        List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entries = new List<SaveVariables.HighscoreDataBundle.HighscoreEntryData>(GetEntryListByPlayerCount(playerCount));
+        List<HighscoreDataBundle.HighscoreEntryData> entries = new List<HighscoreDataBundle.HighscoreEntryData>(GetEntryListByPlayerCount(playerCount));
 
         entries = GetEntryListWithoutDuplicates(entries, pConfigs);
         

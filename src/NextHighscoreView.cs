@@ -12,7 +12,7 @@ public class NextHighscoreView : MonoBehaviour
      private PlayerConfigManager pcManager;
      
      [HideInInspector] public int score;
-     private List<SaveVariables.HighscoreDataBundle.HighscoreEntryData> entriesToTrack;
+     private List<HighscoreDataBundle.HighscoreEntryData> entriesToTrack;
 
      public TMP_Text rankLabel;
      public Image monkeySpriteImage;

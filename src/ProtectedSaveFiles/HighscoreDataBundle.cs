@@ -47,11 +47,3 @@ namespace ProtectedSaveFiles.SaveVariables
         }
     }
 }
-
-namespace SaveVariables
-{
-    /// <summary>
-    /// Lets the spelling SaveVariables.HighscoreDataBundle.HighscoreEntryData name the same nested type.
-    /// </summary>
-    public class HighscoreDataBundle : ProtectedSaveFiles.SaveVariables.HighscoreDataBundle { }
-}
