@@ -1,4 +1,3 @@
-using Members;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,0 @@
-// Imported by PlayerConfigWindow and PlayerRespawnHandler; nothing in it is used.
-namespace Members
-{
-}
