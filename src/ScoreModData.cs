@@ -20,7 +20,5 @@ public class ScoreModData
         this.basePoints = basePoints;
         this.multiplier = multiplier;
         this.feedText = feedText;
-        // Blank placeholder icon named after the kind.
-        icon = Sprite.Create(type.ToString());
     }
 }

@@ -117,6 +117,8 @@ public static class MenuScene
         UnityEngine.Object.DontDestroyOnLoad(msm.gameObject);
 
         var library = Build.Object("ScoreModLibrary").AddComponent<ScoreModLibrary>();
+        foreach (ScoreModLibrary.ModType type in Enum.GetValues<ScoreModLibrary.ModType>())
+            library.FetchModData(type).icon = Build.Sprite(type.ToString());
         UnityEngine.Object.DontDestroyOnLoad(library.gameObject);
     }
 

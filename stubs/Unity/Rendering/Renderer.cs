@@ -13,17 +13,12 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    /// <summary>A blank placeholder; extras: made with a name (ctor or Create).</summary>
+    /// <summary>A blank placeholder; extra: made with a name.</summary>
     public sealed class Sprite : Object
     {
         public Sprite(string name)
         {
             objectName = name;
-        }
-
-        public static Sprite Create(string name)
-        {
-            return new Sprite(name);
         }
     }
 
