@@ -8,7 +8,7 @@ using Xunit;
 using ModType = ScoreModLibrary.ModType;
 
 /// <summary>
-/// J10-J15, J17, J18, J20, J21, J26, J27: the coop run, played through typed input. Tests place
+/// The coop run, played through typed input. Tests place
 /// players and enemies through the game's objects; every action goes through the input driver.
 /// </summary>
 public class CoopTests : GameTest
@@ -600,7 +600,7 @@ public class CoopTests : GameTest
         Assert.True(shaman.transform.position.x < -4f, shaman.transform.position.ToString());
     }
 
-    // ---- The rules these jobs rest on ----
+    // ---- The rules the coop run rests on ----
 
     /// <summary>
     /// Cashes in a KO of the enemy carrying these mods (credited to the culprit) and returns the

@@ -9,7 +9,7 @@ using Xunit;
 using ModType = ScoreModLibrary.ModType;
 
 /// <summary>
-/// J24 music and rhythm shots, J25 impact feedback, J22 the in-game tutorial; then the rhythm
+/// Music and rhythm shots, impact feedback, the in-game tutorial; then the rhythm
 /// window and the screenshake intensity rules.
 /// </summary>
 public class FeedbackTests : VersusTest

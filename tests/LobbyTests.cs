@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// J4 joining, J5-J7 profiles, J8 monkey and hat, J9 ready up, J22 the lobby's how-to-play pages.
+/// Joining, profiles, monkey and hat, ready up, the lobby's how-to-play pages.
 /// </summary>
 public class LobbyTests : GameTest
 {

@@ -1,7 +1,7 @@
 using Xunit;
 
 /// <summary>
-/// J1 start-up update check, J2 menu navigation, J3 game mode.
+/// Start-up update check, menu navigation, game mode.
 /// </summary>
 public class MenuTests : GameTest
 {

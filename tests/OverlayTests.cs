@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J12/J15/J16 the menu's highscore overlay, J23 settings.
+/// The menu's highscore overlay, settings.
 /// </summary>
 public class OverlayTests : GameTest
 {

@@ -7,7 +7,7 @@ using Entry = ProtectedSaveFiles.SaveVariables.HighscoreDataBundle.HighscoreEntr
 using ModType = ScoreModLibrary.ModType;
 
 /// <summary>
-/// The rules the jobs rest on: score mods, local highscores, the save and the demo's versus limit.
+/// The rules the game rests on: score mods, local highscores, the save and the demo's versus limit.
 /// </summary>
 public class RulesTests : GameTest
 {

@@ -89,8 +89,8 @@ public abstract class VersusTest : GameTest
 }
 
 /// <summary>
-/// J19 versus: rounds, lives, KOs, round wins, the victory screen, a rematch, and the demo's
-/// rematch limit (J17 at the intermission); then the lives and round-win rules.
+/// Versus: rounds, lives, KOs, round wins, the victory screen, a rematch, and the demo's
+/// rematch limit (at the intermission); then the lives and round-win rules.
 /// </summary>
 public class VersusTests : VersusTest
 {
