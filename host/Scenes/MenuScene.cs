@@ -410,7 +410,7 @@ public static class MenuScene
         controller.scrollRect = scrollRect;
         controller.contentPanel = content;
 
-        for (int board = 0; board < 8; board++)
+        for (int board = 0; board < BoardNames.Length; board++)
         {
             var view = Build.Object<LeaderboardView>(BoardNames[board], content.gameObject);
             view.amtOfPlayers = board % 4 + 1;

@@ -65,7 +65,7 @@ namespace UnityEngine
                     break;
                 }
                 if (other != this && other.gameObject != gameObject && !other.isTrigger
-                    && (attachedBody == null || other.attachedBody != attachedBody) && Physics2D.Overlaps(this, other))
+                    && (attachedRigidbody == null || other.attachedRigidbody != attachedRigidbody) && Physics2D.Overlaps(this, other))
                 {
                     results[count++] = other;
                 }
@@ -73,7 +73,7 @@ namespace UnityEngine
             return count;
         }
 
-        internal Rigidbody2D attachedBody
+        internal Rigidbody2D attachedRigidbody
         {
             get
             {
@@ -137,7 +137,7 @@ namespace UnityEngine
         {
             get
             {
-                Rigidbody2D body = other.attachedBody;
+                Rigidbody2D body = other.attachedRigidbody;
                 return body != null ? body.gameObject : other.gameObject;
             }
         }
@@ -332,11 +332,11 @@ namespace UnityEngine
             for (int i = 0; i < live.Count; i++)
             {
                 Collider2D a = live[i];
-                Rigidbody2D ba = a.attachedBody;
+                Rigidbody2D ba = a.attachedRigidbody;
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider2D b = live[j];
-                    Rigidbody2D bb = b.attachedBody;
+                    Rigidbody2D bb = b.attachedRigidbody;
                     if (a.gameObject == b.gameObject || ba == bb)
                     {
                         continue;
@@ -382,7 +382,7 @@ namespace UnityEngine
             {
                 return;
             }
-            Rigidbody2D body = self.attachedBody;
+            Rigidbody2D body = self.attachedRigidbody;
             SendToObject(self.gameObject, message, arg);
             if (body != null && body.gameObject != self.gameObject)
             {
